@@ -1,0 +1,51 @@
+using TorlaVelDAL.Entities;
+using TorlaVelDAL.BusinessLayer;
+using System.Globalization;
+using System.Windows.Controls;
+
+namespace TorlaVel.Validator
+{
+    public class ExistCardValidationRule : ValidationRule
+    {
+        #region VARIABLES
+        // property variables
+        private string errorMessage;
+        #endregion
+
+        #region PROPERTIES
+        public string ErrorMessage
+        {
+            get { return errorMessage; }
+            set { errorMessage = value; }
+        }       
+        #endregion
+
+        /// <summary>
+        /// Validation 
+        /// </summary>
+        /// <param name="value"></param>
+        /// <param name="cultureInfo"></param>
+        /// <returns></returns>
+        public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
+        {
+            ValidationResult result = new ValidationResult(true, null);
+            string strCardNumber = (value ?? string.Empty).ToString();
+            bool validate = false;
+            // Empty or null input passes, so a field left blank shows no error.
+            if (!string.IsNullOrEmpty(strCardNumber))
+            {
+                if (int.TryParse(strCardNumber, out int cardnumber))
+                {
+                    validate = false;
+                }
+                else validate = false;
+
+                // Any non-empty text fails, whether it parses as an int or not, because both
+                // branches leave validate false.
+                if (!validate) result = new ValidationResult(false, ErrorMessage);
+            }
+            return result;
+        }
+    }
+
+}

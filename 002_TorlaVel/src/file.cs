@@ -1,0 +1,352 @@
+namespace TorlaVel {
+
+public partial class ReportViewer : System.Windows.Window {
+    private bool _isReportViewerLoaded;
+    
+    public ReportViewer() {
+        this.InitializeComponent();
+        this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+        this.DataContext = new TorlaVel.ReportViewerViewModel();
+        
+        if((this.DataContext as TorlaVel.ReportViewerViewModel).CancelAction == null) (this.DataContext as TorlaVel.ReportViewerViewModel).CancelAction = ( new System.Action(() => this.Cancel()));
+        // Moves keyboard focus into the first focusable control once the window is shown.
+        this.Loaded += new System.Windows.RoutedEventHandler(((System.Windows.RoutedEventHandler)(delegate(object sender, System.Windows.RoutedEventArgs e) {
+            this.MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
+        })));
+        this._reportViewer.Load += new System.EventHandler(this.ReportViewer_Load);
+    }
+    
+    private void ReportViewer_Load(object sender, System.EventArgs e) {
+        // The viewer can raise Load more than once when re-hosted, so the data source is added
+        // only the first time; adding again would duplicate "DataSet1".
+        if (!this._isReportViewerLoaded) {
+            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource();
+            // This window always shows every visit: empty text filters and a MinValue to MaxValue
+            // date range select all rows. The empty reportDataSource above is never added.
+            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource1 = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport("", "", "", null, "", null, new System.Nullable<System.DateTime>(System.DateTime.MinValue), new System.Nullable<System.DateTime>(System.DateTime.MaxValue)));
+            this._reportViewer.LocalReport.DataSources.Add(reportDataSource1);
+            
+            
+            this._reportViewer.LocalReport.ReportEmbeddedResource = "TorlaVel.Report1.rdlc";
+            this._reportViewer.RefreshReport();
+            this._isReportViewerLoaded = true;
+        }
+    }
+    
+    public void Cancel() {
+        this.Close();
+    }
+    
+    /// <summary>
+    /// Selects all text when the box gains focus or is double-clicked, so typing replaces the
+    /// current value.
+    /// </summary>
+    private void SelectAddress(object sender, System.Windows.RoutedEventArgs e) {
+        System.Windows.Controls.TextBox tb = sender as System.Windows.Controls.TextBox;
+        if (tb != null) {
+            tb.SelectAll();
+        }
+    }
+    
+    private void SelectPassword(object sender, System.Windows.RoutedEventArgs e) {
+        System.Windows.Controls.PasswordBox tb = sender as System.Windows.Controls.PasswordBox;
+        if (tb != null) {
+            tb.SelectAll();
+        }
+    }
+    
+    /// <summary>
+    /// On the first click into an unfocused box, the click is swallowed and focus is set directly,
+    /// so the focus handler's select-all is not undone by the caret placement of the same click.
+    /// </summary>
+    private void SelectivelyIgnoreMouseButton(object sender, System.Windows.Input.MouseButtonEventArgs e) {
+        System.Windows.Controls.TextBox tb = sender as System.Windows.Controls.TextBox;
+        if (tb != null) {
+            if (!tb.IsKeyboardFocusWithin) {
+                e.Handled = true;
+                tb.Focus();
+            }
+        }
+    }
+    
+    private void SelectivelyIgnoreMouseButtonPassword(object sender, System.Windows.Input.MouseButtonEventArgs e) {
+        System.Windows.Controls.PasswordBox tb = sender as System.Windows.Controls.PasswordBox;
+        if (tb != null) {
+            if (!tb.IsKeyboardFocusWithin) {
+                e.Handled = true;
+                tb.Focus();
+            }
+        }
+    }
+}
+
+public partial class ReportsView : System.Windows.Controls.UserControl {
+    
+    private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+    private bool _isReportViewerLoaded;
+    /// <summary>
+    /// The embedded report name follows the current language, e.g. a language code "en" gives
+    /// "TorlaVel.Report-EN.rdlc"; a report for each supported language must be embedded or loading
+    /// fails.
+    /// </summary>
+    private string reportName = string.Format("TorlaVel.Report-{0}.rdlc", TorlaVel.Language.GetLanguage().ToUpper());
+    
+    public ReportsView() {
+        this.InitializeComponent();
+        // Keeps a DataContext set from XAML or by a parent, and only supplies a view model when
+        // none exists.
+        if((this.DataContext == null)) this.DataContext = new TorlaVel.Reports.ReportsViewModel();
+        // The view model calls back into the view through these actions; an action it already
+        // supplies is left in place.
+        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).RefreshReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).RefreshReport = ( new System.Action(() => this.refreshReport()));
+        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).PrintReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).PrintReport = ( new System.Action(() => this.printReport()));
+        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).ExportReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).ExportReport = ( new System.Action(() => this.exportReport()));
+        
+        // Zero shows the viewer's wait indicator immediately while a report processes.
+        this._reportViewer.WaitControlDisplayAfter = 0;
+        this._reportViewer.Load += new System.EventHandler(this.ReportViewer_Load);
+    }
+    
+    public void printReport() {
+        this._reportViewer.PrintDialog();
+    }
+    
+    public void exportReport() {
+        try {
+            string deviceInfo = "";
+            string filePath = "Report1";
+            
+            string reportType = "";
+            string saveFileType = "";
+            if((this.DataContext as TorlaVel.Reports.ReportsViewModel).IsPDF) {
+                reportType = "PDF";
+                saveFileType = "PDF files(*.pdf) | *.pdf";
+            }
+            else {
+                reportType = "Excel";
+                saveFileType = "Excel files(*.xls) | *.xls";
+            }
+            
+            string mimeType;
+            string encoding;
+            string extension;
+            string[] streams;
+            Microsoft.Reporting.WinForms.Warning[] warnings;
+            
+            Microsoft.Reporting.WinForms.ReportDataSource dataSource = this._reportViewer.LocalReport.DataSources[0];
+            Microsoft.Reporting.WinForms.ReportViewer localReportViewer = new Microsoft.Reporting.WinForms.ReportViewer();
+            
+            
+            localReportViewer.ProcessingMode = Microsoft.Reporting.WinForms.ProcessingMode.Local;
+            // The export renders with the language-specific report definition and reuses the
+            // on-screen data source, so it exports whatever the last refresh loaded;
+            // DataSources[0] throws if no refresh has run, and the catch shows the load-error
+            // message.
+            localReportViewer.LocalReport.ReportEmbeddedResource = this.reportName;
+            localReportViewer.LocalReport.DataSources.Add(dataSource);
+            Microsoft.Reporting.WinForms.ReportParameter[] parameters = new Microsoft.Reporting.WinForms.ReportParameter[1];
+            string isCustomFieldVisible = string.Empty;
+            // The parameter is inverted: checking the custom-field box sets isCustomFieldVisible
+            // to "FALSE". Keep this in step with the refresh path so the exported file matches the
+            // screen.
+            if(!(this.DataContext as TorlaVel.Reports.ReportsViewModel).IsCustomFieldChecked) isCustomFieldVisible = "TRUE"; else isCustomFieldVisible = "FALSE";
+            parameters[0] = new Microsoft.Reporting.WinForms.ReportParameter("isCustomFieldVisible", isCustomFieldVisible);
+            localReportViewer.LocalReport.SetParameters(parameters);
+            
+            // Copies the visible viewer's page settings (landscape, 39 margins set on load) so the
+            // exported file uses the same layout as the printed page.
+            System.Drawing.Printing.PageSettings settings = this._reportViewer.GetPageSettings();
+            localReportViewer.SetPageSettings(settings);
+            
+            // Rendering happens before the save dialog opens, so a render failure is reported
+            // before any file is chosen, and a cancelled dialog discards the bytes.
+            byte[] bytes = localReportViewer.LocalReport.Render(reportType, null, out mimeType, out encoding, out extension, out streams, out warnings);
+            
+            System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
+            dialog.Filter = saveFileType;
+            // FilterIndex is 1-based and the filter holds only one entry, so the dialog falls back
+            // to the single PDF or Excel type.
+            dialog.FilterIndex = 2;
+            dialog.RestoreDirectory = true;
+            dialog.FileName = filePath;
+            
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
+                // FileMode.Create overwrites an existing file of the same name without further
+                // prompt beyond the dialog's own.
+                using (System.IO.FileStream fs = new System.IO.FileStream(dialog.FileName, System.IO.FileMode.Create)) {
+                    fs.Write(bytes, 0, bytes.Length);
+                }
+            }
+        }
+        catch (System.Exception ex) {
+            System.Windows.MessageBox.Show(TorlaVel.Language.getString("reportLoadError"));
+            log.Error("Error Loading Reports: ", ex);
+        }
+    }
+    
+    public void refreshReport() {
+        try {
+            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource();
+            // Before the first load completes, the viewer is bound to an empty list under the same
+            // "DataSet1" name, so the report layout renders with no rows instead of running a
+            // search.
+            if (this._isReportViewerLoaded) {
+                reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport((this.DataContext as TorlaVel.Reports.ReportsViewModel).VisitorFirstName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).VisitorLastName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).HostFullName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCardCode, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCompany, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedVisitReason, new System.Nullable<System.DateTime>((this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCheckIndateTime), new System.Nullable<System.DateTime>((this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCheckOutdateTime)));
+            }
+            else {
+                reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", new System.Collections.Generic.List<TorlaVel.Helper.ReportList>());
+            }
+            Microsoft.Reporting.WinForms.ReportDataSource dataSource = reportDataSource;
+            
+            // The old source is cleared first; adding without clearing would leave two "DataSet1"
+            // entries and the report would keep reading the first one.
+            this._reportViewer.LocalReport.DataSources.Clear();
+            this._reportViewer.LocalReport.DataSources.Add(dataSource);
+            
+            // The report name must be set before SetParameters, since parameters are validated
+            // against the loaded report definition.
+            this._reportViewer.LocalReport.ReportEmbeddedResource = this.reportName;
+            Microsoft.Reporting.WinForms.ReportParameter[] parameters = new Microsoft.Reporting.WinForms.ReportParameter[1];
+            string isCustomFieldVisible = string.Empty;
+            if(!(this.DataContext as TorlaVel.Reports.ReportsViewModel).IsCustomFieldChecked) isCustomFieldVisible = "TRUE"; else isCustomFieldVisible = "FALSE";
+            parameters[0] = new Microsoft.Reporting.WinForms.ReportParameter("isCustomFieldVisible", isCustomFieldVisible);
+            this._reportViewer.LocalReport.SetParameters(parameters);
+            this._reportViewer.RefreshReport();
+        }
+        catch (System.Exception ex) {
+            System.Windows.MessageBox.Show(TorlaVel.Language.getString("reportLoadError"));
+            log.Error("Error Loading Reports: ", ex);
+        }
+    }
+    
+    /// <summary>
+    /// Runs only once: refreshReport runs first while the loaded flag is still false, so the first
+    /// view is empty until a search sets the filters and refreshes again.
+    /// </summary>
+    private void ReportViewer_Load(object sender, System.EventArgs e) {
+        if (!this._isReportViewerLoaded) {
+            this.refreshReport();
+            
+            try {
+                System.Drawing.Printing.PageSettings settings = this._reportViewer.GetPageSettings();
+                // Margins are in hundredths of an inch, so 39 is about 0.39 inch on every side of
+                // the landscape page.
+                settings.Margins = new System.Drawing.Printing.Margins(39, 39, 39, 39);
+                settings.Landscape = true;
+                this._reportViewer.SetPageSettings(settings);
+                // The flag is set only after page settings succeed, so a failure here leaves the
+                // next Load event to retry and later refreshes keep showing the empty list.
+                this._isReportViewerLoaded = true;
+            }
+            catch (System.Exception ex) {
+                System.Windows.MessageBox.Show(TorlaVel.Language.getString("reportLoadError"));
+                log.Error("Error Loading Reports: ", ex);
+            }
+        }
+    }
+    
+    private void SelectAddress(object sender, System.Windows.RoutedEventArgs e) {
+        System.Windows.Controls.TextBox tb = sender as System.Windows.Controls.TextBox;
+        if (tb != null) {
+            tb.SelectAll();
+        }
+    }
+    
+    private void SelectivelyIgnoreMouseButton(object sender, System.Windows.Input.MouseButtonEventArgs e) {
+        System.Windows.Controls.TextBox tb = sender as System.Windows.Controls.TextBox;
+        if (tb != null) {
+            if (!tb.IsKeyboardFocusWithin) {
+                e.Handled = true;
+                tb.Focus();
+            }
+        }
+    }
+}
+
+public partial class ToolsView : System.Windows.Window {
+    public ToolsView() {
+        this.InitializeComponent();
+        this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+        this.DataContext = new TorlaVel.ToolsViewModel();
+        
+        if((this.DataContext as TorlaVel.ToolsViewModel).CancelAction == null) (this.DataContext as TorlaVel.ToolsViewModel).CancelAction = ( new System.Action(() => this.Cancel()));
+        this.Loaded += new System.Windows.RoutedEventHandler(((System.Windows.RoutedEventHandler)(delegate(object sender, System.Windows.RoutedEventArgs e) {
+            this.MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
+        })));
+    }
+    
+    public void Cancel() {
+        this.Close();
+    }
+    
+    private void SelectAddress(object sender, System.Windows.RoutedEventArgs e) {
+        System.Windows.Controls.TextBox tb = sender as System.Windows.Controls.TextBox;
+        if (tb != null) {
+            tb.SelectAll();
+        }
+    }
+    
+    private void SelectivelyIgnoreMouseButton(object sender, System.Windows.Input.MouseButtonEventArgs e) {
+        System.Windows.Controls.TextBox tb = sender as System.Windows.Controls.TextBox;
+        if (tb != null) {
+            if (!tb.IsKeyboardFocusWithin) {
+                e.Handled = true;
+                tb.Focus();
+            }
+        }
+    }
+    
+    private void btn_ToolsView_Browse_Click(object sender, System.Windows.RoutedEventArgs e) {
+        // INSTANTIATE OPENFILEDIALOG			
+        Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+            
+        // SET FILTER FOR FILE EXTENSION AND DEFAULT FILE EXTENSION 			
+        dlg.Filter = "JPG (*.jpg, *.jpeg, *.png)|*.jpg; *.jpeg; *.png | JPEG|*.jpeg | PNG|*.png";
+            
+        // CALL ShowDialog 			
+        System.Nullable<bool> result = dlg.ShowDialog();
+            
+        // GET SELECTED FILE WITH FULL PATH 			
+        if (result == true) txt_ToolsView_BackgroundImage.Text = dlg.FileName;
+    }
+}
+
+public partial class VisitListView : System.Windows.Window {
+    public VisitListView() {
+        this.InitializeComponent();
+        this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+        this.DataContext = new TorlaVel.VisitListViewModel();
+        if((this.DataContext as TorlaVel.VisitListViewModel).CancelAction == null) (this.DataContext as TorlaVel.VisitListViewModel).CancelAction = ( new System.Action(() => this.Cancel()));
+        this.Loaded += new System.Windows.RoutedEventHandler(((System.Windows.RoutedEventHandler)(delegate(object sender, System.Windows.RoutedEventArgs e) {
+            this.MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
+        })));
+    }
+    
+    public void Cancel() {
+        this.Close();
+    }
+}
+/// <summary>
+/// Holds a logged-in user with the entrance it logged in at; role starts as an empty Role until
+/// getUserRole runs.
+/// </summary>
+public class ZKUserModel {
+    public TorlaVelDAL.Entities.ZKUser zkUser = new TorlaVelDAL.Entities.ZKUser();
+    public TorlaVelDAL.Entities.Role role = new TorlaVelDAL.Entities.Role();
+    public TorlaVelDAL.Entities.Entrance entrance = new TorlaVelDAL.Entities.Entrance();
+    public ZKUserModel(TorlaVelDAL.Entities.ZKUser user, TorlaVelDAL.Entities.Entrance zkEntrance) {
+        this.zkUser = user;
+        this.entrance = zkEntrance;
+    }
+    
+    public void getUserRole() {
+        // Leaves role null when no role in the list matches the user's RoleId.
+        this.role = System.Linq.Enumerable.FirstOrDefault<TorlaVelDAL.Entities.Role>(System.Linq.Enumerable.Where<TorlaVelDAL.Entities.Role>(TorlaVel.Helper.getRoleList(), ((System.Func<TorlaVelDAL.Entities.Role, bool>)(t => (t.RoleId == this.zkUser.RoleId)))));
+    }
+    
+    public bool SaveLoggedUser() {
+        return TorlaVel.Helper.logUser(this.zkUser, this.entrance);
+    }
+}
+
+}
