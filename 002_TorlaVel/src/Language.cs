@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.IO;
 using System.Windows;
+using ZKLicense;
 
 namespace TorlaVel {
     public static class Language {
