@@ -9,7 +9,6 @@ namespace TorlaVel.Tests.License
     /// The three products' extra validation. Each test writes the edition to cfg.ini beside the test
     /// assembly, where INIHelper.getConfigLicenseType reads it.
     /// </summary>
-    [Collection("cfg.ini")]
     public class LicenseValidationTests
     {
         private static readonly string Future = DateTime.Now.AddYears(1).ToString("dd/MM/yyyy");
