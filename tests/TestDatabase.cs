@@ -19,7 +19,7 @@ namespace TorlaVel.Tests
 
         public TestDatabase(bool attendance = false)
         {
-            string script = Path.Combine(Path.GetDirectoryName(typeof(TestDatabase).Assembly.Location), "sql",
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql",
                 attendance ? "attendance.sql" : "TorlaVel.sql");
             Execute(Server, "CREATE DATABASE " + Name);
             Execute(ConnectionString, File.ReadAllText(script));

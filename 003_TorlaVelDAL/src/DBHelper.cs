@@ -344,7 +344,7 @@ namespace TorlaVelDAL
 
             if (!string.IsNullOrEmpty(value.ToString()))
             {                
-                if (engine != SQLEngine.MSAccess)
+                if (engine != SQLEngine.MSAccess && engine != SQLEngine.MySQL)
                     returnValue = string.Format("'{0}'", value.ToString());
                 else if (value == true)
                     returnValue = "1";
@@ -430,7 +430,7 @@ namespace TorlaVelDAL
                     break;
                 case (SQLEngine.MySQL):
                     returnValue =
-                        string.Format("DATE_FORMAT(STR_TO_DATE('{0}', '%c/%e/%Y %H:%i'), '%Y-%m-%d %H:%m:%s')", value);
+                        string.Format("DATE_FORMAT(STR_TO_DATE('{0}', '%Y-%m-%d %H:%i:%s'), '%Y-%m-%d %H:%i:%s')", value);
                     break;
                 case (SQLEngine.Other):
                     returnValue =
@@ -553,7 +553,7 @@ namespace TorlaVelDAL
             {
                 whereTranslationRef = string.Empty;
                 whereTranslationRef = string.Format("{0} {1} {2} ", whereObject.fieldName, whereObject.whereOperator, setDBValue(whereObject.fieldValue, whereObject.fieldType, engine, whereObject.fieldName)); 
-                whereTranslation += (whereTranslationRef + whereObject.whereConjunction);                
+                whereTranslation += (whereTranslationRef + whereObject.whereConjunction + " ");                
             }
             whereTranslation = (whereList.Count() == 0) ? "" : whereTranslation;
             statement = selectTranslation + fromTranslation + whereTranslation;
@@ -663,7 +663,7 @@ namespace TorlaVelDAL
             Type MyType = typeof(T);
             string tableName = MyType.Name;
 
-            string fromClause = engine == SQLEngine.MSAccess ? "FROM " : string.Empty;
+            string fromClause = engine == SQLEngine.MSAccess || engine == SQLEngine.MySQL ? "FROM " : string.Empty;
             Delete.Append("DELETE " + fromClause + " [" + tableName + "]");
 
             Delete.Append(" WHERE " + getStatementWhere<T>(dbObject, tableName));
@@ -1395,6 +1395,7 @@ namespace TorlaVelDAL
             string errorMessage = string.Empty;
             statement = getStatement(tableName, fields, whereList, DDLOperation.Select, engineThirdParty);
             DataTable returnValue = getCommandAll(statement, engineThirdParty, connectionStringThirdParty);            
+            clearParameterList();
             return returnValue;
         }
 
