@@ -19,10 +19,10 @@ namespace TorlaVel.Tests
 
         public TestDatabase(bool attendance = false)
         {
-            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql",
-                attendance ? "attendance.sql" : "TorlaVel.sql");
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql",
+                attendance ? "attendance.sql" : "TorlaVel.sql"));
             Execute(Server, "CREATE DATABASE " + Name);
-            Execute(ConnectionString, File.ReadAllText(script));
+            Execute(ConnectionString, script);
         }
 
         public void Execute(string sql) => Execute(ConnectionString, sql);

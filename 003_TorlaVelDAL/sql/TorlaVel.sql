@@ -145,6 +145,15 @@ CREATE TABLE Host (
   CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
 );
 
+CREATE TABLE InsuranceCoverage (
+  InsuranceCoverageId INT AUTO_INCREMENT PRIMARY KEY,
+  ArtId INT,
+  CertificateNumber INT,
+  FromDate DATETIME,
+  ToDate DATETIME,
+  CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
+);
+
 CREATE TABLE PreRegistration (
   PreRegistrationId INT AUTO_INCREMENT PRIMARY KEY,
   VisitorName VARCHAR(255),
@@ -202,10 +211,37 @@ CREATE TABLE Template (
   CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
 );
 
+CREATE TABLE Visitor (
+  VisitorId INT AUTO_INCREMENT PRIMARY KEY,
+  FirstName VARCHAR(255),
+  LastName VARCHAR(255),
+  DocTypeId INT,
+  DocNumber VARCHAR(255),
+  Company VARCHAR(255),
+  PhoneNumber VARCHAR(255),
+  Gender VARCHAR(255),
+  PhotoImage LONGBLOB,
+  DocumentId INT,
+  IsBlackListed BOOLEAN,
+  Comments TEXT,
+  CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
+);
+
 CREATE TABLE VisitReason (
   VisitReasonId INT AUTO_INCREMENT PRIMARY KEY,
   Reason VARCHAR(255),
   Language VARCHAR(255),
+  CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ZKUser (
+  ZKUserId INT AUTO_INCREMENT PRIMARY KEY,
+  UserName VARCHAR(255),
+  FirstName VARCHAR(255),
+  LastName VARCHAR(255),
+  EncryptedPassword VARCHAR(255),
+  RoleId INT,
+  checksum VARCHAR(255),
   CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
 );
 

@@ -93,6 +93,19 @@ namespace TorlaVel.Tests.DAL
         }
 
         [Fact]
+        public void GetRecordOnAKeyOfTwoColumnsMatchesBoth()
+        {
+            Insert(new Visitor { FirstName = "Ana", DocTypeId = 1, DocNumber = "30111222" });
+            Insert(new Visitor { FirstName = "Eva", DocTypeId = 2, DocNumber = "30111222", IsBlackListed = true });
+            Insert(new Visitor { FirstName = "Leo", DocTypeId = 2, DocNumber = "40999888" });
+
+            var visitor = dbHelper.getRecord(new Visitor { DocTypeId = 2, DocNumber = "30111222" });
+
+            Assert.Equal("Eva", visitor.FirstName);
+            Assert.True(visitor.IsBlackListed);
+        }
+
+        [Fact]
         public void GetMultipleRecordRunsTheStatementWithItsParameters()
         {
             var from = new DateTime(2024, 3, 5, 14, 7, 9);
@@ -175,7 +188,9 @@ namespace TorlaVel.Tests.DAL
             var refused = new DBHelper("Server=127.0.0.1;Port=1;Uid=torlavel;Pwd=torlavel;Database=" + db.Name + ";Connection Timeout=5;", SQLEngine.MySQL);
 
             Assert.Equal(string.Empty, dbHelper.testConnection(SQLEngine.MySQL));
+            Assert.Equal(string.Empty, dbHelper.testConnection());
             Assert.NotEqual(string.Empty, refused.testConnection(SQLEngine.MySQL));
+            Assert.NotEqual(string.Empty, refused.testConnection());
         }
 
         [Fact]
