@@ -5,12 +5,10 @@ using System;
 using System.Windows;
 using TorlaVelDAL;
 using System.Windows.Input;
-using TorlaVelDAL.Source;
-using TorlaVelDAL.Model;
 using TorlaVelDAL.Entities;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using Helper;
+using static TorlaVel.Helper;
 using TorlaVel.View;
 using System.Windows.Controls;
 

@@ -5,13 +5,11 @@ using System;
 using System.Windows;
 using TorlaVelDAL;
 using System.Windows.Input;
-using TorlaVelDAL.Source;
-using TorlaVelDAL.Model;
 using System.Linq;
 using TorlaVelDAL.Entities;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using Helper;
+using static TorlaVel.Helper;
 using TorlaVel.View;
 using System.Windows.Controls;
 

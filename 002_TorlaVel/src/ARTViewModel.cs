@@ -38,10 +38,10 @@ namespace TorlaVel
         public ARTViewModel()
         {
             cb_ART_ArtCombobox = new ObservableCollection<ART>();
-            Helper.Helper.getARTList().ForEach(cb_ART_ArtCombobox.Add);
+            Helper.getARTList().ForEach(cb_ART_ArtCombobox.Add);
 
             cb_ART_InsuranceCombobox = new ObservableCollection<InsuranceCoverage>();
-            Helper.Helper.getInsuranceCoverageList().ForEach(cb_ART_InsuranceCombobox.Add);
+            Helper.getInsuranceCoverageList().ForEach(cb_ART_InsuranceCombobox.Add);
             // SelectedART is always null here, so the coverage starts unselected and the date
             // fields start editable and set to today.
             if (SelectedART == null)
@@ -64,7 +64,7 @@ namespace TorlaVel
                 {
                     selectedART = value;
 
-                    ART a = Helper.Helper.getCurrentART(selectedART);
+                    ART a = Helper.getCurrentART(selectedART);
                     ExtDescription = selectedART.ArtDescription;
                     OnPropertyChanged("SelectedART");
                     updateInsuranceCoverageList();
@@ -174,7 +174,7 @@ namespace TorlaVel
         private void updateInsuranceCoverageList()
         {
             cb_ART_InsuranceCombobox.Clear();
-            Helper.Helper.getInsuranceCoverageList(selectedART).ForEach(cb_ART_InsuranceCombobox.Add);
+            Helper.getInsuranceCoverageList(selectedART).ForEach(cb_ART_InsuranceCombobox.Add);
         }
 
         public System.Windows.Input.ICommand CancelCommand

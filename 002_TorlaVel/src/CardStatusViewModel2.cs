@@ -6,7 +6,7 @@ using System.Windows.Input;
 using TorlaVelDAL.Entities;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using Helper;
+using static TorlaVel.Helper;
 using TorlaVel.View;
 using System.Windows.Controls;
 using System.Linq;

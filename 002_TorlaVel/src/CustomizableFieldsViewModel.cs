@@ -36,9 +36,9 @@ namespace TorlaVel
         public CustomizableFieldsViewModel()
         {
             ShowCommand = new DelegateCommand(ShowMethod);
-            sysParam_Visitor_1 = Helper.Helper.GetCustomField("Visitor", 1);
-            sysParam_Visitor_2 = Helper.Helper.GetCustomField("Visitor", 2);
-            sysParam_Visitor_3 = Helper.Helper.GetCustomField("Visitor", 3);
+            sysParam_Visitor_1 = Helper.GetCustomField("Visitor", 1);
+            sysParam_Visitor_2 = Helper.GetCustomField("Visitor", 2);
+            sysParam_Visitor_3 = Helper.GetCustomField("Visitor", 3);
             // A missing parameter shows as an empty value with the default display flag.
             CF_Visitor_1 = (sysParam_Visitor_1 ?? new SystemParameter()).ParameterValue;
             IsChecked_Visitor_1 = (sysParam_Visitor_1 ?? new SystemParameter()).IsDisplayed;
@@ -47,8 +47,8 @@ namespace TorlaVel
             CF_Visitor_3 = (sysParam_Visitor_3 ?? new SystemParameter()).ParameterValue;
             IsChecked_Visitor_3 = (sysParam_Visitor_3 ?? new SystemParameter()).IsDisplayed;
 
-            sysParam_Host_1 = Helper.Helper.GetCustomField("Host", 1);
-            sysParam_Host_2 = Helper.Helper.GetCustomField("Host", 2);
+            sysParam_Host_1 = Helper.GetCustomField("Host", 1);
+            sysParam_Host_2 = Helper.GetCustomField("Host", 2);
             CF_Host_1 = (sysParam_Host_1 ?? new SystemParameter()).ParameterValue;
             IsChecked_Host_1 = (sysParam_Host_1 ?? new SystemParameter()).IsDisplayed;
             CF_Host_2 = (sysParam_Host_2 ?? new SystemParameter()).ParameterValue;
@@ -236,7 +236,7 @@ namespace TorlaVel
             if (!Equals(sysParameter.IsDisplayed, isDisplayed) && Equals(sysParameter.ParameterValue, parameterValue))
             {
                 sysParameter.IsDisplayed = isDisplayed;
-                if (!Helper.Helper.UpdateSystemParameter(sysParameter))
+                if (!Helper.UpdateSystemParameter(sysParameter))
                 {
                     result = Language.getString("modifiedError");
                 }
@@ -255,7 +255,7 @@ namespace TorlaVel
                 sysParam.ParameterValue = parameterValue;
                 sysParam.ParameterGroup = sysParameter.ParameterGroup;
                 sysParam.ParameterName = sysParameter.ParameterName;
-                if (!Helper.Helper.InsertSystemParameter(ref sysParam))
+                if (!Helper.InsertSystemParameter(ref sysParam))
                     result = Language.getString("insertRecordError");
                 else
                 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorlaVelDAL.Entities;
-using TorlaVelDAL.Enum;
 using TorlaVelDAL;
-using TorlaVelDAL.DBMapper;
 
 namespace TorlaVel
 {

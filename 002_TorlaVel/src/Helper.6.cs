@@ -9,11 +9,8 @@ using System.Windows.Forms;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using System.Windows.Threading;
-using TorlaVel.UiClasses;
 using TorlaVelDAL;
 using TorlaVelDAL.Entities;
-using TorlaVel.VirtualKeyboard;
-using TorlaVel.PrintingUtilities;
 
 namespace TorlaVel
 {

@@ -154,7 +154,7 @@ namespace TorlaVel
 
                 // A null or empty current status is treated as the "unavailable" status, so its
                 // rules apply to cards with no status.
-                String from = String.IsNullOrEmpty(fromStateStr) ? Helper.Language.getString("cardStatusUnavailable").ToLower() : fromStateStr.ToLower();
+                String from = String.IsNullOrEmpty(fromStateStr) ? Language.getString("cardStatusUnavailable").ToLower() : fromStateStr.ToLower();
                 String to = toStateStr.ToLower();
 
                 // Page names are matched case-insensitively, so "CardStatus" and "cardstatus"

@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 using TorlaVelDAL.Entities;
 using System.Data;
 using System.Windows.Input;
-using TorlaVel.Helper;
+using static TorlaVel.Helper;
 
 namespace TorlaVel
 {
@@ -53,14 +53,14 @@ namespace TorlaVel
             cb_SearchVisitor_VisitorCompany = new ObservableCollection<Host>();
             // The combo box collections are filled once here and never refreshed, so visitors or
             // hosts added while the dialog is open do not appear.
-            Helper.Helper.getHostList().ForEach(cb_SearchVisitor_VisitorCompany.Add);
+            Helper.getHostList().ForEach(cb_SearchVisitor_VisitorCompany.Add);
 
             cb_SearchVisitor_Company = new ObservableCollection<string>();
             cb_SearchVisitor_DocTypeName = new ObservableCollection<DocType>();
-            Helper.Helper.getDocTypeList().ForEach(cb_SearchVisitor_DocTypeName.Add);
+            Helper.getDocTypeList().ForEach(cb_SearchVisitor_DocTypeName.Add);
 
             cb_SearchVisitor_FullName = new ObservableCollection<VisitorComboBox>();
-            Helper.Helper.getVisitorList().Select(t => new VisitorComboBox { visitor = t }).ToList().ForEach(cb_SearchVisitor_FullName.Add);
+            Helper.getVisitorList().Select(t => new VisitorComboBox { visitor = t }).ToList().ForEach(cb_SearchVisitor_FullName.Add);
             // The company list is taken from the visitors' own Company values, not from the host
             // list. Null companies become one empty entry, and Distinct keeps each name once.
             cb_SearchVisitor_FullName.Select(t => t.visitor.Company??string.Empty).Distinct().ToList().ForEach(cb_SearchVisitor_Company.Add);
@@ -158,7 +158,7 @@ namespace TorlaVel
                     // They start equal, but only the checkbox follows user edits.
                     IsBlackListed = selectedVisitor.IsBlackListed?Visibility.Visible: Visibility.Hidden;
                     IsBlackListedChecked = selectedVisitor.IsBlackListed;
-                    SourceImage = Helper.Helper.LoadImage(selectedVisitor.PhotoImage);
+                    SourceImage = Helper.LoadImage(selectedVisitor.PhotoImage);
                     IsAcceptEnabled = true;
                 }
                 else
@@ -394,7 +394,7 @@ namespace TorlaVel
             {
                 preVisitor.Comments = Comment;
                 preVisitor.IsBlackListed = IsBlackListedChecked;
-                Helper.Helper.UpdateVisitor(preVisitor);
+                Helper.UpdateVisitor(preVisitor);
             }
             visitor = preVisitor;//Visitor Object to return.
             // Assigning the same visitor again returns early in the setter, so the fields are not
@@ -421,7 +421,7 @@ namespace TorlaVel
         {
             if(SelectedVisitor == null)
             {
-                SelectedVisitorComboBox = new VisitorComboBox { visitor = Helper.Helper.getVisitor(FullName, SelectedDoctype, DocNumber, PhoneNumber, SelectedCompany, Comment, IsMale, IsFemale) }; ;
+                SelectedVisitorComboBox = new VisitorComboBox { visitor = Helper.getVisitor(FullName, SelectedDoctype, DocNumber, PhoneNumber, SelectedCompany, Comment, IsMale, IsFemale) }; ;
             }
             
         }

@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using TorlaVel.Annotation;
 using DM = TorlaVel.Helper;
 using System.Windows.Markup;
 using TorlaVelDAL;
@@ -15,9 +14,7 @@ using System.Windows;
 using TorlaVel.Security;
 using System.Xml.Serialization;
 using TorlaVel;
-using TorlaVelDAL.BLL;
 using static TorlaVel.Security.SecurityList;
-using ZKDataBaseBackUp;
 using System.Net.NetworkInformation;
 namespace TorlaVel
 {

@@ -6,8 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using TorlaVelDAL.Entities;
 using System.Collections.ObjectModel;
-using TorlaVel.Model;
-using TorlaVel.Helper;
+using static TorlaVel.Helper;
 using TorlaVel.View;
 
 namespace TorlaVel.ABM_Card
@@ -55,11 +54,11 @@ namespace TorlaVel.ABM_Card
         {
             // Initialize CardCodes comboBox
             cb_ABMCards_CardContent = new ObservableCollection<CardCode>();
-            Helper.Helper.getCardCodeList().ForEach(cb_ABMCards_CardContent.Add);
+            Helper.getCardCodeList().ForEach(cb_ABMCards_CardContent.Add);
 
             // Initialize CardStatus's comboBox
             cb_ABMCards_CardStatusContent = new ObservableCollection<CardStatus>();
-            Helper.Helper.getCardStatusList().ForEach(cb_ABMCards_CardStatusContent.Add);
+            Helper.getCardStatusList().ForEach(cb_ABMCards_CardStatusContent.Add);
 
             // Display third party panel
             SetThirdPartySWVisibility();
@@ -69,7 +68,7 @@ namespace TorlaVel.ABM_Card
             // Attendance users are loaded only when the third party panel is shown, so otherwise
             // cb_UserInfo stays empty and SelectedUserInfo lookups find nothing.
             if (IsVisibleThirdParty == Visibility.Visible)
-                Helper.Helper.getUserInfoList().ForEach(cb_UserInfo.Add);
+                Helper.getUserInfoList().ForEach(cb_UserInfo.Add);
 
             _canExecute = true;
         }
@@ -78,7 +77,7 @@ namespace TorlaVel.ABM_Card
         private void SetThirdPartySWVisibility()
         {
             // If the parameter is missing, the panel is treated as not displayed.
-            SystemParameter thirdPartySW = Helper.Helper.GetThirdPartySW(); // Get display third party panel
+            SystemParameter thirdPartySW = Helper.GetThirdPartySW(); // Get display third party panel
             if (thirdPartySW != null && thirdPartySW.IsDisplayed)
                 IsVisibleThirdParty = Visibility.Visible;
             else
@@ -166,9 +165,9 @@ namespace TorlaVel.ABM_Card
                     aux.LastName = ExtLastName;
                     // New cards always start in the status whose localized name is "available"; if
                     // that lookup returns null, this throws.
-                    aux.CardStatusId = Helper.Helper.getCardStatus(Language.getString("cardStatusAvailable")).CardStatusId;
+                    aux.CardStatusId = Helper.getCardStatus(Language.getString("cardStatusAvailable")).CardStatusId;
 
-                    isInsert = Helper.Helper.InsertCardCode(ref aux);
+                    isInsert = Helper.InsertCardCode(ref aux);
                     if (!isInsert)
                          MessageBox.Show(Language.getString("insertRecordError"));
                     else
@@ -209,7 +208,7 @@ namespace TorlaVel.ABM_Card
                         SelectedCardCode.CardCodeValue = CardCodeValue;
                         SelectedCardCode.extUserId = ExtUserId;
 
-                        if (!Helper.Helper.UpdateCardCode(SelectedCardCode))
+                        if (!Helper.UpdateCardCode(SelectedCardCode))
                             MessageBox.Show(Language.getString("modifiedError"));
                         else
                             MessageBox.Show(Language.getString("modifiedSuccesful"));
@@ -259,7 +258,7 @@ namespace TorlaVel.ABM_Card
                     // no link clears the name and id fields through SelectedUserInfo.
                     SelectedUserInfo = cb_UserInfo.FirstOrDefault(t => t.BadgeNumber == SelectedCardCode.extUserId);
                     SelectedCardStatus = cb_ABMCards_CardStatusContent.FirstOrDefault(t => t.CardStatusId == selectedCardCode.CardStatusId) 
-                        ?? Helper.Helper.getCardStatus(Language.getString("cardStatusUnavailable"));
+                        ?? Helper.getCardStatus(Language.getString("cardStatusUnavailable"));
                     IsEnabledUpdate = true;
                     // Accept and Update are kept mutually exclusive: editing an existing card
                     // allows only Update.
@@ -268,7 +267,7 @@ namespace TorlaVel.ABM_Card
                 else
                 {
                     SelectedUserInfo = null;
-                    SelectedCardStatus = Helper.Helper.getCardStatus(Language.getString("cardStatusUnavailable"));
+                    SelectedCardStatus = Helper.getCardStatus(Language.getString("cardStatusUnavailable"));
                     IsEnabledUpdate = false;
                     IsEnabledAccept = !IsEnabledUpdate;
                 }
@@ -293,7 +292,7 @@ namespace TorlaVel.ABM_Card
                     isEnabledUpdate = true; // Always the Update button is enabled
                     // Typing a value for a new card sets its status to "available" in advance,
                     // which is the status InsertCard assigns.
-                    SelectedCardStatus = Helper.Helper.getCardStatus(Language.getString("cardStatusAvailable"));
+                    SelectedCardStatus = Helper.getCardStatus(Language.getString("cardStatusAvailable"));
                 }
                 else if (SelectedCardCode != null)
                 {

@@ -1,8 +1,7 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Mvvm;
 using System.Windows;
-using TorlaVel.Helper;
-using TorlaVel.Model;
+using static TorlaVel.Helper;
 
 namespace TorlaVel.Configuration
 {
@@ -56,7 +55,7 @@ namespace TorlaVel.Configuration
             {
                 // The option is enabled only when the user holds the privilege and the entrance
                 // setting is on.
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.Entrance) && Helper.Helper.abmEntrances;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.Entrance) && Helper.abmEntrances;
             }
             set
             {
@@ -70,7 +69,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.VisitReason) && Helper.Helper.abmVisitReason;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.VisitReason) && Helper.abmVisitReason;
             }
             set
             {
@@ -84,7 +83,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.Document) && Helper.Helper.abmDocumentType;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.Document) && Helper.abmDocumentType;
             }
             set
             {
@@ -98,7 +97,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.Art) && Helper.Helper.abmART;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.Art) && Helper.abmART;
             }
             set
             {
@@ -112,7 +111,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.CustomFields) && Helper.Helper.abmCustomFields;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.CustomFields) && Helper.abmCustomFields;
             }
             set
             {
@@ -128,7 +127,7 @@ namespace TorlaVel.Configuration
             {
                 // Reports depend only on the user's privilege; there is no application switch for
                 // them.
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.Report);
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.Report);
             }
             set
             {
@@ -143,7 +142,7 @@ namespace TorlaVel.Configuration
             get
             {
                 // The database setting needs both the privilege and the databaseSetting switch.
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.Database) && Helper.Helper.databaseSetting;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.Database) && Helper.databaseSetting;
             }
             set
             {
@@ -157,7 +156,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.User) && Helper.Helper.abmUsers;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.User) && Helper.abmUsers;
             }
             set
             {
@@ -171,7 +170,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.Role) && Helper.Helper.abmRole;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.Role) && Helper.abmRole;
             }
             set
             {
@@ -185,7 +184,7 @@ namespace TorlaVel.Configuration
         {
             get
             {
-                return Helper.Helper.userWithAccess(zkUserModel.zkUser, Helper.Helper.Privilege.UserRole) && Helper.Helper.abmUserRole;
+                return Helper.userWithAccess(zkUserModel.zkUser, Helper.Privilege.UserRole) && Helper.abmUserRole;
             }
             set
             {

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TorlaVel.Helper;
+using static TorlaVel.Helper;
 using TorlaVelDAL.Entities;
 using System.Windows.Media;
 using Microsoft.Practices.Prism.Commands;
@@ -74,7 +74,7 @@ namespace TorlaVel.NewVisitor
             cb_NewVistitor_Company = new ObservableCollection<Host> ();
             // getHostList is called again below for the full-name list, so the two collections
             // hold separate results and not shared items.
-            Helper.Helper.getHostList ().ForEach (cb_NewVistitor_Company.Add);
+            Helper.getHostList ().ForEach (cb_NewVistitor_Company.Add);
 
             cb_HostCompany = new ObservableCollection<string> ();
             // The leading empty entry lets the company filter be left blank.
@@ -86,13 +86,13 @@ namespace TorlaVel.NewVisitor
             refreshCardStatus ();
 
             cb_NewVisitor_VisitReason = new ObservableCollection<VisitReason> ();
-            Helper.Helper.getVisitReasonList ().ForEach (cb_NewVisitor_VisitReason.Add);
+            Helper.getVisitReasonList ().ForEach (cb_NewVisitor_VisitReason.Add);
 
             cb_DocType = new ObservableCollection<DocType> ();
-            Helper.Helper.getDocTypeList ().ForEach (cb_DocType.Add);
+            Helper.getDocTypeList ().ForEach (cb_DocType.Add);
 
             cb_NewVisitor_HostFullName = new ObservableCollection<HostComboBox> ();
-            Helper.Helper.getHostList ().Select (t => new HostComboBox () { host = t }).ToList ().ForEach (cb_NewVisitor_HostFullName.Add);
+            Helper.getHostList ().Select (t => new HostComboBox () { host = t }).ToList ().ForEach (cb_NewVisitor_HostFullName.Add);
 
             // Setting IsMale also sets IsFemale through the paired setters.
             IsMale = true;
@@ -113,7 +113,7 @@ namespace TorlaVel.NewVisitor
                 RefreshCardStatus ();
             else {
                 cb_NewVisitor_Card = new ObservableCollection<CardCode> ();
-                Helper.Helper.getAvailableCardList ().ForEach (cb_NewVisitor_Card.Add);
+                Helper.getAvailableCardList ().ForEach (cb_NewVisitor_Card.Add);
             }
         }
 
@@ -639,7 +639,7 @@ namespace TorlaVel.NewVisitor
         {
             if (SelectedHost == null)
             {
-                SelectedHostComboBox = new HostComboBox () { host = Helper.Helper.getHost(qFullName, qPhoneNumber, qSelectedCompany, qFloor2) };
+                SelectedHostComboBox = new HostComboBox () { host = Helper.getHost(qFullName, qPhoneNumber, qSelectedCompany, qFloor2) };
             }
         }
 
@@ -650,7 +650,7 @@ namespace TorlaVel.NewVisitor
         /// </summary>
         private void SetTPrinterSWEnable()
         {
-            SystemParameter ip = Helper.Helper.GetPrinterIP ();
+            SystemParameter ip = Helper.GetPrinterIP ();
             if (ip != null && ip.IsDisplayed)
                 IsEnablePrinter = true;
             else
@@ -721,7 +721,7 @@ namespace TorlaVel.NewVisitor
             // The out parameters may come back null. Each use below falls back to an empty
             // SystemParameter.
             if (isCurrentCustomField)
-                Helper.Helper.GetCurrentCustomFieldAttendance (out CF1, out CF2, out CF3);
+                Helper.GetCurrentCustomFieldAttendance (out CF1, out CF2, out CF3);
 
             CustomField1 = string.Empty;
             // Hidden rather than Collapsed keeps the field's layout space when it is not
@@ -766,7 +766,7 @@ namespace TorlaVel.NewVisitor
                     SelectedDocType = cb_DocType.FirstOrDefault (t => t.DocTypeId == selectedVisitor.DocTypeId);
                     DocNumber = selectedVisitor.DocNumber.ToString ();
                     Company = selectedVisitor.Company;
-                    SourceImage = Helper.Helper.LoadImage (selectedVisitor.PhotoImage);
+                    SourceImage = Helper.LoadImage (selectedVisitor.PhotoImage);
 
                     IsCheckedVisitor = true;
                     IsVisitorSelected = false;
@@ -973,13 +973,13 @@ namespace TorlaVel.NewVisitor
                         SelectedDocument.DocName1 = System.IO.Path.GetFileName(FullFileName);
                         // Passed by ref on the backing field so the inserted id lands on
                         // SelectedDocument without raising its change notice.
-                        executionSucceed = Helper.Helper.InsertDocument(ref selectedDocument);
+                        executionSucceed = Helper.InsertDocument(ref selectedDocument);
                         this.NewVisitor.DocumentId = SelectedDocument.DocumentId;
                     }
 
                     if (executionSucceed)
                     {
-                        executionSucceed = Helper.Helper.InsertVisitor(ref newVisitor);
+                        executionSucceed = Helper.InsertVisitor(ref newVisitor);
                         // Goes through the setter, which reloads the form fields and photo from
                         // the new visitor and marks it as selected. The setter runs even if
                         // InsertVisitor failed, and the flag below then stops the save.
@@ -1007,7 +1007,7 @@ namespace TorlaVel.NewVisitor
                     if(SelectedVisitor.PhotoImage != ByteImage)
                     {
                         SelectedVisitor.PhotoImage = ByteImage;
-                        executionSucceed = Helper.Helper.UpdateVisitor(SelectedVisitor);
+                        executionSucceed = Helper.UpdateVisitor(SelectedVisitor);
                     }
 
                     SelectedAttendance.VisitorId = SelectedVisitor.VisitorId;
@@ -1025,7 +1025,7 @@ namespace TorlaVel.NewVisitor
                     // Only a coverage with id 0 is inserted. One already in the database is linked
                     // by its id as it is.
                     if(SelectedInsuranceCoverage != null && SelectedInsuranceCoverage.InsuranceCoverageId == 0)
-                        executionSucceed = Helper.Helper.InsertInsuranceCoverage(ref selectedInsuranceCoverage);
+                        executionSucceed = Helper.InsertInsuranceCoverage(ref selectedInsuranceCoverage);
                     SelectedAttendance.InsuranceCoverageId = (SelectedInsuranceCoverage ?? new InsuranceCoverage()).InsuranceCoverageId;
 
                     // Copies the free-text, device and custom-field values into the attendance
@@ -1033,12 +1033,12 @@ namespace TorlaVel.NewVisitor
                     // inserted before the attendance so AttendanceDataId is known.
                     LoadAttendanceData();
                     if (executionSucceed)
-                        executionSucceed = Helper.Helper.InsertAttendanceData(ref selectedAttendanceData);
+                        executionSucceed = Helper.InsertAttendanceData(ref selectedAttendanceData);
 
                     if (executionSucceed)
                     {
                         SelectedAttendance.AttendanceDataId = SelectedAttendanceData.AttendanceDataId;
-                        executionSucceed = Helper.Helper.InsertAttendance(ref selectedAttendance);
+                        executionSucceed = Helper.InsertAttendance(ref selectedAttendance);
                     }
 
                     // The card is marked in use only after the attendance row exists. It is
@@ -1047,8 +1047,8 @@ namespace TorlaVel.NewVisitor
                     {
                         // The status is looked up by its localized name, so the text for
                         // "cardStatusInUse" must match a stored card status.
-                        SelectedCardCode.CardStatusId = Helper.Helper.getCardStatus(Language.getString("cardStatusInUse")).CardStatusId;
-                        executionSucceed = Helper.Helper.UpdateCardCode(SelectedCardCode);
+                        SelectedCardCode.CardStatusId = Helper.getCardStatus(Language.getString("cardStatusInUse")).CardStatusId;
+                        executionSucceed = Helper.UpdateCardCode(SelectedCardCode);
                         if (executionSucceed)
                             cb_NewVisitor_Card.Remove(SelectedCardCode);
                     }
@@ -1089,18 +1089,18 @@ namespace TorlaVel.NewVisitor
         /// </summary>
         public void printLastAttendance(object obj)
         {
-            SystemParameter ip = Helper.Helper.GetPrinterIP ();
+            SystemParameter ip = Helper.GetPrinterIP ();
             if (ip != null && ip.IsDisplayed)
             {
-                CardCode cardCode = Helper.Helper.getCardCode (lastAttendance);
-                Entrance entrance = Helper.Helper.getEntrance (lastAttendance);
-                Visitor visitor = Helper.Helper.getVisitor (lastAttendance);
-                Host host = Helper.Helper.getHost (lastAttendance);
-                VisitReason visitReason = Helper.Helper.getVisitReason (lastAttendance);
+                CardCode cardCode = Helper.getCardCode (lastAttendance);
+                Entrance entrance = Helper.getEntrance (lastAttendance);
+                Visitor visitor = Helper.getVisitor (lastAttendance);
+                Host host = Helper.getHost (lastAttendance);
+                VisitReason visitReason = Helper.getVisitReason (lastAttendance);
 
                 // A missing company name parameter gives the ParameterValue of an empty
                 // SystemParameter as the ticket header.
-                string company = (Helper.Helper.GetCompanyName () ?? new SystemParameter ()).ParameterValue;
+                string company = (Helper.GetCompanyName () ?? new SystemParameter ()).ParameterValue;
                 StringBuilder sb = new StringBuilder (company);
                 sb.AppendLine ();
                 sb.AppendLine ("=====================");
@@ -1113,7 +1113,7 @@ namespace TorlaVel.NewVisitor
                 sb.AppendLine ($"Motivo: {visitReason.Reason}");
                 sb.AppendLine ("=====================");
 
-                Helper.Helper.sendToPrinter (sb.ToString ());
+                Helper.sendToPrinter (sb.ToString ());
             }
         }
 
@@ -1125,7 +1125,7 @@ namespace TorlaVel.NewVisitor
             if (SelectedAttendance != null && SelectedAttendance.AttendanceId > 0)
                 lastAttendance = SelectedAttendance;
             else {
-                lastAttendance = Helper.Helper.GetLastAttendance ();
+                lastAttendance = Helper.GetLastAttendance ();
             }
         }
 

@@ -5,8 +5,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Reporting.WinForms;
 using System.Windows.Input;
 using TorlaVelDAL.Entities;
-using TorlaVel.Helper;
-using TorlaVel.Model;
+using static TorlaVel.Helper;
 using System.Collections.ObjectModel;
 using System.Windows;
 
@@ -54,7 +53,7 @@ namespace TorlaVel.Reports
             HostFullName = string.Empty;
 
             cb_Reports_Company = new ObservableCollection<Visitor>();
-            Helper.Helper.getVisitorList().ForEach(cb_Reports_Company.Add);
+            Helper.getVisitorList().ForEach(cb_Reports_Company.Add);
 
             cb_Company = new ObservableCollection<string>();
             // The leading empty entry gives the company filter a "no company" choice, matching the
@@ -63,10 +62,10 @@ namespace TorlaVel.Reports
             (cb_Reports_Company.Select(t => t.Company).Distinct().ToList()).ForEach(cb_Company.Add);
 
             cb_Reports_VisitReason = new ObservableCollection<VisitReason>();
-            Helper.Helper.getVisitReasonList().ForEach(cb_Reports_VisitReason.Add);
+            Helper.getVisitReasonList().ForEach(cb_Reports_VisitReason.Add);
 
             cb_Reports_CardCode = new ObservableCollection<CardCode>();
-            Helper.Helper.getCardCodeList().ForEach(cb_Reports_CardCode.Add);
+            Helper.getCardCodeList().ForEach(cb_Reports_CardCode.Add);
         }
 
         #region Search Command

@@ -1,5 +1,4 @@
 using TorlaVelDAL.Entities;
-using TorlaVelDAL.BusinessLayer;
 using System.Globalization;
 using System.Windows.Controls;
 

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TorlaVel.Model;
-using TorlaVel.ViewModel;
-using TorlaVel.Helper;
+using static TorlaVel.Helper;
 using TorlaVelDAL.Entities;
 
 namespace TorlaVel.View
