@@ -27,9 +27,8 @@ namespace AForge.Video.DirectShow
 
     public class VideoCaptureDevice
     {
-        public VideoCaptureDevice(string deviceMoniker) { Source = deviceMoniker; }
+        public VideoCaptureDevice(string deviceMoniker) { }
 
-        public string Source { get; }
 #pragma warning disable CS0067 // no camera, so no frame is ever raised
         public event NewFrameEventHandler NewFrame;
 #pragma warning restore CS0067

@@ -23,7 +23,10 @@ namespace DTPicker
         {
             DockPanel.SetDock(timeBox, Dock.Right);
             Content = new DockPanel { Children = { timeBox, datePicker } };
-            datePicker.SelectedDateChanged += (s, e) => { if (datePicker.SelectedDate.HasValue) SelectedDate = datePicker.SelectedDate.Value.Date + SelectedDate.TimeOfDay; };
+            datePicker.SelectedDateChanged += (s, e) =>
+            {
+                if (datePicker.SelectedDate.HasValue) SetCurrentValue(SelectedDateProperty, datePicker.SelectedDate.Value.Date + SelectedDate.TimeOfDay);
+            };
             timeBox.LostKeyboardFocus += (s, e) => ReadTime();
             timeBox.KeyDown += (s, e) => { if (e.Key == Key.Enter) ReadTime(); };
             Show();
@@ -46,7 +49,7 @@ namespace DTPicker
         {
             DateTime time;
             if (DateTime.TryParseExact(timeBox.Text, new[] { TimeFormat, "HH:mm", "H:mm" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
-                SelectedDate = SelectedDate.Date + time.TimeOfDay;
+                SetCurrentValue(SelectedDateProperty, SelectedDate.Date + time.TimeOfDay);
             Show();
         }
     }

@@ -30,7 +30,7 @@ namespace Microsoft.Reporting.WinForms
         public object Value { get; set; }
 
         /// <summary>The data set as a table: a DataTable as given, else one row an item, one column a public property.</summary>
-        public DataTable ToTable()
+        internal DataTable ToTable()
         {
             if (Value is DataTable given) return given;
             DataTable table = new DataTable(Name);
