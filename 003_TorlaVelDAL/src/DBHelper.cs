@@ -854,7 +854,7 @@ namespace TorlaVelDAL
 
             if (tableName == "InsuranceCoverage")
             {
-                pkColumnList.Add("CerificateNumber");
+                pkColumnList.Add("CertificateNumber");
                 pkColumnList.Add("ArtId");
             }            
 
