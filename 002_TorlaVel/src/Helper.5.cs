@@ -303,7 +303,7 @@ namespace TorlaVel
         public static CardCode getThirdPartyUser(int externalId)
         {
             var dbHelperThirdParty =
-                            new DBHelper(ConnectionString, SqlEngine, connectionStringThirdParty, 
+                            new DBHelper(ConnectionString, SqlEngine, ConnectionStringThirdParty, 
                             sqlEngineThirdParty);
 
   

@@ -80,7 +80,7 @@ namespace TorlaVel
         /// </summary>
         public static List<MachineDoor> getMachineList()
         {
-            DBHelper dbHelper = new DBHelper(ConnectionString, SqlEngine, connectionStringThirdParty, sqlEngineThirdParty);
+            DBHelper dbHelper = new DBHelper(ConnectionString, SqlEngine, ConnectionStringThirdParty, sqlEngineThirdParty);
             List<MachineDoor> machineDoorList = new List<MachineDoor>();
 
             MachineDoor machineDoor = new MachineDoor();
@@ -185,7 +185,7 @@ namespace TorlaVel
         /// </summary>
         public static List<ThirdParty> getThirdPartyUsers()
         {
-            DBHelper dbHelper = new DBHelper(ConnectionString, SqlEngine, connectionStringThirdParty, sqlEngineThirdParty);
+            DBHelper dbHelper = new DBHelper(ConnectionString, SqlEngine, ConnectionStringThirdParty, sqlEngineThirdParty);
 
             string tableName = "USERINFO";
             List<string> columns = new List<string>() {
@@ -581,7 +581,7 @@ namespace TorlaVel
         public static bool userWithAccess(ZKUser zkUser, Privilege view)
         {
             bool result = false;
-            DBHelper dbHelper = new DBHelper(connectionString, sqlEngine);
+            DBHelper dbHelper = new DBHelper(ConnectionString, SqlEngine);
             Role role = new Role();
             role.RoleId = zkUser.RoleId;
 
