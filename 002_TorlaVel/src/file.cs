@@ -234,14 +234,13 @@ public partial class ReportsView : System.Windows.Controls.UserControl {
                 settings.Margins = new System.Drawing.Printing.Margins(39, 39, 39, 39);
                 settings.Landscape = true;
                 this._reportViewer.SetPageSettings(settings);
-                // The flag is set only after page settings succeed, so a failure here leaves the
-                // next Load event to retry and later refreshes keep showing the empty list.
-                this._isReportViewerLoaded = true;
             }
             catch (System.Exception ex) {
                 System.Windows.MessageBox.Show(TorlaVel.Language.getString("reportLoadError"));
                 log.Error("Error Loading Reports: ", ex);
             }
+            // Set even when the page settings fail (no printer), so later searches still fill the report.
+            this._isReportViewerLoaded = true;
         }
     }
     
