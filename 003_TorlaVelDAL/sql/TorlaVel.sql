@@ -253,3 +253,6 @@ CREATE TABLE ZKUserLogin (
   EventTypeId INT,
   CreationDateTime DATETIME DEFAULT CURRENT_TIMESTAMP
 );
+
+-- The start's version check compares this row with the program's assembly version.
+INSERT INTO SystemParameter (ParameterName, ParameterValue, IsDisplayed, ParameterGroup) VALUES ('VERSION', '1.0.0.0', 0, 'APPLICATION');

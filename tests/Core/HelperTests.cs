@@ -106,7 +106,7 @@ namespace TorlaVel.Tests.Core
             // Same value, other visibility: the stored row is edited in place.
             Assert.True(SetCompanyName("ACME", false));
             Assert.Equal((saved.SystemParameterId, false), (GetCompanyName().SystemParameterId, GetCompanyName().IsDisplayed));
-            Assert.Single(GetSystemParameterList());
+            Assert.Single(GetSystemParameterList("COMPANY", "NAME"));
 
             // A new value is a new row, and reads return it.
             Assert.True(SetCompanyName("Other", true));
@@ -115,7 +115,7 @@ namespace TorlaVel.Tests.Core
 
             // An empty value is never written.
             Assert.True(SetCompanyName(null, false));
-            Assert.Equal(2, GetSystemParameterList().Count);
+            Assert.Equal(2, GetSystemParameterList("COMPANY", "NAME").Count);
             Assert.Null(GetPrinterIP());
 
             UseMissingDatabase();
@@ -172,12 +172,11 @@ namespace TorlaVel.Tests.Core
         [Fact]
         public void ApplicationVersionMustMatchTheDatabases()
         {
+            // The schema script seeds the version row with the program's version.
             Version version = typeof(Helper).Assembly.GetName().Version;
-            Assert.Equal(-1, getApplicationVersion());
-
-            var stored = new SystemParameter { ParameterGroup = "APPLICATION", ParameterName = "VERSION", ParameterValue = version.ToString() };
-            Assert.True(InsertSystemParameter(ref stored));
             Assert.Equal(version.Major, getApplicationVersion());
+
+            SystemParameter stored = GetSystemParameter("APPLICATION", "VERSION");
 
             stored.ParameterValue = new Version(version.Major, version.Minor + 1).ToString();
             Assert.True(UpdateSystemParameter(stored));
