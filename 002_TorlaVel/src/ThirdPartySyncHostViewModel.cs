@@ -181,6 +181,7 @@ namespace TorlaVel
             {
                 cb_TorlaVelHost.Add(convertUserInfoToHost(item));
             }
+            loadZKVisitiorCount();
         }
 
         private Host convertUserInfoToHost(UserInfo userInfo)

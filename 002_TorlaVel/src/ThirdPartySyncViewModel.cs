@@ -232,6 +232,7 @@ namespace TorlaVel
                     cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, num, SelectedNumTo.ToString().Length));
                     num++;
                 }
+                loadZKVisitiorCount();
             }
         }
 
