@@ -83,6 +83,9 @@ namespace TorlaVel
                                         applicationView.DataContext = appVm;
                                         //carcaterísticas según los permisos del usuario
                                         applicationView.loadViewModel();
+                                        // The dialogs take the main window as owner; in the Lite
+                                        // edition the settings window came first.
+                                        MainWindow = applicationView;
                                         applicationView.ShowDialog();
                                         // The main window's change-user flag decides whether to
                                         // log in again.

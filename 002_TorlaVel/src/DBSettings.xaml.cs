@@ -465,4 +465,41 @@ namespace TorlaVel
         #endregion
     }
     #endregion
+
+    /// <summary>
+    /// Interaction logic for DBSettings.xaml: the form of the main connection or, with isThirdP,
+    /// the third-party one; isInitDB starts its fields blank.
+    /// </summary>
+    public partial class DBSettings : Window
+    {
+        public DBSettings(bool isThirdP, bool isInitDB)
+        {
+            InitializeComponent();
+            WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            this.DataContext = new DBsettingsViewModel(isThirdP, isInitDB);
+            if ((this.DataContext as DBsettingsViewModel).CancelAction == null) (this.DataContext as DBsettingsViewModel).CancelAction = () => Cancel();
+        }
+
+        public void Cancel()
+        {
+            this.Close();
+        }
+
+        /// <summary>
+        /// The password box can't be bound: the view model takes its password once one was typed.
+        /// </summary>
+        private void txt_DBSettings_Password_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as DBsettingsViewModel).isPasswordChanged = true;
+        }
+
+        /// <summary>
+        /// A file engine (Access) takes the database file as its server.
+        /// </summary>
+        private void btn_DBSettings_File_Click(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+            if (dlg.ShowDialog() == true) (this.DataContext as DBsettingsViewModel).ServerDB = dlg.FileName;
+        }
+    }
 }

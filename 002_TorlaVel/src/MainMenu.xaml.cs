@@ -42,6 +42,13 @@ namespace TorlaVel
 			if ((this.DataContext as ApplicationViewModel).CardStatus == null) (this.DataContext as ApplicationViewModel).CardStatus = () => CardStatusWindow();
 			if ((this.DataContext as ApplicationViewModel).PreRegistration == null) (this.DataContext as ApplicationViewModel).PreRegistration = () => PreRegistrationWindow();
 			if ((this.DataContext as ApplicationViewModel).VisitList == null) (this.DataContext as ApplicationViewModel).VisitList = () => VisitListWindow();
+
+			// Menu entries the user's role doesn't grant are hidden: the tools go with the
+			// configuration, the access system's settings and imports with the third-party sync.
+			TorlaVelDAL.Entities.ZKUser user = (this.DataContext as ApplicationViewModel).user;
+			menu_MainWindow_Preferences.Visibility = Helper.userWithAccess(user, Helper.Privilege.Configuration) ? Visibility.Visible : Visibility.Collapsed;
+			menu_MainWindow_Access.Visibility = importVisits.Visibility = importHosts.Visibility =
+				Helper.thirdPartyIntegration && Helper.userWithAccess(user, Helper.Privilege.ThirdPartySync) ? Visibility.Visible : Visibility.Collapsed;
 		}
 
 		public void closeAction()
@@ -142,6 +149,16 @@ namespace TorlaVel
 			window.Owner = System.Windows.Application.Current.MainWindow;
 			ApplicationViewModel.Instance.ApplyEffect(System.Windows.Application.Current.MainWindow);
 			(window.DataContext as ABM_EntranceMachineViewModel).zkUserLogged = ApplicationViewModel.Instance.user;
+			window.ShowDialog();
+			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
+		}
+
+		private void ModifyPassword_Click(object sender, RoutedEventArgs e)
+		{
+			ModifyPassword window = new ModifyPassword();
+			window.Owner = System.Windows.Application.Current.MainWindow;
+			ApplicationViewModel.Instance.ApplyEffect(System.Windows.Application.Current.MainWindow);
+			(window.DataContext as ModifyPasswordViewModel).zkUserLogged = ApplicationViewModel.Instance.user;
 			window.ShowDialog();
 			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
 		}
