@@ -101,6 +101,7 @@ namespace TorlaVel.NewVisitor
             // to an empty SystemParameter.
             updateCustomFields (true);
             updateLastAttendance ();
+            SetTPrinterSWEnable ();
         }
 
         /// <summary>
