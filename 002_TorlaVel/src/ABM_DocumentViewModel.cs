@@ -39,7 +39,7 @@ namespace TorlaVel
                     return;
                 selectedDocType = value;
                 ExtDescription = selectedDocType.DocDescription;
-                OnPropertyChanged("SelectedDoctype");
+                OnPropertyChanged("SelectedDocType");
             }
         }
 

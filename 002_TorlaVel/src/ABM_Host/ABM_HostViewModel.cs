@@ -129,9 +129,7 @@ namespace TorlaVel.ABM_Host {
             set {
                 if (Equals(_qSelectedCompany, value)) return;
                 _qSelectedCompany = value;
-                // Raises "SelectedCompany", not "qSelectedCompany", so a binding on this property
-                // is never told of changes.
-                this.OnPropertyChanged("SelectedCompany");
+                this.OnPropertyChanged();
             }
         }
 
@@ -168,9 +166,9 @@ namespace TorlaVel.ABM_Host {
                     SelectedCompany = selectedHost.Company;
                     NewCompany = selectedHost.Company;
                     Floor = selectedHost.Floor;
-                    // The photo is loaded from bytes, but ByteImage is not set, so an update
-                    // without a new snapshot writes back whatever ByteImage already holds.
+                    // The photo is kept as bytes too, so an update without a new snapshot keeps it.
                     Image = Helper.LoadImage(selectedHost.PhotoImage);
+                    ByteImage = selectedHost.PhotoImage;
                     // Must run after SelectedHost is assigned, since the custom-field setters read
                     // SelectedHost for their values.
                     updateCustomFields(false);
@@ -554,6 +552,7 @@ namespace TorlaVel.ABM_Host {
             CustomField_1 = null;
             CustomField_2 = null;
             Image = setDefaultImage();
+            ByteImage = null;
         }
     }
 }
