@@ -59,7 +59,7 @@ namespace TorlaVel
                 selectedZkUser = value;
                 OnPropertyChanged("SelectedZkUser");
                 NewZkUser = selectedZkUser;
-                SelectedRole = cb_ABMUser_Role.Where(t => t.RoleId == selectedZkUser.RoleId).FirstOrDefault();
+                if (selectedZkUser != null) SelectedRole = cb_ABMUser_Role.Where(t => t.RoleId == selectedZkUser.RoleId).FirstOrDefault();
             }
         }
         public Role SelectedRole

@@ -33,8 +33,6 @@ namespace TorlaVel
         /// </summary>
         public ToolsViewModel()
         {
-            // The image name is read here but not used by the constructor; the background image
-            // fields start empty.
             var image = Helper.GetImageName();
             var compname = Helper.GetCompanyName();
             var printerip = Helper.GetPrinterIP();
@@ -44,6 +42,9 @@ namespace TorlaVel
             // object's defaults instead of throwing on null.
             CompanyName = (compname ?? new SystemParameter()).ParameterValue;
             IsCheckedCompanyName = (compname ?? new SystemParameter()).IsDisplayed;
+
+            BackgroundImageFullName = (image ?? new SystemParameter()).ParameterValue;
+            IsCheckedBackgroundImage = (image ?? new SystemParameter()).IsDisplayed;
 
             PrinterIP = (printerip ?? new SystemParameter()).ParameterValue;
             PrinterPort = (printerport ?? new SystemParameter()).ParameterValue;
@@ -118,6 +119,7 @@ namespace TorlaVel
             // A null port skips the save and counts as success, while a non-numeric port such as
             // "91a0" counts as failure without calling the setter.
             if (PrinterPort != null) if (int.TryParse(PrinterPort, out printerPortInt)) { if (!Helper.SetPrinterPort(printerPortInt, IsCheckedPrinter)) resBool = false; } else resBool = false;
+            if (!saveBackgroundImage()) resBool = false;
 
             return resBool;
         }
@@ -150,7 +152,7 @@ namespace TorlaVel
         {
             bool resBool = true;
 
-            if (!Equals(BackgroundImageFullName, Path.GetFileName(Helper.DefaultImageName)) && !Equals(BackgroundImageFullName, Helper.GetImageName().ParameterValue))
+            if (!Equals(BackgroundImageFullName, Path.GetFileName(Helper.DefaultImageName)) && !Equals(BackgroundImageFullName, (Helper.GetImageName() ?? new SystemParameter()).ParameterValue))
             {
                 if (File.Exists(BackgroundImageFullName))
                 {
@@ -171,7 +173,7 @@ namespace TorlaVel
                     MessageBox.Show(Language.getString("notValidImage"));
                 }
             }
-            else if (IsCheckedBackgroundImage != Helper.GetImageName().IsDisplayed)
+            else if (IsCheckedBackgroundImage != (Helper.GetImageName() ?? new SystemParameter()).IsDisplayed)
             {
                 if (Helper.SetImageName(System.IO.Path.GetFileName(BackgroundImageFullName), IsCheckedBackgroundImage))
                 {
