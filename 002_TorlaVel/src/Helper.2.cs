@@ -56,10 +56,10 @@ namespace TorlaVel
                 // Visitors, hosts and visits are filtered before the join, so a visit is dropped
                 // if its visitor or host fails its filter.
                 vl = getVisitorList().Where(t => t.FirstName.Contains(VisitorFirstName) && t.LastName.Contains(VisitorLastName) && (t.Company ?? string.Empty).Contains(SelectedCompany)).ToList();
-                hl = getHostList().Where(t => (t.FirstName + " " + t.LastName).ToLower().Contains(HostFullName)).ToList();
+                hl = getHostList().Where(t => (t.FirstName + " " + t.LastName).ToLower().Contains(HostFullName.ToLower())).ToList();
                 // A visit is kept only if both its check-in and its check-out keys fall inside the
                 // period.
-                al = getAttendanceList().Where(t => CheckInDateKey <= t.CheckInDateKey && CheckOutDateKey >= t.CheckOutDateKey && (t.VisitReasonId == SelectedVisitReason.VisitReasonId || SelectedVisitReason.VisitReasonId == 0)).ToList();
+                al = getAttendanceList().Where(t => CheckInDateKey <= t.CheckInDateKey && CheckOutDateKey >= t.CheckOutDateKey && (t.VisitReasonId == SelectedVisitReason.VisitReasonId || SelectedVisitReason.VisitReasonId == 0) && (SelectedCardCode == null || t.CardCodeId == SelectedCardCode.CardCodeId)).ToList();
                 vrl = getVisitReasonList();
                 el = getEntranceList();
                 adl = new List<AttendanceData>();
@@ -86,7 +86,7 @@ namespace TorlaVel
                           on a.AttendanceDataId equals lad.AttendanceDataId into ladl
                           from ad in ladl.DefaultIfEmpty()
                           join lcc in ccl
-                          on 0 equals lcc.CardCodeId into lccl
+                          on a.CardCodeId equals lcc.CardCodeId into lccl
                           from cc in lccl.DefaultIfEmpty()
                           join lcf1 in cfList1
                           on (ad == null ? 0 : ad.CustomFieldId1) equals lcf1.SystemParameterId into lcf1l

@@ -91,7 +91,7 @@ namespace TorlaVel.Tests.Reports
 
             Assert.Equal(new[] { paz.AttendanceId, sol.AttendanceId }, ids(Search()));
             Assert.Equal(new[] { sol.AttendanceId }, ids(Search(last: "So")));
-            Assert.Equal(new[] { sol.AttendanceId }, ids(Search(host: "eva m")));
+            Assert.Equal(new[] { sol.AttendanceId }, ids(Search(host: "Eva m")));
             Assert.Equal(new[] { paz.AttendanceId }, ids(Search(company: "Acme")));
             Assert.Equal(new[] { sol.AttendanceId }, ids(Search(reason: delivery)));
             Assert.Equal(new[] { paz.AttendanceId, sol.AttendanceId, late.AttendanceId }, ids(Search(to: Day.AddDays(2))));
@@ -100,7 +100,7 @@ namespace TorlaVel.Tests.Reports
             Assert.Equal(4, SearchReport("", "", "", null, "", null, DateTime.MinValue, DateTime.MaxValue).Count);
         }
 
-        [Fact(Skip = "Helper.SearchReport (core's) joins the card on 0 and never reads SelectedCardCode")]
+        [Fact]
         public void CardFilterKeepsTheVisitsOfTheCardAndShowsItsNumber()
         {
             var card = Insert(new CardCode { CardCodeValue = "1001" });
