@@ -88,5 +88,29 @@ namespace TorlaVel.Tests.Login
             Assert.Null(Login("ana", "new").checkLogin());
             Assert.Equal(Rijndael.Instance.Encrypt("new"), dbHelper.getMultipleRecord(new ZKUser()).Single().EncryptedPassword);
         }
+
+        [Fact]
+        public void HomeOpensOnlyThePagesTheRoleGrants()
+        {
+            var role = new Role { RoleName = "Reports", reportEnabled = true };
+            Assert.True(Helper.InsertRole(ref role));
+            user.RoleId = role.RoleId;
+            var home = new Home.HomeViewModel(new ZKUserModel(user, entrance));
+
+            Assert.Equal(new[] { false, false, true }, new[] { home.HostEnabled, home.ConfigurationEnabled, home.ReportEnabled });
+            Assert.Null(home.gotoABM_HostView);
+            Assert.Null(home.gotoConfigurationView);
+            Assert.NotNull(home.gotoReportsView);
+            Assert.NotNull(home.gotoNewVisitorView);
+
+            // The third party needs its switch on and the user's sync privilege.
+            Assert.True(Helper.SetThirdPartySW("ZKAccess", true));
+            Assert.False(new Home.HomeViewModel(new ZKUserModel(user, entrance)).IsEnableThirdParty);
+            role.thirdPartySyncEnabled = role.hostEnabled = true;
+            Assert.True(Helper.UpdateRole(role));
+            home = new Home.HomeViewModel(new ZKUserModel(user, entrance));
+            Assert.True(home.IsEnableThirdParty);
+            Assert.NotNull(home.gotoABM_HostView);
+        }
     }
 }
