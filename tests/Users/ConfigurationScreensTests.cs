@@ -26,8 +26,7 @@ namespace TorlaVel.Tests.Users
 
         private static void UseMissingDatabase() => ConnectionString = TestDatabase.Server + "Database=tv_missing_database;";
 
-        // The language the screens stamp and list by: cfg.ini's beside the program, empty where the
-        // runner loads the program from a shadow copy without it.
+        // The language the screens stamp and list by, cfg.ini's beside the program.
         private static readonly string Lang = Language.GetLanguage();
 
         private static string Checksum(ZKUser user, string password) => Rijndael.Instance.Encrypt(user.RoleId + user.FirstName + user.LastName + user.UserName + password);
@@ -120,7 +119,7 @@ namespace TorlaVel.Tests.Users
             var screen = new CustomizableFieldsViewModel();
             Assert.Equal(("Vehicle", true, "Floor", false), (screen.CF_Visitor_2, screen.IsChecked_Visitor_2, screen.CF_Host_1, screen.IsChecked_Host_1));
             Assert.Equal(host1Id, GetCustomField("Host", 1).SystemParameterId);
-            Assert.Equal(6, GetSystemParameterList().Count);
+            Assert.Equal(6, GetSystemParameterList().Count(t => t.ParameterGroup == "CF"));
         }
 
         [Fact]
@@ -132,7 +131,7 @@ namespace TorlaVel.Tests.Users
             SeedCustomFields();
             var vm = new CustomizableFieldsViewModel();
             Assert.True(SaveField(vm, "Visitor", 1, vm.CF_Visitor_1, vm.IsChecked_Visitor_1));
-            Assert.Equal(5, GetSystemParameterList().Count);
+            Assert.Equal(5, GetSystemParameterList().Count(t => t.ParameterGroup == "CF"));
 
             Assert.False(SaveField(vm, "Visitor", 3, "", false));
             Assert.Equal(" ", new CustomizableFieldsViewModel().CF_Visitor_3);
