@@ -7,7 +7,8 @@ namespace TorlaVel.Tests
     /// <summary>
     /// A fresh database with a unique name on the server in TORLAVEL_TEST_SERVER, made from the
     /// program's schema (sql/TorlaVel.sql) or, for attendance: true, from the attendance stand-in
-    /// (sql/attendance.sql); dropped on Dispose.
+    /// (sql/attendance.sql), with the first data (sql/TorlaVel.data.sql) for firstData: true;
+    /// dropped on Dispose.
     /// </summary>
     public sealed class TestDatabase : IDisposable
     {
@@ -17,13 +18,15 @@ namespace TorlaVel.Tests
         public string Name { get; } = "tv_" + Guid.NewGuid().ToString("N");
         public string ConnectionString => Server + "Database=" + Name + ";";
 
-        public TestDatabase(bool attendance = false)
+        public TestDatabase(bool attendance = false, bool firstData = false)
         {
-            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql",
-                attendance ? "attendance.sql" : "TorlaVel.sql"));
+            string script = Script(attendance ? "attendance.sql" : "TorlaVel.sql");
+            if (firstData) script += Script("TorlaVel.data.sql");
             Execute(Server, "CREATE DATABASE " + Name);
             Execute(ConnectionString, script);
         }
+
+        private static string Script(string name) => File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", name));
 
         public void Execute(string sql) => Execute(ConnectionString, sql);
 

@@ -56,6 +56,19 @@ namespace TorlaVel.Tests.Login
         }
 
         [Fact]
+        public void TheFirstDataLetsItsAdminLogIn()
+        {
+            using (var first = new TestDatabase(firstData: true))
+            {
+                Helper.ConnectionString = first.ConnectionString;
+                var vm = new LoginViewModel { UserName = "admin", Password = "admin" };
+                vm.SelectedEntrance = Assert.Single(vm.cb_Login_Entrance);
+                Assert.Null(vm.checkLogin());
+                Assert.True(Helper.userWithAccess(vm.zkUser, Helper.Privilege.Configuration));
+            }
+        }
+
+        [Fact]
         public void LoginRefusesAndSaysWhy()
         {
             Assert.Equal("emptyField", Login("", "secret").checkLogin());
