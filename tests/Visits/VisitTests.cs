@@ -134,7 +134,7 @@ namespace TorlaVel.Tests.Visits
 
             // CloseVisitViewModel.AcceptAction with no time picked: closed now, at the entrance of the user.
             DateTime before = DateTime.Now.AddSeconds(-1);
-            Assert.True(CloseVisit(luz, null, null, otherEntrance, false, 0, false));
+            Assert.True(Helper.CloseVisit(luz, null, null, otherEntrance, false, 0, false));
             Attendance closed = Stored(first);
             Assert.InRange(closed.CheckOutDateTime.Value, before.AddSeconds(-1), DateTime.Now.AddSeconds(1));
             Assert.Equal((otherEntrance.EntranceId, long.Parse(closed.CheckOutDateTime.Value.ToString("yyyyMMddHHmm"))), (closed.LeavingEntranceId, closed.CheckOutDateKey));
@@ -144,7 +144,7 @@ namespace TorlaVel.Tests.Visits
             rui.IsBlackListed = true;
             rui.Comments = "Left without badge";
             var at = new DateTime(2030, 1, 2, 17, 45, 0);
-            Assert.True(CloseVisit(rui, null, at, entrance, true, 0, false));
+            Assert.True(Helper.CloseVisit(rui, null, at, entrance, true, 0, false));
             Assert.Equal((at, 203001021745L), (Stored(second).CheckOutDateTime.Value, Stored(second).CheckOutDateKey));
             Visitor stored = getVisitorList().Single(t => t.VisitorId == rui.VisitorId);
             Assert.Equal((true, "Left without badge"), (stored.IsBlackListed, stored.Comments));
@@ -156,7 +156,7 @@ namespace TorlaVel.Tests.Visits
         {
             var luz = new Visitor { FirstName = "Luz" };
             Attendance open = SaveVisit(luz, null);
-            Assert.False(CloseVisit(luz, null, null, null, false, 0, false));
+            Assert.False(Helper.CloseVisit(luz, null, null, null, false, 0, false));
             Assert.Null(Stored(open).CheckOutDateTime);
 
             UseMissingDatabase();
@@ -170,7 +170,7 @@ namespace TorlaVel.Tests.Visits
             Assert.False(InsertInsuranceCoverage(ref coverage));
             Assert.False(InsertAttendanceData(ref data));
             Assert.False(InsertAttendance(ref attendance));
-            Assert.False(CloseVisit(luz, null, null, entrance, false, 0, false));
+            Assert.False(Helper.CloseVisit(luz, null, null, entrance, false, 0, false));
             Assert.Null(GetLastAttendance());
             Assert.Null(getVisitor("Luz", null, "", "", "", "", false, false));
         }
@@ -204,7 +204,7 @@ namespace TorlaVel.Tests.Visits
             var luz = new Visitor { FirstName = "Luz", LastName = "Gil" };
             var rui = new Visitor { FirstName = "Rui", LastName = "Sol" };
             Attendance open = SaveVisit(luz, null), closedToday = SaveVisit(rui, null);
-            Assert.True(CloseVisit(rui, null, DateTime.Today.AddHours(23).AddMinutes(5), entrance, false, 0, false));
+            Assert.True(Helper.CloseVisit(rui, null, DateTime.Today.AddHours(23).AddMinutes(5), entrance, false, 0, false));
             Insert(new Attendance { VisitorId = luz.VisitorId, HostId = host.HostId, CheckInDateTime = DateTime.Today.AddDays(-1) });
 
             var visitList = new VisitListViewModel();
@@ -277,7 +277,7 @@ namespace TorlaVel.Tests.Visits
             Helper.sqlEngineThirdParty = DBHelper.SQLEngine.MySQL;
             var luz = new Visitor { FirstName = "Luz" };
             SaveVisit(luz, null);
-            Assert.True(CloseVisit(luz, null, null, entrance, false, 0, false));
+            Assert.True(Helper.CloseVisit(luz, null, null, entrance, false, 0, false));
             Assert.Empty(SyncedAttendance());
 
             // The open visits are read before its guarded part: the main window's worker catches this.
