@@ -258,10 +258,10 @@ namespace TorlaVel
                         if (!String.IsNullOrEmpty(ErrorMessage))
                             Result = false;
                         else
-                            Attendances = dbHelper.getMultipleRecord(SearchAttendance).Where(t => t.VisitorId == SelectedVisitor.VisitorId).ToList();
+                            Attendances = dbHelper.getMultipleRecord(SearchAttendance).Where(t => t.VisitorId == SelectedVisitor.VisitorId && !t.CheckOutDateTime.HasValue).ToList();
                     }
                     else
-                        Attendances = dbHelper.getMultipleRecord(SearchAttendance).Where(t => t.VisitorId == SelectedVisitor.VisitorId).ToList();
+                        Attendances = dbHelper.getMultipleRecord(SearchAttendance).Where(t => t.VisitorId == SelectedVisitor.VisitorId && !t.CheckOutDateTime.HasValue).ToList();
                 }
                 else if (SelectedCardCode != null && attendanceId <= 0)
                 {
@@ -271,7 +271,7 @@ namespace TorlaVel
                     if (!String.IsNullOrEmpty(ErrorMessage))
                         Result = false;
                     else
-                        Attendances = dbHelper.getMultipleRecord(SearchAttendance);
+                        Attendances = dbHelper.getMultipleRecord(SearchAttendance).Where(t => t.CardCodeId == SelectedCardCode.CardCodeId && !t.CheckOutDateTime.HasValue).ToList();
                 }
                 else if (attendanceId > 0)
                 {

@@ -139,6 +139,9 @@ namespace TorlaVel.Tests.Visits
             Assert.InRange(closed.CheckOutDateTime.Value, before.AddSeconds(-1), DateTime.Now.AddSeconds(1));
             Assert.Equal((otherEntrance.EntranceId, long.Parse(closed.CheckOutDateTime.Value.ToString("yyyyMMddHHmm"))), (closed.LeavingEntranceId, closed.CheckOutDateKey));
             Assert.Equal(new[] { "Rui" }, getActiveVisitorList().Select(t => t.FirstName));
+            // Closing the visitor again leaves the visit that is already closed as it was.
+            Assert.True(Helper.CloseVisit(luz, null, new DateTime(2031, 1, 1), entrance, false, 0, false));
+            Assert.Equal(closed.CheckOutDateTime, Stored(first).CheckOutDateTime);
 
             // A picked time and the blacklist: the Comments setter puts the note on the visitor, which is saved too.
             rui.IsBlackListed = true;
