@@ -65,6 +65,9 @@ namespace TorlaVel.Tests.Login
                 vm.SelectedEntrance = Assert.Single(vm.cb_Login_Entrance);
                 Assert.Null(vm.checkLogin());
                 Assert.True(Helper.userWithAccess(vm.zkUser, Helper.Privilege.Configuration));
+                // The card statuses that a new visit and its close look up by their English names.
+                Assert.NotNull(Helper.getCardStatus("In use"));
+                Assert.NotNull(Helper.getCardStatus("Available"));
             }
         }
 
