@@ -327,7 +327,8 @@ namespace TorlaVel
 
             try
             {
-                CardCodes = dbHelper.getMultipleRecord(SearchCardCode);
+                var cardStatusId = getCardStatus(Language.getString("cardStatusAvailable")).CardStatusId;
+                CardCodes = dbHelper.getMultipleRecord(SearchCardCode).Where(t => t.CardStatusId == cardStatusId).ToList();
                 cardCodeList = CardCodes;
 
                 log.Info("Get Available Card List Success");
