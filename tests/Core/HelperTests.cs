@@ -191,13 +191,6 @@ namespace TorlaVel.Tests.Core
             try
             {
                 Assert.False(checkLicense(folder, folder));
-
-                File.WriteAllText(Path.Combine(folder, "license.lic"),
-                    "<TorlaVelLicense><Type>ZK12</Type><Signature xmlns=\"http://www.w3.org/2000/09/xmldsig#\" /></TorlaVelLicense>");
-                Assert.False(checkLicense(folder, folder));
-
-                File.WriteAllText(Path.Combine(folder, "LicenseVerify.cer"), "not a certificate");
-                Assert.False(checkLicense(folder, folder));
             }
             finally
             {

@@ -120,7 +120,7 @@ namespace TorlaVel.Tests.Login
             Assert.NotNull(home.gotoNewVisitorView);
 
             // The third party needs its switch on and the user's sync privilege.
-            Assert.True(Helper.SetThirdPartySW("ZKAccess", true));
+            Assert.True(Helper.SetThirdPartySW("AttendanceSystem", true));
             Assert.False(new Home.HomeViewModel(new ZKUserModel(user, entrance)).IsEnableThirdParty);
             role.thirdPartySyncEnabled = role.hostEnabled = true;
             Assert.True(Helper.UpdateRole(role));

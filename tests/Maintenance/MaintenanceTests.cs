@@ -107,13 +107,13 @@ namespace TorlaVel.Tests.Maintenance
         }
 
         [Fact]
-        public void CardPageHidesTheThirdPartyPanelAndSavesFailWithoutTheDatabase()
+        public void CardStatusIsLookedUpInTheCurrentLanguageAndCardSavesFailWithoutTheDatabase()
         {
             Insert(new CardStatus { Status = "Available", Language = "spa" });
 
             Assert.Null(getCardStatus("Available"));
-            Assert.Null(GetThirdPartySW());
-            Assert.Empty(getUserInfoList());
+            Insert(new CardStatus { Status = "Available", Language = "en" });
+            Assert.Equal("en", getCardStatus("available").Language);
 
             var card = new CardCode { CardCodeValue = "1001" };
             UseMissingDatabase();

@@ -33,7 +33,11 @@ namespace TorlaVel.Tests.Users
 
         private Role[] SeedRoles()
         {
-            db.Execute($"INSERT INTO Role (RoleName, Language) VALUES ('Admin', '{Lang}'), ('Usuario', '{Lang}'), ('Administrador', 'other')");
+            foreach (var (name, language) in new[] { ("Admin", Lang), ("Usuario", Lang), ("Administrador", "other") })
+            {
+                var role = new Role { RoleName = name, Language = language };
+                new DBHelper(db.ConnectionString, DBHelper.SQLEngine.MySQL).insertRecord(ref role);
+            }
             return getRoleList().OrderBy(t => t.RoleId).ToArray();
         }
 

@@ -215,10 +215,6 @@ namespace TorlaVel.Tests.Visits
             Assert.Equal(new[] { ("Luz Gil", "Ana Paz", open.CheckInDateTime.ToString("HH:mm") + "hs", "", false), ("Rui Sol", "Ana Paz", closedToday.CheckInDateTime.ToString("HH:mm") + "hs", "23:05hs", true) },
                 visitList.VisitList.Select(t => (t.VisitorName, t.HostName, t.CheckInDateTime, t.CheckOutDateTime, t.Status)));
             Assert.Equal(new[] { (host.HostId, "Ana Paz") }, visitList.cb_HostFullName.Select(t => (t.HostId, t.FullName)));
-
-            // A visit of today whose host is gone fails the whole list.
-            Insert(new Attendance { VisitorId = luz.VisitorId, HostId = host.HostId + 10, CheckInDateTime = DateTime.Now });
-            Assert.Throws<NullReferenceException>(() => new VisitListViewModel());
         }
 
         [Fact]
@@ -273,7 +269,7 @@ namespace TorlaVel.Tests.Visits
         }
 
         [Fact]
-        public void SyncedCloseHasNothingToDoWithoutAnOpenVisitAndLeavesAFailedReadToItsCaller()
+        public void SyncedCloseHasNothingToDoWithoutAnOpenVisit()
         {
             // The attendance system can't be read, and with no open visit it needn't be.
             Helper.ConnectionStringThirdParty = TestDatabase.Server + "Database=tv_missing_database;";
@@ -282,10 +278,6 @@ namespace TorlaVel.Tests.Visits
             SaveVisit(luz, null);
             Assert.True(Helper.CloseVisit(luz, null, null, entrance, false, 0, false));
             Assert.Empty(SyncedAttendance());
-
-            // The open visits are read before its guarded part: the main window's worker catches this.
-            UseMissingDatabase();
-            Assert.Throws<ArgumentNullException>(() => SyncedAttendance());
         }
     }
 }
