@@ -89,7 +89,8 @@ namespace TorlaVel
             if (companyName != null && companyName.IsDisplayed) CompanyName = companyName.ParameterValue;
             try
             {
-                if (File.Exists(Helper.BackImageStored)) SourceImage = Helper.LoadImage(File.ReadAllBytes(Helper.BackImageStored));
+                SystemParameter image = Helper.GetImageName();
+                if (image != null && image.IsDisplayed && File.Exists(Helper.BackImageStored)) SourceImage = Helper.LoadImage(File.ReadAllBytes(Helper.BackImageStored));
             }
             catch (Exception ex)
             {
