@@ -141,6 +141,25 @@ namespace TorlaVel.Tests.Users
             Assert.Equal(" ", new CustomizableFieldsViewModel().CF_Visitor_3);
         }
 
+        [Fact]
+        public void TheFirstDataOpensTheUsersCustomFieldsAndDatabaseSettings()
+        {
+            using (var first = new TestDatabase(firstData: true))
+            {
+                ConnectionString = first.ConnectionString;
+                ZKUser admin = Assert.Single(getZKUserList());
+                Assert.Contains(new ABM_UserViewModel().cb_ABMUser_Role, t => t.RoleId == admin.RoleId);
+
+                var vm = new CustomizableFieldsViewModel();
+                Assert.Equal(("", false), (vm.CF_Host_2, vm.IsChecked_Host_2));
+                Assert.False(SaveField(vm, "Host", 2, "Floor", true));
+                var saved = new CustomizableFieldsViewModel();
+                Assert.Equal(("Floor", true), (saved.CF_Host_2, saved.IsChecked_Host_2));
+
+                Assert.False(GetThirdPartySW().IsDisplayed);
+            }
+        }
+
         // ABM_UserViewModel.SaveRecord: password and checksum through Rijndael, the role selected, insert.
         private static void AddUser(ABM_UserViewModel vm, string userName, string password)
         {
