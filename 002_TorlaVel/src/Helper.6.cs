@@ -17,9 +17,9 @@ namespace TorlaVel
 	public static partial class Helper
 	{
 		/// <summary>
-		/// Closes open visits in three passes over badge reads since the oldest open check-in: exit
-		/// doors, drop boxes, then entrance doors with paired reads. Returns the rows from the last
-		/// pass it reached, or an empty list when there are no open visits.
+		/// Closes open visits that have a card in three passes over badge reads since the oldest open
+		/// check-in: exit doors, drop boxes, then entrance doors with paired reads. Returns the rows
+		/// from the last pass it reached, or an empty list when there are no open visits.
 		/// </summary>
 		public static List<Attendance> SyncedAttendance()
 		{
@@ -44,8 +44,7 @@ namespace TorlaVel
 					// Exit-door pass: a read must match machine alias, door name and the card's
 					// external user id, so only the visitor's own badge closes the visit.
 					openVisits = (from aa in attendances
-								  join lc in cardCodes on aa.CardCodeId equals lc.CardCodeId into lpc
-								  from dlc in lpc.DefaultIfEmpty()
+								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
 								  join le in entrances on aa.EntranceId equals le.EntranceId into ple
 								  from dle in ple.DefaultIfEmpty()
 								  join lemd in machines on dle.EntranceId equals lemd.EntranceId into plemd
@@ -87,8 +86,7 @@ namespace TorlaVel
 					// Drop-box pass: the join leaves out the badge number, so any read at the drop
 					// box of the visit's entrance closes every open visit there.
 					openVisits = (from aa in attendances
-								  join lc in cardCodes on aa.CardCodeId equals lc.CardCodeId into lpc
-								  from dlc in lpc.DefaultIfEmpty()
+								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
 								  join le in entrances on aa.EntranceId equals le.EntranceId into ple
 								  from dle in ple.DefaultIfEmpty()
 								  join lemd in machines on dle.EntranceId equals lemd.EntranceId into plemd
@@ -142,8 +140,7 @@ namespace TorlaVel
 										   CHECKTIME = grp.Max(prod => prod.CHECKTIME)
 									   }).ToList();
 					openVisits = (from aa in attendances
-								  join lc in cardCodes on aa.CardCodeId equals lc.CardCodeId into lpc
-								  from dlc in lpc.DefaultIfEmpty()
+								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
 								  join le in entrances on aa.EntranceId equals le.EntranceId into ple
 								  from dle in ple.DefaultIfEmpty()
 								  join lemd in machines on dle.EntranceId equals lemd.EntranceId into plemd

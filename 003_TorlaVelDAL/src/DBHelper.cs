@@ -1393,10 +1393,16 @@ namespace TorlaVelDAL
         {
             string statement = string.Empty;
             string errorMessage = string.Empty;
-            statement = getStatement(tableName, fields, whereList, DDLOperation.Select, engineThirdParty);
-            DataTable returnValue = getCommandAll(statement, engineThirdParty, connectionStringThirdParty);            
-            clearParameterList();
-            return returnValue;
+            try
+            {
+                statement = getStatement(tableName, fields, whereList, DDLOperation.Select, engineThirdParty);
+                DataTable returnValue = getCommandAll(statement, engineThirdParty, connectionStringThirdParty);            
+                return returnValue;
+            }
+            finally
+            {
+                clearParameterList();
+            }
         }
 
         private static T getCommandAll<T>(string statement, string tableName, SQLEngine engine, string connectionString)
@@ -1404,76 +1410,82 @@ namespace TorlaVelDAL
             List<T> dataList = new List<T>();
             IDataReader reader;
 
-            switch (engine)
+            try
             {
-                case (SQLEngine.MSAccess):
-                    OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                    OleDbCommand oledbCmd = new OleDbCommand(statement); ;
-                    oledbCmd.Connection = oledbconn;
-                    if (oleDBParameterList.Count > 0)
-                        oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
+                switch (engine)
+                {
+                    case (SQLEngine.MSAccess):
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
+                        OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                        oledbCmd.Connection = oledbconn;
+                        if (oleDBParameterList.Count > 0)
+                            oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
 
-                    oledbconn.Open();
-                    reader = oledbCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);                    
-                    oledbconn.Close();
-                    oledbconn.Dispose();
-                    break;
-                case (SQLEngine.MSSQLServer):
-                    SqlConnection sqlconn = new SqlConnection(connectionString);
-                    SqlCommand sqlCmd = new SqlCommand(statement);
-                    sqlCmd.Connection = sqlconn;
-                    if (sqlParameterList.Count > 0)
-                        sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
+                        oledbconn.Open();
+                        reader = oledbCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);                    
+                        oledbconn.Close();
+                        oledbconn.Dispose();
+                        break;
+                    case (SQLEngine.MSSQLServer):
+                        SqlConnection sqlconn = new SqlConnection(connectionString);
+                        SqlCommand sqlCmd = new SqlCommand(statement);
+                        sqlCmd.Connection = sqlconn;
+                        if (sqlParameterList.Count > 0)
+                            sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
 
-                    sqlconn.Open();
-                    reader = sqlCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);                    
-                    sqlconn.Close();
-                    sqlconn.Dispose();
-                    break;
-                case (SQLEngine.Oracle):
-                    OracleConnection oracleconn = new OracleConnection(connectionString);
-                    OracleCommand oracleCmd = new OracleCommand(statement);
-                    oracleCmd.Connection = oracleconn;
-                    if (oracleParameterList.Count > 0)
-                        oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
+                        sqlconn.Open();
+                        reader = sqlCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);                    
+                        sqlconn.Close();
+                        sqlconn.Dispose();
+                        break;
+                    case (SQLEngine.Oracle):
+                        OracleConnection oracleconn = new OracleConnection(connectionString);
+                        OracleCommand oracleCmd = new OracleCommand(statement);
+                        oracleCmd.Connection = oracleconn;
+                        if (oracleParameterList.Count > 0)
+                            oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
 
-                    oracleconn.Open();
-                    reader = oracleCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);                    
-                    oracleconn.Close();
-                    oracleconn.Dispose();
-                    break;
-                case (SQLEngine.MySQL):
-                    MySqlConnection mysqlconn = new MySqlConnection(connectionString);
-                    MySqlCommand mysqlCmd = new MySqlCommand(statement);
-                    mysqlCmd.Connection = mysqlconn;
-                    if (mySqlParameterList.Count > 0)
-                        mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
+                        oracleconn.Open();
+                        reader = oracleCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);                    
+                        oracleconn.Close();
+                        oracleconn.Dispose();
+                        break;
+                    case (SQLEngine.MySQL):
+                        MySqlConnection mysqlconn = new MySqlConnection(connectionString);
+                        MySqlCommand mysqlCmd = new MySqlCommand(statement);
+                        mysqlCmd.Connection = mysqlconn;
+                        if (mySqlParameterList.Count > 0)
+                            mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
 
-                    mysqlconn.Open();
-                    reader = mysqlCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    mysqlconn.Close();
-                    mysqlconn.Dispose();
-                    break;
-                case (SQLEngine.Other):
-                    OdbcConnection odbcconn = new OdbcConnection(connectionString);
-                    OdbcCommand odbcCmd = new OdbcCommand(statement);
-                    odbcCmd.Connection = odbcconn;
-                    if (odbcParameterList.Count > 0)
-                        odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
+                        mysqlconn.Open();
+                        reader = mysqlCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        mysqlconn.Close();
+                        mysqlconn.Dispose();
+                        break;
+                    case (SQLEngine.Other):
+                        OdbcConnection odbcconn = new OdbcConnection(connectionString);
+                        OdbcCommand odbcCmd = new OdbcCommand(statement);
+                        odbcCmd.Connection = odbcconn;
+                        if (odbcParameterList.Count > 0)
+                            odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
 
-                    odbcconn.Open();
-                    reader = odbcCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);                    
-                    odbcconn.Close();
-                    odbcconn.Dispose();
-                    break;
+                        odbcconn.Open();
+                        reader = odbcCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);                    
+                        odbcconn.Close();
+                        odbcconn.Dispose();
+                        break;
+                }
+            }
+            finally
+            {
+                clearParameterList();
             }
 
-            clearParameterList();
             return dataList.FirstOrDefault();
         }
 
@@ -1481,81 +1493,88 @@ namespace TorlaVelDAL
         {            
             IDataReader reader;
 
-            switch (engine)
+            try
             {
-                case (SQLEngine.MSAccess):
-                    OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                    OleDbCommand oledbCmd = new OleDbCommand(statement); ;
-                    oledbCmd.Connection = oledbconn;
-                    if (oleDBParameterList.Count > 0)
-                        oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
+                switch (engine)
+                {
+                    case (SQLEngine.MSAccess):
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
+                        OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                        oledbCmd.Connection = oledbconn;
+                        if (oleDBParameterList.Count > 0)
+                            oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
 
-                    oledbconn.Open();
-                    reader = oledbCmd.ExecuteReader();
-                    DataTable oleDBTable = new DataTable();
-                    oleDBTable.Load(reader);
-                    oledbconn.Close();
-                    oledbconn.Dispose();
-                    return oleDBTable;
-                case (SQLEngine.MSSQLServer):
-                    SqlConnection sqlconn = new SqlConnection(connectionString);
-                    SqlCommand sqlCmd = new SqlCommand(statement);
-                    sqlCmd.Connection = sqlconn;
-                    if (sqlParameterList.Count > 0)
-                        sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
+                        oledbconn.Open();
+                        reader = oledbCmd.ExecuteReader();
+                        DataTable oleDBTable = new DataTable();
+                        oleDBTable.Load(reader);
+                        oledbconn.Close();
+                        oledbconn.Dispose();
+                        return oleDBTable;
+                    case (SQLEngine.MSSQLServer):
+                        SqlConnection sqlconn = new SqlConnection(connectionString);
+                        SqlCommand sqlCmd = new SqlCommand(statement);
+                        sqlCmd.Connection = sqlconn;
+                        if (sqlParameterList.Count > 0)
+                            sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
 
-                    sqlconn.Open();
-                    reader = sqlCmd.ExecuteReader();
-                    DataTable sQLServerTable = new DataTable();
-                    sQLServerTable.Load(reader);
-                    sqlconn.Close();
-                    sqlconn.Dispose();
-                    return sQLServerTable;
-                case (SQLEngine.Oracle):
-                    OracleConnection oracleconn = new OracleConnection(connectionString);
-                    OracleCommand oracleCmd = new OracleCommand(statement);
-                    oracleCmd.Connection = oracleconn;
-                    if (oracleParameterList.Count > 0)
-                        oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
+                        sqlconn.Open();
+                        reader = sqlCmd.ExecuteReader();
+                        DataTable sQLServerTable = new DataTable();
+                        sQLServerTable.Load(reader);
+                        sqlconn.Close();
+                        sqlconn.Dispose();
+                        return sQLServerTable;
+                    case (SQLEngine.Oracle):
+                        OracleConnection oracleconn = new OracleConnection(connectionString);
+                        OracleCommand oracleCmd = new OracleCommand(statement);
+                        oracleCmd.Connection = oracleconn;
+                        if (oracleParameterList.Count > 0)
+                            oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
 
-                    oracleconn.Open();
-                    reader = oracleCmd.ExecuteReader();
-                    DataTable oracleTable = new DataTable();
-                    oracleTable.Load(reader);
-                    oracleconn.Close();
-                    oracleconn.Dispose();
-                    return oracleTable;
-                case (SQLEngine.MySQL):
-                    MySqlConnection mysqlconn = new MySqlConnection(connectionString);
-                    MySqlCommand mysqlCmd = new MySqlCommand(statement);
-                    mysqlCmd.Connection = mysqlconn;
-                    if (mySqlParameterList.Count > 0)
-                        mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
+                        oracleconn.Open();
+                        reader = oracleCmd.ExecuteReader();
+                        DataTable oracleTable = new DataTable();
+                        oracleTable.Load(reader);
+                        oracleconn.Close();
+                        oracleconn.Dispose();
+                        return oracleTable;
+                    case (SQLEngine.MySQL):
+                        MySqlConnection mysqlconn = new MySqlConnection(connectionString);
+                        MySqlCommand mysqlCmd = new MySqlCommand(statement);
+                        mysqlCmd.Connection = mysqlconn;
+                        if (mySqlParameterList.Count > 0)
+                            mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
 
-                    mysqlconn.Open();
-                    reader = mysqlCmd.ExecuteReader();
-                    DataTable mySQLTable = new DataTable();
-                    mySQLTable.Load(reader);
-                    mysqlconn.Close();
-                    mysqlconn.Dispose();
-                    return mySQLTable;
-                case (SQLEngine.Other):
-                    OdbcConnection odbcconn = new OdbcConnection(connectionString);
-                    OdbcCommand odbcCmd = new OdbcCommand(statement);
-                    odbcCmd.Connection = odbcconn;
-                    if (odbcParameterList.Count > 0)
-                        odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
+                        mysqlconn.Open();
+                        reader = mysqlCmd.ExecuteReader();
+                        DataTable mySQLTable = new DataTable();
+                        mySQLTable.Load(reader);
+                        mysqlconn.Close();
+                        mysqlconn.Dispose();
+                        return mySQLTable;
+                    case (SQLEngine.Other):
+                        OdbcConnection odbcconn = new OdbcConnection(connectionString);
+                        OdbcCommand odbcCmd = new OdbcCommand(statement);
+                        odbcCmd.Connection = odbcconn;
+                        if (odbcParameterList.Count > 0)
+                            odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
 
-                    odbcconn.Open();
-                    reader = odbcCmd.ExecuteReader();
-                    DataTable otherTable = new DataTable();
-                    otherTable.Load(reader);
-                    odbcconn.Close();
-                    odbcconn.Dispose();
-                    return otherTable;
-                default:
-                    clearParameterList();
-                    return null;
+                        odbcconn.Open();
+                        reader = odbcCmd.ExecuteReader();
+                        DataTable otherTable = new DataTable();
+                        otherTable.Load(reader);
+                        odbcconn.Close();
+                        odbcconn.Dispose();
+                        return otherTable;
+                    default:
+                        clearParameterList();
+                        return null;
+                }
+            }
+            finally
+            {
+                clearParameterList();
             }
         }
         
@@ -1564,86 +1583,92 @@ namespace TorlaVelDAL
             List<T> dataList = new List<T>();
             IDataReader reader;
 
-            switch (engine)
+            try
             {
-                case (SQLEngine.MSAccess):
-                    OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                    OleDbCommand oledbCmd = new OleDbCommand(statement); ;
-                    oledbCmd.Connection = oledbconn;
-                    if (isSP)
-                        oledbCmd.CommandType = CommandType.StoredProcedure;
-                    if (oleDBParameterList.Count > 0)
-                        oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
+                switch (engine)
+                {
+                    case (SQLEngine.MSAccess):
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
+                        OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                        oledbCmd.Connection = oledbconn;
+                        if (isSP)
+                            oledbCmd.CommandType = CommandType.StoredProcedure;
+                        if (oleDBParameterList.Count > 0)
+                            oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
 
-                    oledbconn.Open();
-                    reader = oledbCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    oledbconn.Close();
-                    oledbconn.Dispose();
-                    break;
-                case (SQLEngine.MSSQLServer):
-                    SqlConnection sqlconn = new SqlConnection(connectionString);
-                    SqlCommand sqlCmd = new SqlCommand(statement);
-                    sqlCmd.Connection = sqlconn;
-                    if (isSP)
-                        sqlCmd.CommandType = CommandType.StoredProcedure;
-                    if (sqlParameterList.Count > 0)
-                        sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
+                        oledbconn.Open();
+                        reader = oledbCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        oledbconn.Close();
+                        oledbconn.Dispose();
+                        break;
+                    case (SQLEngine.MSSQLServer):
+                        SqlConnection sqlconn = new SqlConnection(connectionString);
+                        SqlCommand sqlCmd = new SqlCommand(statement);
+                        sqlCmd.Connection = sqlconn;
+                        if (isSP)
+                            sqlCmd.CommandType = CommandType.StoredProcedure;
+                        if (sqlParameterList.Count > 0)
+                            sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
 
-                    sqlconn.Open();
-                    reader = sqlCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    sqlconn.Close();
-                    sqlconn.Dispose();
-                    break;
-                case (SQLEngine.Oracle):
-                    OracleConnection oracleconn = new OracleConnection(connectionString);
-                    OracleCommand oracleCmd = new OracleCommand(statement);
-                    oracleCmd.Connection = oracleconn;
-                    if (isSP)
-                        oracleCmd.CommandType = CommandType.StoredProcedure;
-                    if (oracleParameterList.Count > 0)
-                        oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
+                        sqlconn.Open();
+                        reader = sqlCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        sqlconn.Close();
+                        sqlconn.Dispose();
+                        break;
+                    case (SQLEngine.Oracle):
+                        OracleConnection oracleconn = new OracleConnection(connectionString);
+                        OracleCommand oracleCmd = new OracleCommand(statement);
+                        oracleCmd.Connection = oracleconn;
+                        if (isSP)
+                            oracleCmd.CommandType = CommandType.StoredProcedure;
+                        if (oracleParameterList.Count > 0)
+                            oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
 
-                    oracleconn.Open();
-                    reader = oracleCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine); 
-                    oracleconn.Close();
-                    oracleconn.Dispose();
-                    break;
-                case (SQLEngine.MySQL):
-                    MySqlConnection mysqlconn = new MySqlConnection(connectionString);
-                    MySqlCommand mysqlCmd = new MySqlCommand(statement);
-                    mysqlCmd.Connection = mysqlconn;
-                    if (isSP)
-                        mysqlCmd.CommandType = CommandType.StoredProcedure;
-                    if (mySqlParameterList.Count > 0)
-                        mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
+                        oracleconn.Open();
+                        reader = oracleCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine); 
+                        oracleconn.Close();
+                        oracleconn.Dispose();
+                        break;
+                    case (SQLEngine.MySQL):
+                        MySqlConnection mysqlconn = new MySqlConnection(connectionString);
+                        MySqlCommand mysqlCmd = new MySqlCommand(statement);
+                        mysqlCmd.Connection = mysqlconn;
+                        if (isSP)
+                            mysqlCmd.CommandType = CommandType.StoredProcedure;
+                        if (mySqlParameterList.Count > 0)
+                            mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
 
-                    mysqlconn.Open();
-                    reader = mysqlCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    mysqlconn.Close();
-                    mysqlconn.Dispose();
-                    break;
-                case (SQLEngine.Other):
-                    OdbcConnection odbcconn = new OdbcConnection(connectionString);
-                    OdbcCommand odbcCmd = new OdbcCommand(statement);
-                    odbcCmd.Connection = odbcconn;
-                    if (isSP)
-                        odbcCmd.CommandType = CommandType.StoredProcedure;
-                    if (odbcParameterList.Count > 0)
-                        odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
+                        mysqlconn.Open();
+                        reader = mysqlCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        mysqlconn.Close();
+                        mysqlconn.Dispose();
+                        break;
+                    case (SQLEngine.Other):
+                        OdbcConnection odbcconn = new OdbcConnection(connectionString);
+                        OdbcCommand odbcCmd = new OdbcCommand(statement);
+                        odbcCmd.Connection = odbcconn;
+                        if (isSP)
+                            odbcCmd.CommandType = CommandType.StoredProcedure;
+                        if (odbcParameterList.Count > 0)
+                            odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
 
-                    odbcconn.Open();
-                    reader = odbcCmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    odbcconn.Close();
-                    odbcconn.Dispose();
-                    break;
+                        odbcconn.Open();
+                        reader = odbcCmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        odbcconn.Close();
+                        odbcconn.Dispose();
+                        break;
+                }
+            }
+            finally
+            {
+                cleanParameterList(engine);
             }
 
-            cleanParameterList(engine);
             return dataList;
         }
 
@@ -1654,58 +1679,65 @@ namespace TorlaVelDAL
             IDataReader reader;
             IDbConnection conn;
             IDbCommand cmd;
-            switch (engine)
+            try
             {
-                case (SQLEngine.MSAccess):
-                    conn = new OleDbConnection(connectionString);
-                    cmd = new OleDbCommand(statement); ;
-                    cmd.Connection = conn;
-                    conn.Open();
-                    reader = cmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine); 
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.MSSQLServer):
-                    conn = new SqlConnection(connectionString);
-                    cmd = new SqlCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    reader = cmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);                    
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.Oracle):
-                    conn = new OracleConnection(connectionString);
-                    cmd = new OracleCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    reader = cmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.MySQL):
-                    conn = new MySqlConnection(connectionString);
-                    cmd = new MySqlCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    reader = cmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.Other):
-                    conn = new OdbcConnection(connectionString);
-                    cmd = new OdbcCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    reader = cmd.ExecuteReader();
-                    dataList = DataReaderMapToList<T>(reader, engine);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
+                switch (engine)
+                {
+                    case (SQLEngine.MSAccess):
+                        conn = new OleDbConnection(connectionString);
+                        cmd = new OleDbCommand(statement); ;
+                        cmd.Connection = conn;
+                        conn.Open();
+                        reader = cmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine); 
+                        conn.Close();
+                        conn.Dispose();
+                        break;
+                    case (SQLEngine.MSSQLServer):
+                        conn = new SqlConnection(connectionString);
+                        cmd = new SqlCommand(statement);
+                        cmd.Connection = conn;
+                        conn.Open();
+                        reader = cmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);                    
+                        conn.Close();
+                        conn.Dispose();
+                        break;
+                    case (SQLEngine.Oracle):
+                        conn = new OracleConnection(connectionString);
+                        cmd = new OracleCommand(statement);
+                        cmd.Connection = conn;
+                        conn.Open();
+                        reader = cmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        conn.Close();
+                        conn.Dispose();
+                        break;
+                    case (SQLEngine.MySQL):
+                        conn = new MySqlConnection(connectionString);
+                        cmd = new MySqlCommand(statement);
+                        cmd.Connection = conn;
+                        conn.Open();
+                        reader = cmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        conn.Close();
+                        conn.Dispose();
+                        break;
+                    case (SQLEngine.Other):
+                        conn = new OdbcConnection(connectionString);
+                        cmd = new OdbcCommand(statement);
+                        cmd.Connection = conn;
+                        conn.Open();
+                        reader = cmd.ExecuteReader();
+                        dataList = DataReaderMapToList<T>(reader, engine);
+                        conn.Close();
+                        conn.Dispose();
+                        break;
+                }
+            }
+            finally
+            {
+                clearParameterList();
             }
 
             return dataList;

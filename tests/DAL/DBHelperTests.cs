@@ -51,6 +51,17 @@ namespace TorlaVel.Tests.DAL
         }
 
         [Fact]
+        public void AFailedCommandLeavesNoParameterBehindForTheNextOnes()
+        {
+            var missing = new DBHelper(TestDatabase.Server + "Database=tv_missing_database;", SQLEngine.MySQL);
+            Assert.ThrowsAny<Exception>(() => missing.getRecord(new Host { HostId = 1 }));
+
+            Assert.Null(dbHelper.getRecord(new Host { HostId = 1 }));
+            Insert(new VisitReason { Reason = "Delivery", Language = "en" });
+            Assert.Equal("Delivery", Assert.Single(dbHelper.getMultipleRecord(new VisitReason())).Reason);
+        }
+
+        [Fact]
         public void UpdateRecordChangesOnlyTheRowWithItsId()
         {
             var main = Insert(NewEntrance("Main"));

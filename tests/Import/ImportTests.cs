@@ -134,11 +134,12 @@ namespace TorlaVel.Tests.Import
         {
             db.Execute(@"INSERT INTO Entrance (EntranceName, IsRemoved) VALUES ('Main', 0);
                 INSERT INTO EntranceMachineDoor (EntranceId, MachineAlias, door_name, IsEntrance, IsDropBox) VALUES (1, 'M1', 'Door 1', 1, 0);
-                INSERT INTO Visitor (FirstName) VALUES ('Vic'), ('Ivo');
+                INSERT INTO Visitor (FirstName) VALUES ('Vic'), ('Ivo'), ('Noa');
                 INSERT INTO CardCode (CardCodeValue, extUserId) VALUES ('V001', '104'), ('V002', '107');
                 INSERT INTO Attendance (VisitorId, CardCodeId, EntranceId, CheckInDateKey, CheckInDateTime) VALUES
-                (1, 1, 1, 202405020800, '2024-05-02 08:00'), (2, 2, 1, 202405020900, '2024-05-02 09:00');");
-            // Vic in and out at the entrance door; Ivo in only, his earlier read comes before the oldest open visit.
+                (1, 1, 1, 202405020800, '2024-05-02 08:00'), (2, 2, 1, 202405020900, '2024-05-02 09:00'), (3, NULL, 1, 202405020830, '2024-05-02 08:30');");
+            // Vic in and out at the entrance door; Ivo in only, his earlier read comes before the oldest open
+            // visit; Noa has no card and stays open.
             attendance.Execute(@"INSERT INTO Machines (ID, MachineNumber, MachineAlias) VALUES (1, 1, 'M1');
                 INSERT INTO acc_monitor_log (id, device_id, device_name, event_point_name) VALUES (1, 1, 'M1', 'Door 1'), (2, 1, 'M1', 'Door 1'), (3, 1, 'M1', 'Door 1'), (4, 1, 'M1', 'Door 1');
                 INSERT INTO CHECKINOUT (LOGID, USERID, CHECKTIME, CHECKTYPE) VALUES
