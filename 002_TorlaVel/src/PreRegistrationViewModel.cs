@@ -123,9 +123,9 @@ namespace TorlaVel
             string sbAlert = string.Empty;
             if (dg_PreRegistration.Any(t => t.HostId == 0)) sbAlert = Language.getString("emptyHostPreRegistration");
             if (dg_PreRegistration.Any(t => string.IsNullOrEmpty(t.VisitorName))) sbAlert += Language.getString("emptyVisitorNamePreRegistration");
-            // Any row scheduled earlier than now blocks the whole save, including rows already
-            // stored.
-            if (dg_PreRegistration.Any(t => t.ScheduledAppointment.CompareTo(DateTime.Now) < 0)) sbAlert += Language.getString("wrongDatePreRegistration");
+            // A new row scheduled earlier than now blocks the whole save; rows already stored may
+            // lie in the past.
+            if (dg_PreRegistration.Any(t => t.PreRegistrationId == 0 && t.ScheduledAppointment.CompareTo(DateTime.Now) < 0)) sbAlert += Language.getString("wrongDatePreRegistration");
 
             return sbAlert;
         }

@@ -1,5 +1,5 @@
-// Stand-in for AForge.NET's frame event (AForge.Video), which no registry here serves. No camera is
-// present on this machine, so no frame ever comes; the types are here for the program's handler.
+// Stand-in for AForge.NET's frame event (AForge.Video), which no registry here serves: the frame that
+// the stand-in camera (VideoCaptureDevice.cs) hands to the program's handler.
 using System;
 using System.Drawing;
 

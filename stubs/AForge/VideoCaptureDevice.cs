@@ -1,8 +1,11 @@
-// Stand-in for AForge.NET's DirectShow video capture (AForge.Video.DirectShow), which no registry here
-// serves. It stands for the camera hardware, and no camera is present on this machine: the device
-// list is empty, a capture device starts nothing and no frame ever comes.
+// Stand-in camera for AForge.NET's DirectShow video capture (AForge.Video.DirectShow), which no
+// registry here serves. It stands for the camera hardware: the device list holds one stand-in
+// capture device, and once started it raises NewFrame with a plain blank frame ten times a second
+// until it is stopped.
 using System;
 using System.Collections;
+using System.Drawing;
+using System.Threading;
 using AForge.Video;
 
 namespace AForge.Video.DirectShow
@@ -14,28 +17,51 @@ namespace AForge.Video.DirectShow
 
     public class FilterInfo
     {
+        internal FilterInfo(string name, string monikerString)
+        {
+            Name = name;
+            MonikerString = monikerString;
+        }
+
         public string Name { get; private set; }
         public string MonikerString { get; private set; }
     }
 
-    /// <summary>The devices of a category on this machine: none.</summary>
+    /// <summary>The devices of a category: the one stand-in camera.</summary>
     public class FilterInfoCollection : CollectionBase
     {
-        public FilterInfoCollection(Guid category) { }
+        public FilterInfoCollection(Guid category) { InnerList.Add(new FilterInfo("Stand-in camera", "stand-in-camera")); }
         public FilterInfo this[int index] => (FilterInfo)InnerList[index];
     }
 
     public class VideoCaptureDevice
     {
+        private Timer timer;
+
         public VideoCaptureDevice(string deviceMoniker) { }
 
-#pragma warning disable CS0067 // no camera, so no frame is ever raised
         public event NewFrameEventHandler NewFrame;
-#pragma warning restore CS0067
 
-        /// <summary>No device on this machine answers to the moniker, so nothing starts running.</summary>
-        public bool IsRunning => false;
-        public void Start() { }
-        public void Stop() { }
+        public bool IsRunning => timer != null;
+
+        public void Start()
+        {
+            if (timer == null) timer = new Timer(_ => RaiseFrame(), null, 0, 100);
+        }
+
+        public void Stop()
+        {
+            timer?.Dispose();
+            timer = null;
+        }
+
+        private void RaiseFrame()
+        {
+            using (var frame = new Bitmap(640, 480))
+            {
+                using (Graphics graphics = Graphics.FromImage(frame)) graphics.Clear(Color.White);
+                NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
+            }
+        }
     }
 }

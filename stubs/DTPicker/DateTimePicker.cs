@@ -44,11 +44,11 @@ namespace DTPicker
             timeBox.Text = SelectedDate.ToString(TimeFormat, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Takes a valid time from the box; anything else puts the current time back.</summary>
+        /// <summary>Takes a changed, valid time from the box; anything else puts the shown time back.</summary>
         private void ReadTime()
         {
             DateTime time;
-            if (DateTime.TryParseExact(timeBox.Text, new[] { TimeFormat, "HH:mm", "H:mm" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
+            if (timeBox.Text != SelectedDate.ToString(TimeFormat, CultureInfo.InvariantCulture) && DateTime.TryParseExact(timeBox.Text, new[] { TimeFormat, "HH:mm", "H:mm" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
                 SetCurrentValue(SelectedDateProperty, SelectedDate.Date + time.TimeOfDay);
             Show();
         }

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using TorlaVelDAL;
 using TorlaVelDAL.Entities;
@@ -215,6 +218,22 @@ namespace TorlaVel.Tests.Visits
             Assert.Equal(new[] { ("Luz Gil", "Ana Paz", open.CheckInDateTime.ToString("HH:mm") + "hs", "", false), ("Rui Sol", "Ana Paz", closedToday.CheckInDateTime.ToString("HH:mm") + "hs", "23:05hs", true) },
                 visitList.VisitList.Select(t => (t.VisitorName, t.HostName, t.CheckInDateTime, t.CheckOutDateTime, t.Status)));
             Assert.Equal(new[] { (host.HostId, "Ana Paz") }, visitList.cb_HostFullName.Select(t => (t.HostId, t.FullName)));
+        }
+
+        [Fact]
+        public void PreRegistrationSavesOnceAStoredAppointmentHasPassed()
+        {
+            var passed = new PreRegistration { VisitorName = "Luz Gil", HostId = host.HostId, ScheduledAppointment = DateTime.Now.AddDays(-1), Status = "Pending" };
+            Assert.True(InsertPreRegistration(ref passed));
+            // The constructor's status list reads the language texts, which need WPF; the grid is
+            // loaded as the constructor loads it.
+            var vm = (PreRegistrationViewModel)FormatterServices.GetUninitializedObject(typeof(PreRegistrationViewModel));
+            typeof(PreRegistrationViewModel).GetProperty("dg_PreRegistration").SetValue(vm, new ObservableCollection<PreRegistration>(getPreRegistrationList()));
+            vm.dg_PreRegistration[0].Status = "Arrived";
+            vm.dg_PreRegistration.Add(new PreRegistration { VisitorName = "Rui Sol", HostId = host.HostId, ScheduledAppointment = DateTime.Now.AddDays(1), Status = "Pending" });
+
+            // AddRecord and UpdateRecord save only when validateRecords has nothing to report.
+            Assert.Equal("", typeof(PreRegistrationViewModel).GetMethod("validateRecords", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null));
         }
 
         [Fact]

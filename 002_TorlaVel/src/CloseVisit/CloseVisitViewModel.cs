@@ -32,9 +32,8 @@ namespace TorlaVel.CloseVisit {
         private DocType selectedDocType;
         private CardCode selectedCardCode;
         /// <summary>
-        /// Stays true until SelectedDateTime is first changed, and nothing shown here sets it back
-        /// to true. So after one time edit, later closes keep using the chosen time, even after the
-        /// page is reloaded.
+        /// True until SelectedDateTime is changed; InitViewModel, run each time the page is opened,
+        /// sets it back to true with the current time shown.
         /// </summary>
         public bool isDateTimeNow = true;
 
@@ -73,6 +72,8 @@ namespace TorlaVel.CloseVisit {
                 SelectedEntrance = ApplicationViewModel.Instance.entrance;
 
             }
+            SelectedDateTime = DateTime.Now;
+            isDateTimeNow = true;
         }
 
         public void refreshCardStatus() {

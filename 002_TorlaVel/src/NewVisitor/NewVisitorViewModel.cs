@@ -835,6 +835,11 @@ namespace TorlaVel.NewVisitor
             SelectedInsuranceCoverage = null;
             FullFileName = string.Empty;
             LicensePlate = null;
+            PhoneNumber = string.Empty;
+            DeviceInfo1 = null;
+            DeviceInfo2 = null;
+            Comments = null;
+            ByteImage = null;
             // Clearing the host also empties the q-fields set above.
             SelectedHost = null;
             SelectedDocument = null;
