@@ -134,6 +134,7 @@ namespace TorlaVel
                 if (Equals(selectedMachineDoor, value)) return;
                 selectedMachineDoor = value;
                 OnPropertyChanged("SelectedMachineDoor");
+                IsButtonEnabled = selectedMachineDoor != null;
             }
         }
         public Entrance SelectedEntrance

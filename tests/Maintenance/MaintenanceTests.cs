@@ -178,9 +178,10 @@ namespace TorlaVel.Tests.Maintenance
                     Assert.True(InsertEntrance(ref entrance));
                 }
                 var vm = new ABM_EntranceMachineViewModel();
+                // Choosing the door enables Save and Delete; the rows are ticked one by one.
                 vm.SelectedMachineDoor = vm.cb_ABMEntry_MachineCombobox.Single();
-                vm.IsSelectAll = true;
                 Assert.True(vm.IsButtonEnabled);
+                foreach (var row in vm.cb_EntranceDoorDetail) row.IsChecked = true;
 
                 // SaveRecord: one link a checked row, then the rows show the door.
                 foreach (var row in vm.cb_EntranceDoorDetail.Where(t => t.IsChecked))
@@ -215,6 +216,9 @@ namespace TorlaVel.Tests.Maintenance
                 Assert.All(vm.cb_EntranceDoorDetail, t => Assert.True(t.IsChecked));
                 vm.IsSelectAll = false;
                 Assert.All(vm.cb_EntranceDoorDetail, t => Assert.False(t.IsChecked));
+                vm.SelectedMachineDoor = vm.cb_ABMEntry_MachineCombobox.Single();
+                vm.SelectedMachineDoor = null;
+                Assert.False(vm.IsButtonEnabled);
 
                 var link = new EntranceMachineDoor { EntranceId = main.EntranceId, MachineAlias = "Gate", door_name = "Door 1" };
                 Assert.True(InsertOrUpdateEntranceMachine(ref link));
