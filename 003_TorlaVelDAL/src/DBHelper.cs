@@ -1493,88 +1493,81 @@ namespace TorlaVelDAL
         {            
             IDataReader reader;
 
-            try
+            switch (engine)
             {
-                switch (engine)
-                {
-                    case (SQLEngine.MSAccess):
-                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                        OleDbCommand oledbCmd = new OleDbCommand(statement); ;
-                        oledbCmd.Connection = oledbconn;
-                        if (oleDBParameterList.Count > 0)
-                            oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
+                case (SQLEngine.MSAccess):
+                    OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
+                    OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                    oledbCmd.Connection = oledbconn;
+                    if (oleDBParameterList.Count > 0)
+                        oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
 
-                        oledbconn.Open();
-                        reader = oledbCmd.ExecuteReader();
-                        DataTable oleDBTable = new DataTable();
-                        oleDBTable.Load(reader);
-                        oledbconn.Close();
-                        oledbconn.Dispose();
-                        return oleDBTable;
-                    case (SQLEngine.MSSQLServer):
-                        SqlConnection sqlconn = new SqlConnection(connectionString);
-                        SqlCommand sqlCmd = new SqlCommand(statement);
-                        sqlCmd.Connection = sqlconn;
-                        if (sqlParameterList.Count > 0)
-                            sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
+                    oledbconn.Open();
+                    reader = oledbCmd.ExecuteReader();
+                    DataTable oleDBTable = new DataTable();
+                    oleDBTable.Load(reader);
+                    oledbconn.Close();
+                    oledbconn.Dispose();
+                    return oleDBTable;
+                case (SQLEngine.MSSQLServer):
+                    SqlConnection sqlconn = new SqlConnection(connectionString);
+                    SqlCommand sqlCmd = new SqlCommand(statement);
+                    sqlCmd.Connection = sqlconn;
+                    if (sqlParameterList.Count > 0)
+                        sqlCmd.Parameters.AddRange(sqlParameterList.ToArray());
 
-                        sqlconn.Open();
-                        reader = sqlCmd.ExecuteReader();
-                        DataTable sQLServerTable = new DataTable();
-                        sQLServerTable.Load(reader);
-                        sqlconn.Close();
-                        sqlconn.Dispose();
-                        return sQLServerTable;
-                    case (SQLEngine.Oracle):
-                        OracleConnection oracleconn = new OracleConnection(connectionString);
-                        OracleCommand oracleCmd = new OracleCommand(statement);
-                        oracleCmd.Connection = oracleconn;
-                        if (oracleParameterList.Count > 0)
-                            oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
+                    sqlconn.Open();
+                    reader = sqlCmd.ExecuteReader();
+                    DataTable sQLServerTable = new DataTable();
+                    sQLServerTable.Load(reader);
+                    sqlconn.Close();
+                    sqlconn.Dispose();
+                    return sQLServerTable;
+                case (SQLEngine.Oracle):
+                    OracleConnection oracleconn = new OracleConnection(connectionString);
+                    OracleCommand oracleCmd = new OracleCommand(statement);
+                    oracleCmd.Connection = oracleconn;
+                    if (oracleParameterList.Count > 0)
+                        oracleCmd.Parameters.AddRange(oracleParameterList.ToArray());
 
-                        oracleconn.Open();
-                        reader = oracleCmd.ExecuteReader();
-                        DataTable oracleTable = new DataTable();
-                        oracleTable.Load(reader);
-                        oracleconn.Close();
-                        oracleconn.Dispose();
-                        return oracleTable;
-                    case (SQLEngine.MySQL):
-                        MySqlConnection mysqlconn = new MySqlConnection(connectionString);
-                        MySqlCommand mysqlCmd = new MySqlCommand(statement);
-                        mysqlCmd.Connection = mysqlconn;
-                        if (mySqlParameterList.Count > 0)
-                            mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
+                    oracleconn.Open();
+                    reader = oracleCmd.ExecuteReader();
+                    DataTable oracleTable = new DataTable();
+                    oracleTable.Load(reader);
+                    oracleconn.Close();
+                    oracleconn.Dispose();
+                    return oracleTable;
+                case (SQLEngine.MySQL):
+                    MySqlConnection mysqlconn = new MySqlConnection(connectionString);
+                    MySqlCommand mysqlCmd = new MySqlCommand(statement);
+                    mysqlCmd.Connection = mysqlconn;
+                    if (mySqlParameterList.Count > 0)
+                        mysqlCmd.Parameters.AddRange(mySqlParameterList.ToArray());
 
-                        mysqlconn.Open();
-                        reader = mysqlCmd.ExecuteReader();
-                        DataTable mySQLTable = new DataTable();
-                        mySQLTable.Load(reader);
-                        mysqlconn.Close();
-                        mysqlconn.Dispose();
-                        return mySQLTable;
-                    case (SQLEngine.Other):
-                        OdbcConnection odbcconn = new OdbcConnection(connectionString);
-                        OdbcCommand odbcCmd = new OdbcCommand(statement);
-                        odbcCmd.Connection = odbcconn;
-                        if (odbcParameterList.Count > 0)
-                            odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
+                    mysqlconn.Open();
+                    reader = mysqlCmd.ExecuteReader();
+                    DataTable mySQLTable = new DataTable();
+                    mySQLTable.Load(reader);
+                    mysqlconn.Close();
+                    mysqlconn.Dispose();
+                    return mySQLTable;
+                case (SQLEngine.Other):
+                    OdbcConnection odbcconn = new OdbcConnection(connectionString);
+                    OdbcCommand odbcCmd = new OdbcCommand(statement);
+                    odbcCmd.Connection = odbcconn;
+                    if (odbcParameterList.Count > 0)
+                        odbcCmd.Parameters.AddRange(odbcParameterList.ToArray());
 
-                        odbcconn.Open();
-                        reader = odbcCmd.ExecuteReader();
-                        DataTable otherTable = new DataTable();
-                        otherTable.Load(reader);
-                        odbcconn.Close();
-                        odbcconn.Dispose();
-                        return otherTable;
-                    default:
-                        clearParameterList();
-                        return null;
-                }
-            }
-            finally
-            {
-                clearParameterList();
+                    odbcconn.Open();
+                    reader = odbcCmd.ExecuteReader();
+                    DataTable otherTable = new DataTable();
+                    otherTable.Load(reader);
+                    odbcconn.Close();
+                    odbcconn.Dispose();
+                    return otherTable;
+                default:
+                    clearParameterList();
+                    return null;
             }
         }
         
@@ -1679,65 +1672,58 @@ namespace TorlaVelDAL
             IDataReader reader;
             IDbConnection conn;
             IDbCommand cmd;
-            try
+            switch (engine)
             {
-                switch (engine)
-                {
-                    case (SQLEngine.MSAccess):
-                        conn = new OleDbConnection(connectionString);
-                        cmd = new OleDbCommand(statement); ;
-                        cmd.Connection = conn;
-                        conn.Open();
-                        reader = cmd.ExecuteReader();
-                        dataList = DataReaderMapToList<T>(reader, engine); 
-                        conn.Close();
-                        conn.Dispose();
-                        break;
-                    case (SQLEngine.MSSQLServer):
-                        conn = new SqlConnection(connectionString);
-                        cmd = new SqlCommand(statement);
-                        cmd.Connection = conn;
-                        conn.Open();
-                        reader = cmd.ExecuteReader();
-                        dataList = DataReaderMapToList<T>(reader, engine);                    
-                        conn.Close();
-                        conn.Dispose();
-                        break;
-                    case (SQLEngine.Oracle):
-                        conn = new OracleConnection(connectionString);
-                        cmd = new OracleCommand(statement);
-                        cmd.Connection = conn;
-                        conn.Open();
-                        reader = cmd.ExecuteReader();
-                        dataList = DataReaderMapToList<T>(reader, engine);
-                        conn.Close();
-                        conn.Dispose();
-                        break;
-                    case (SQLEngine.MySQL):
-                        conn = new MySqlConnection(connectionString);
-                        cmd = new MySqlCommand(statement);
-                        cmd.Connection = conn;
-                        conn.Open();
-                        reader = cmd.ExecuteReader();
-                        dataList = DataReaderMapToList<T>(reader, engine);
-                        conn.Close();
-                        conn.Dispose();
-                        break;
-                    case (SQLEngine.Other):
-                        conn = new OdbcConnection(connectionString);
-                        cmd = new OdbcCommand(statement);
-                        cmd.Connection = conn;
-                        conn.Open();
-                        reader = cmd.ExecuteReader();
-                        dataList = DataReaderMapToList<T>(reader, engine);
-                        conn.Close();
-                        conn.Dispose();
-                        break;
-                }
-            }
-            finally
-            {
-                clearParameterList();
+                case (SQLEngine.MSAccess):
+                    conn = new OleDbConnection(connectionString);
+                    cmd = new OleDbCommand(statement); ;
+                    cmd.Connection = conn;
+                    conn.Open();
+                    reader = cmd.ExecuteReader();
+                    dataList = DataReaderMapToList<T>(reader, engine); 
+                    conn.Close();
+                    conn.Dispose();
+                    break;
+                case (SQLEngine.MSSQLServer):
+                    conn = new SqlConnection(connectionString);
+                    cmd = new SqlCommand(statement);
+                    cmd.Connection = conn;
+                    conn.Open();
+                    reader = cmd.ExecuteReader();
+                    dataList = DataReaderMapToList<T>(reader, engine);                    
+                    conn.Close();
+                    conn.Dispose();
+                    break;
+                case (SQLEngine.Oracle):
+                    conn = new OracleConnection(connectionString);
+                    cmd = new OracleCommand(statement);
+                    cmd.Connection = conn;
+                    conn.Open();
+                    reader = cmd.ExecuteReader();
+                    dataList = DataReaderMapToList<T>(reader, engine);
+                    conn.Close();
+                    conn.Dispose();
+                    break;
+                case (SQLEngine.MySQL):
+                    conn = new MySqlConnection(connectionString);
+                    cmd = new MySqlCommand(statement);
+                    cmd.Connection = conn;
+                    conn.Open();
+                    reader = cmd.ExecuteReader();
+                    dataList = DataReaderMapToList<T>(reader, engine);
+                    conn.Close();
+                    conn.Dispose();
+                    break;
+                case (SQLEngine.Other):
+                    conn = new OdbcConnection(connectionString);
+                    cmd = new OdbcCommand(statement);
+                    cmd.Connection = conn;
+                    conn.Open();
+                    reader = cmd.ExecuteReader();
+                    dataList = DataReaderMapToList<T>(reader, engine);
+                    conn.Close();
+                    conn.Dispose();
+                    break;
             }
 
             return dataList;
