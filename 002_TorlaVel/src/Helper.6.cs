@@ -17,8 +17,9 @@ namespace TorlaVel
 	public static partial class Helper
 	{
 		/// <summary>
-		/// Closes open visits that have a card in three passes over badge reads since the oldest open
-		/// check-in: exit doors, drop boxes, then entrance doors with paired reads. Returns the rows
+		/// Closes open visits that have a card, at an entrance with a door machine, in three passes over
+		/// badge reads since the oldest open check-in: exit doors, drop boxes, then entrance doors with
+		/// paired reads. Returns the rows
 		/// from the last pass it reached, or an empty list when there are no open visits.
 		/// </summary>
 		public static List<Attendance> SyncedAttendance()
@@ -45,10 +46,8 @@ namespace TorlaVel
 					// external user id, so only the visitor's own badge closes the visit.
 					openVisits = (from aa in attendances
 								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
-								  join le in entrances on aa.EntranceId equals le.EntranceId into ple
-								  from dle in ple.DefaultIfEmpty()
-								  join lemd in machines on dle.EntranceId equals lemd.EntranceId into plemd
-								  from dlemd in plemd.DefaultIfEmpty()
+								  join dle in entrances on aa.EntranceId equals dle.EntranceId
+								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
 								  join cd in alldata on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
 								  where dlemd.IsDropBox == false && dlemd.IsEntrance == false
 								  select new Attendance
@@ -84,13 +83,11 @@ namespace TorlaVel
 					openVisits.Clear();
 
 					// Drop-box pass: the join leaves out the badge number, so any read at the drop
-					// box of the visit's entrance closes every open visit there.
+					// box of the visit's entrance closes every open visit with a card there.
 					openVisits = (from aa in attendances
 								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
-								  join le in entrances on aa.EntranceId equals le.EntranceId into ple
-								  from dle in ple.DefaultIfEmpty()
-								  join lemd in machines on dle.EntranceId equals lemd.EntranceId into plemd
-								  from dlemd in plemd.DefaultIfEmpty()
+								  join dle in entrances on aa.EntranceId equals dle.EntranceId
+								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
 								  join cd in alldata on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name }
 								  where dlemd.IsDropBox == true && dlemd.IsEntrance == false
 								  select new Attendance
@@ -141,10 +138,8 @@ namespace TorlaVel
 									   }).ToList();
 					openVisits = (from aa in attendances
 								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
-								  join le in entrances on aa.EntranceId equals le.EntranceId into ple
-								  from dle in ple.DefaultIfEmpty()
-								  join lemd in machines on dle.EntranceId equals lemd.EntranceId into plemd
-								  from dlemd in plemd.DefaultIfEmpty()
+								  join dle in entrances on aa.EntranceId equals dle.EntranceId
+								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
 								  join cd in dbl_id on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
 								  where dlemd.IsDropBox == false && dlemd.IsEntrance == true
 								  select new Attendance

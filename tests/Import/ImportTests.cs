@@ -132,21 +132,23 @@ namespace TorlaVel.Tests.Import
         [Fact]
         public void SyncedAttendanceTakesTheVisitsWithPairedReadsAtTheirEntranceDoor()
         {
-            db.Execute(@"INSERT INTO Entrance (EntranceName, IsRemoved) VALUES ('Main', 0);
+            db.Execute(@"INSERT INTO Entrance (EntranceName, IsRemoved) VALUES ('Main', 0), ('Side', 0);
                 INSERT INTO EntranceMachineDoor (EntranceId, MachineAlias, door_name, IsEntrance, IsDropBox) VALUES (1, 'M1', 'Door 1', 1, 0);
-                INSERT INTO Visitor (FirstName) VALUES ('Vic'), ('Ivo'), ('Noa');
-                INSERT INTO CardCode (CardCodeValue, extUserId) VALUES ('V001', '104'), ('V002', '107');
+                INSERT INTO Visitor (FirstName) VALUES ('Vic'), ('Ivo'), ('Noa'), ('Sid');
+                INSERT INTO CardCode (CardCodeValue, extUserId) VALUES ('V001', '104'), ('V002', '107'), ('V003', '101');
                 INSERT INTO Attendance (VisitorId, CardCodeId, EntranceId, CheckInDateKey, CheckInDateTime) VALUES
-                (1, 1, 1, 202405020800, '2024-05-02 08:00'), (2, 2, 1, 202405020900, '2024-05-02 09:00'), (3, NULL, 1, 202405020830, '2024-05-02 08:30');");
+                (1, 1, 1, 202405020800, '2024-05-02 08:00'), (2, 2, 1, 202405020900, '2024-05-02 09:00'), (3, NULL, 1, 202405020830, '2024-05-02 08:30'),
+                (4, 3, 2, 202405020810, '2024-05-02 08:10');");
             // Vic in and out at the entrance door; Ivo in only, his earlier read comes before the oldest open
-            // visit; Noa has no card and stays open.
+            // visit; Noa has no card and Sid came in at an entrance with no door machine: both stay open.
             attendance.Execute(@"INSERT INTO Machines (ID, MachineNumber, MachineAlias) VALUES (1, 1, 'M1');
                 INSERT INTO acc_monitor_log (id, device_id, device_name, event_point_name) VALUES (1, 1, 'M1', 'Door 1'), (2, 1, 'M1', 'Door 1'), (3, 1, 'M1', 'Door 1'), (4, 1, 'M1', 'Door 1');
                 INSERT INTO CHECKINOUT (LOGID, USERID, CHECKTIME, CHECKTYPE) VALUES
                 (1, 4, '2024-05-02 08:05', 'I'), (2, 4, '2024-05-02 10:30', 'O'), (3, 7, '2024-05-02 09:05', 'I'), (4, 7, '2024-05-02 07:00', 'I');");
 
             // The exit-door and drop-box passes read getCheckinOutDoorList, whose SQL Server join MariaDB
-            // doesn't run; the entrance pass is the one returned.
+            // doesn't run; the entrance pass is the one returned. Closing needs the WPF language texts, so
+            // the rows it is handed are the ones checked.
             Attendance closed = Assert.Single(SyncedAttendance());
             Assert.Equal((1, new DateTime(2024, 5, 2, 10, 30, 0), 202405021030L), (closed.AttendanceId, closed.CheckOutDateTime.Value, closed.CheckOutDateKey));
         }
