@@ -19,8 +19,8 @@ namespace TorlaVel
 		/// <summary>
 		/// Closes open visits that have a card, at an entrance with a door machine, in three passes over
 		/// badge reads since the oldest open check-in: exit doors, drop boxes, then entrance doors with
-		/// paired reads. Returns the rows
-		/// from the last pass it reached, or an empty list when there are no open visits.
+		/// paired reads. Returns the rows from the last pass it reached, or an empty list when there are
+		/// no open visits.
 		/// </summary>
 		public static List<Attendance> SyncedAttendance()
 		{
