@@ -96,9 +96,9 @@ namespace TorlaVel {
             }
 
             byte[] bytes = stream.ToArray();
-            // The bytes become a string through the system code page, so the receiver must convert
-            // back with the same encoding.
-            return base64_byte + Encoding.Default.GetString(bytes);
+            // Each byte becomes the one char of the same value (Latin-1), so the receiver gets the
+            // bytes back unchanged by converting with the same encoding.
+            return base64_byte + Encoding.GetEncoding(28591).GetString(bytes);
         }
 
         /// <summary>

@@ -129,6 +129,24 @@ namespace TorlaVel.Tests.Visits
         }
 
         [Fact]
+        public void TicketLogoKeepsEveryByteOfItsBitImageCommands()
+        {
+            // The logo's fixed path, a 1 x 1 black bitmap: 570 dots wide, every dot printed (0xFF).
+            const string logoFile = "C:\\bitmap.bmp";
+            var bmp = new byte[58];
+            Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
+            foreach (var (at, value) in new[] { (2, 58), (10, 54), (14, 40), (18, 1), (22, 1), (26, 1), (28, 24), (34, 4) })
+                BitConverter.GetBytes(value).CopyTo(bmp, at);
+            File.WriteAllBytes(logoFile, bmp);
+            try
+            {
+                byte[] logo = Encoding.GetEncoding(28591).GetBytes(new PrintText("", null).GetLogo());
+                Assert.Equal(new byte[] { 0x1B, (byte)'@', 0x1B, (byte)'3', 24, 0x1B, (byte)'*', 33, 570 % 256, 570 / 256, 0xFF, 0xFF, 0xFF }, logo.Take(13));
+            }
+            finally { File.Delete(logoFile); }
+        }
+
+        [Fact]
         public void VisitsAreClosedByVisitorAtOnceOrAtTheChosenTimeWithTheBlacklistNote()
         {
             var luz = new Visitor { FirstName = "Luz", LastName = "Gil" };
