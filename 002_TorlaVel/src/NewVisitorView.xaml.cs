@@ -195,7 +195,8 @@ namespace TorlaVel
 			searchVisitorWindow.ShowDialog();
             ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
             // The result is taken only when the search produced a visitor. The photo is replaced
-            // only if that visitor has one; otherwise the current photo is kept.
+            // only if that visitor has one; otherwise a new snapshot is kept, and the photo of the
+            // visitor before, which SelectedVisitor has dropped, gives way to the default image.
             if (((searchVisitorWindow.DataContext as SearchVisitorViewModel)).visitor != null)
 			{
 				(this.DataContext as NewVisitorViewModel).SelectedVisitor = (searchVisitorWindow.DataContext as SearchVisitorViewModel).SelectedVisitor;
@@ -206,6 +207,8 @@ namespace TorlaVel
 
 					(this.DataContext as NewVisitorViewModel).ByteImage = (searchVisitorWindow.DataContext as SearchVisitorViewModel).SelectedVisitor.PhotoImage;
 				}
+				else if ((this.DataContext as NewVisitorViewModel).ByteImage == null)
+					SetDefaultImage();
 			}
 		}
 

@@ -752,6 +752,10 @@ namespace TorlaVel.NewVisitor
             {
                 if (object.Equals(selectedVisitor, value))
                     return;
+                // Photo bytes that are none, or still those of the visitor left, are no new
+                // snapshot, so they follow the visitor now chosen.
+                if (ByteImage == null || (selectedVisitor != null && ByteImage == selectedVisitor.PhotoImage))
+                    ByteImage = value?.PhotoImage;
                 selectedVisitor = value;
                 OnPropertyChanged("SelectedVisitor");
 
@@ -987,9 +991,10 @@ namespace TorlaVel.NewVisitor
                     {
                         executionSucceed = Helper.InsertVisitor(ref newVisitor);
                         // Goes through the setter, which reloads the form fields and photo from
-                        // the new visitor and marks it as selected. The setter runs even if
-                        // InsertVisitor failed, and the flag below then stops the save.
-                        SelectedVisitor = this.NewVisitor;
+                        // the new visitor and marks it as selected. A visitor that failed to
+                        // insert is not selected, so the next save creates it again.
+                        if (executionSucceed)
+                            SelectedVisitor = this.NewVisitor;
                     }
                 }
 
@@ -1090,13 +1095,13 @@ namespace TorlaVel.NewVisitor
         }
 
         /// <summary>
-        /// Prints only when the printer parameter exists and is flagged as displayed. The argument
-        /// is ignored.
+        /// Prints only when the printer parameter exists and is flagged as displayed, and a visit
+        /// has been saved. The argument is ignored.
         /// </summary>
         public void printLastAttendance(object obj)
         {
             SystemParameter ip = Helper.GetPrinterIP ();
-            if (ip != null && ip.IsDisplayed)
+            if (ip != null && ip.IsDisplayed && lastAttendance != null)
             {
                 CardCode cardCode = Helper.getCardCode (lastAttendance);
                 Entrance entrance = Helper.getEntrance (lastAttendance);
