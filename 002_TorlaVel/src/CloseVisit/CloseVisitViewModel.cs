@@ -33,7 +33,7 @@ namespace TorlaVel.CloseVisit {
         private CardCode selectedCardCode;
         /// <summary>
         /// True until SelectedDateTime is changed; InitViewModel, run each time the page is opened,
-        /// sets it back to true with the current time shown.
+        /// and each close at a chosen time set it back to true with the current time shown.
         /// </summary>
         public bool isDateTimeNow = true;
 
@@ -186,6 +186,8 @@ namespace TorlaVel.CloseVisit {
                 else {
                     res = Helper.CloseVisit(SelectedVisitor, SelectedCardCode, SelectedDateTime, SelectedEntrance, IsBlackListed, 0, false);
                     if (res) UpdateComboBoxPostVisitClosure();
+                    // The chosen time served this close; the next one is at the current time again.
+                    if (res) { SelectedDateTime = DateTime.Now; isDateTimeNow = true; }
                 }
                 if (res)
                     MessageBox.Show(Language.getString("closedVisitCloseVisit"));
@@ -203,8 +205,12 @@ namespace TorlaVel.CloseVisit {
             // superseded, because updateCardCodeList(null) reloads the full unavailable list.
             if (SelectedCardCode != null)
                 cb_CloseVisitManually_Cardcode.Remove(SelectedCardCode);
-            if (SelectedVisitor != null)
-                cb_CloseVisitManually_Name.Remove(SelectedVisitor);
+            // The two visitor lists hold their own instances, so the visitor goes from each by id.
+            if (SelectedVisitor != null) {
+                int visitorId = SelectedVisitor.VisitorId;
+                cb_CloseVisitManually_Name.Remove(cb_CloseVisitManually_Name.FirstOrDefault(t => t.VisitorId == visitorId));
+                cb_CloseVisitManually_DocNumber.Remove(cb_CloseVisitManually_DocNumber.FirstOrDefault(t => t.VisitorId == visitorId));
+            }
 
             updateCardCodeList(null);
         }
