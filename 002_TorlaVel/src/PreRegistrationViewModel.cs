@@ -91,10 +91,10 @@ namespace TorlaVel
             if (!string.IsNullOrEmpty(validateMessage)) MessageBox.Show(validateMessage);
             else
             {
-                insertOrUpdateRecords();
-                // Add closes the window after saving even when some rows failed; Update keeps it
-                // open.
-                CancelAction();
+                // Add closes the window once every row is saved; a failed row keeps it open, and
+                // Update keeps it open either way.
+                if (insertOrUpdateRecords())
+                    CancelAction();
             }
         }
         public ICommand UpdateCommand
@@ -129,14 +129,14 @@ namespace TorlaVel
 
             return sbAlert;
         }
-        private void insertOrUpdateRecords()
+        private bool insertOrUpdateRecords()
         {
             PreRegistration pr = new PreRegistration();
             int count = 0;
             foreach (PreRegistration preRegistration in dg_PreRegistration)
             {
                 // Positive ids are updates and zero means new; negative ids are neither saved nor
-                // counted, which keeps the success message from showing.
+                // counted, so the save reports them as failed.
                 if (preRegistration.PreRegistrationId > 0)
                 {
                     if (Helper.UpdatePreRegistration(preRegistration))
@@ -156,8 +156,10 @@ namespace TorlaVel
                     }
                 }
             }
-            // Success is shown only when every row saved; a partial failure shows no message.
+            // Success is shown only when every row saved; otherwise the failure is.
             if (count == dg_PreRegistration.Count) MessageBox.Show(Language.getString("modifiedSuccesful"));
+            else MessageBox.Show(Language.getString("multiModifiedError"));
+            return count == dg_PreRegistration.Count;
         }
         public ICommand CancelCommand
         {

@@ -384,13 +384,12 @@ namespace TorlaVel
 
         /// <summary>
         /// The visitor is written back only when the barred flag differs from the stored value. A
-        /// comment changed on its own is not saved. With no visitor selected, the flag is compared
-        /// against a new Visitor's default.
+        /// comment changed on its own is not saved. With no visitor selected, nothing is written.
         /// </summary>
         public void Accept(object obj)
         {
             Visitor preVisitor = SelectedVisitor;
-            if (IsBlackListedChecked != (SelectedVisitor ?? new Visitor()).IsBlackListed)
+            if (preVisitor != null && IsBlackListedChecked != (SelectedVisitor ?? new Visitor()).IsBlackListed)
             {
                 preVisitor.Comments = Comment;
                 preVisitor.IsBlackListed = IsBlackListedChecked;

@@ -53,6 +53,8 @@ namespace TorlaVel
                 System.Drawing.Image img = (Bitmap)eventArgs.Frame.Clone();
                 MemoryStream ms = new MemoryStream();
                 img.Save(ms, ImageFormat.Bmp);
+                // The clone's pixels now live in the stream; its GDI+ bitmap is released at once.
+                img.Dispose();
                 ms.Seek(0, SeekOrigin.Begin);
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
