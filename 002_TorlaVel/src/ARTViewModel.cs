@@ -114,7 +114,10 @@ namespace TorlaVel
                         IsExpired = a.CompareTo(DateTime.Now.Date)<0 ? Visibility.Visible : Visibility.Hidden;
                     }
                     else
+                    {
                         IsEnabledDate = true;
+                        IsExpired = Visibility.Hidden;
+                    }
                 }
             }
         }
@@ -297,7 +300,7 @@ namespace TorlaVel
 
                 selectedDateTo = value;
                 OnPropertyChanged("SelectedDateTo");
-                DateToString = selectedDateTo.ToString("dd/MM/yyyy");
+                DateToString = selectedDateTo.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                 // With no certificate selected, the default ToDate is DateTime.MinValue, which is
                 // never after today, so the banner hides.
                 DateTime a = (selectedInsuranceCoverage ?? new InsuranceCoverage()).ToDate;
@@ -362,7 +365,7 @@ namespace TorlaVel
                 OnPropertyChanged("SelectedDateFrom");
                 // Formatting the string triggers its parse, which sets the same value back, and
                 // the guard on that value stops the round trip.
-                DateFromString = selectedDateFrom.ToString("dd/MM/yyyy");
+                DateFromString = selectedDateFrom.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
             }
         }
 

@@ -218,7 +218,7 @@ namespace TorlaVel
             else if (string.IsNullOrEmpty(CodeTorlaVel))
                 MessageBox.Show(Language.getString("cardCodeInvalidThirdPartySync"));
             else if (int.Parse(SelectedNumTo) + 1 - int.Parse(SelectedNumFrom) < cb_ThirdPartyUserInfo.Where(t => t.IsChecked).Count())
-                MessageBox.Show(string.Format(Language.getString("incoherentRangeThirdPartySync"), (int.Parse(SelectedNumTo) - int.Parse(SelectedNumFrom)).ToString(), cb_ThirdPartyUserInfo.Where(t => t.IsChecked).Count().ToString()));
+                MessageBox.Show(string.Format(Language.getString("incoherentRangeThirdPartySync"), (int.Parse(SelectedNumTo) + 1 - int.Parse(SelectedNumFrom)).ToString(), cb_ThirdPartyUserInfo.Where(t => t.IsChecked).Count().ToString()));
             else
             {
                 string code = string.IsNullOrEmpty(CodeTorlaVel) ? CodeSource : CodeTorlaVel;

@@ -161,6 +161,7 @@ public partial class ReportsView : System.Windows.Controls.UserControl {
             // Rendering happens before the save dialog opens, so a render failure is reported
             // before any file is chosen, and a cancelled dialog discards the bytes.
             byte[] bytes = localReportViewer.LocalReport.Render(reportType, null, out mimeType, out encoding, out extension, out streams, out warnings);
+            localReportViewer.Dispose();
             
             System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
             dialog.Filter = saveFileType;
