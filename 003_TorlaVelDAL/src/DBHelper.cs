@@ -50,10 +50,9 @@ namespace TorlaVelDAL
             }
 
             //validate engine
-            if ((string.IsNullOrEmpty(this.engine.ToString()) && !string.IsNullOrEmpty(engine.ToString())) ||
-                (!string.IsNullOrEmpty(this.engine.ToString()) && string.IsNullOrEmpty(engine.ToString())))
+            if (Enum.IsDefined(typeof(SQLEngine), engine))
             {
-                this.connectionString = connectionString;
+                this.engine = engine;
                 engineValue = 2;
             }
             else

@@ -31,6 +31,15 @@ namespace TorlaVel.Tests.DAL
         private static Entrance NewEntrance(string name) => new Entrance { EntranceName = name, Language = "en" };
 
         [Fact]
+        public void InitializeConnectionTakesTheConnectionAndTheEngine()
+        {
+            var helper = new DBHelper(SQLEngine.MySQL, db.ConnectionString);
+
+            Assert.Equal(0, helper.InitializeConnection(db.ConnectionString, SQLEngine.MySQL));
+            Assert.Equal(SQLEngine.MySQL, helper.engine);
+        }
+
+        [Fact]
         public void InsertRecordWritesEachRowAndHandsBackItsNewId()
         {
             var photo = new byte[] { 0, 39, 128, 255, 10 };
