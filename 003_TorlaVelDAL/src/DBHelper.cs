@@ -425,7 +425,7 @@ namespace TorlaVelDAL
                     break;
                 case (SQLEngine.Oracle):
                     returnValue =
-                        string.Format("TO_DATE('{0}', 'yyyy-mm-ddHH24:mi')", value);
+                        string.Format("TO_DATE('{0}', 'yyyy-mm-dd HH24:mi:ss')", value);
                     break;
                 case (SQLEngine.MySQL):
                     returnValue =
