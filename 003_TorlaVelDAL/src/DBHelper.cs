@@ -442,8 +442,9 @@ namespace TorlaVelDAL
 
         private string setDBValue(object v, Type prop, SQLEngine engine, string fieldName)
         {
-            if (prop.Name.ToLower() == "int" || prop.Name.ToLower() == "int16" || prop.Name.ToLower() == "int32")
-                return setDBValue((int?)v,engine, fieldName);
+            prop = Nullable.GetUnderlyingType(prop) ?? prop;
+            if (prop.Name.ToLower() == "int" || prop.Name.ToLower() == "int16" || prop.Name.ToLower() == "int32" || prop.IsEnum)
+                return setDBValue(v == null ? null : (int?)Convert.ToInt32(v), engine, fieldName);
             else if (prop.Name.ToLower() == "int64")
                 return setDBValue((long?)v, engine, fieldName);
             else if (prop.Name.ToLower() == "string")
@@ -457,7 +458,19 @@ namespace TorlaVelDAL
             else if (prop.Name.ToLower().Contains("nullable"))
                 return "NULL";
             else
-                return "";
+                return setDBValue(v, engine, fieldName);
+        }
+
+        private static string setDBValue(object value, SQLEngine engine, string fieldName)
+        {
+            if (value != null)
+            {
+                string parameterName = "@" + fieldName;
+                addToParameterList(value, engine, parameterName);
+                return ifNull(parameterName, "NULL");
+            }
+            else
+                return "NULL";
         }
 
         private static string setDBValue(string value, SQLEngine engine, string fieldName)
@@ -1116,6 +1129,28 @@ namespace TorlaVelDAL
                     OdbcParameter odbcParam = new OdbcParameter(parameterName, OdbcType.VarChar, value.Length);
                     odbcParam.Value = value;
                     odbcParameterList.Add(odbcParam);
+                    break;
+            }
+        }
+
+        public static void addToParameterList(object value, SQLEngine engine, string parameterName)
+        {
+            switch (engine)
+            {
+                case (SQLEngine.MSAccess):
+                    oleDBParameterList.Add(new OleDbParameter(parameterName, value));
+                    break;
+                case (SQLEngine.MSSQLServer):
+                    sqlParameterList.Add(new SqlParameter(parameterName, value));
+                    break;
+                case (SQLEngine.MySQL):
+                    mySqlParameterList.Add(new MySqlParameter(parameterName, value));
+                    break;
+                case (SQLEngine.Oracle):
+                    oracleParameterList.Add(new OracleParameter(parameterName, value));
+                    break;
+                case (SQLEngine.Other):
+                    odbcParameterList.Add(new OdbcParameter(parameterName, value));
                     break;
             }
         }

@@ -30,6 +30,17 @@ namespace TorlaVel.Tests.DAL
 
         private static Entrance NewEntrance(string name) => new Entrance { EntranceName = name, Language = "en" };
 
+        public class Tariff
+        {
+            public int TariffId { get; set; }
+            public int? Floor { get; set; }
+            public bool? IsPaid { get; set; }
+            public short Door { get; set; }
+            public decimal Fee { get; set; }
+            public double Rate { get; set; }
+            public DayOfWeek Day { get; set; }
+        }
+
         [Fact]
         public void InitializeConnectionTakesTheConnectionAndTheEngine()
         {
@@ -37,6 +48,17 @@ namespace TorlaVel.Tests.DAL
 
             Assert.Equal(0, helper.InitializeConnection(db.ConnectionString, SQLEngine.MySQL));
             Assert.Equal(SQLEngine.MySQL, helper.engine);
+        }
+
+        [Fact]
+        public void InsertRecordWritesNullableShortDecimalDoubleAndEnumValues()
+        {
+            db.Execute("CREATE TABLE Tariff (TariffId INT AUTO_INCREMENT PRIMARY KEY, Floor INT, IsPaid BOOLEAN, Door SMALLINT, Fee DECIMAL(10,2), Rate DOUBLE, Day INT)");
+            Insert(new Tariff { Floor = 3, IsPaid = true, Door = 2, Fee = 12.5m, Rate = 0.25, Day = DayOfWeek.Friday });
+
+            var reader = new DBHelper(db.ConnectionString, SQLEngine.MySQL, db.ConnectionString, SQLEngine.MySQL);
+            var row = reader.customQuery("Tariff", new List<string> { "Floor", "IsPaid", "Door", "Fee", "Rate", "Day" }, new List<WhereObject>()).Rows[0];
+            Assert.Equal(new object[] { 3, true, (short)2, 12.5m, 0.25, 5 }, row.ItemArray);
         }
 
         [Fact]
