@@ -227,11 +227,12 @@ namespace TorlaVelDAL
         {
             string errorMessage = string.Empty;
             string statement = string.Empty;
+            int id;
 
             statement = getStatement<T>(dbObject, DDLOperation.Insert, true, engine);
-            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString);
+            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString, getStatementIdentity(typeof(T).Name, engine), out id);
             if (string.IsNullOrEmpty(errorMessage))
-                errorMessage = getScopeIdentity<T>(ref dbObject);
+                errorMessage = getScopeIdentity<T>(ref dbObject, id);
 
             return errorMessage;
         }
@@ -242,7 +243,7 @@ namespace TorlaVelDAL
             string statement = string.Empty;
 
             statement = getStatement<T>(dbObject, DDLOperation.Update, true, engine);
-            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString);
+            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString, null, out _);
             return errorMessage;
         }
 
@@ -252,7 +253,7 @@ namespace TorlaVelDAL
             string statement = string.Empty;
 
             statement = getStatement<T>(dbObject, DDLOperation.Delete, true, engine);
-            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString);
+            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString, null, out _);
             return errorMessage;
         }
 
@@ -726,6 +727,16 @@ namespace TorlaVelDAL
                 statement = statement + " FROM DUAL";
 
             return statement.ToString();
+        }
+
+        private static string getStatementIdentity(string tableName, SQLEngine engine)
+        {
+            // the id the insert made, read on the insert's own connection; for Oracle and other engines, the highest id
+            if (engine == SQLEngine.MySQL)
+                return "SELECT LAST_INSERT_ID()";
+            if (engine == SQLEngine.MSSQLServer || engine == SQLEngine.MSAccess)
+                return "SELECT @@IDENTITY";
+            return "SELECT MAX(" + tableName + "id) FROM [" + tableName + "]";
         }
 
         private string getStatementSelect<T>(T dbObject, bool isOneRecord, string filter)
@@ -1204,22 +1215,11 @@ namespace TorlaVelDAL
             return list;
         }
 
-        private string getScopeIdentity<T>(ref T dbObject)
+        private string getScopeIdentity<T>(ref T dbObject, int id)
         {
             Type MyType = typeof(T);
             string tableName = MyType.Name;
-            string sql = "SELECT MAX(" + tableName + "id) FROM [" + tableName + "]";
             string errorMessage = string.Empty;
-            int id = 0;
-
-            try
-            {
-                id = getScalarCommandAll(sql, engine, connectionString);
-            }
-            catch (Exception ex)
-            {
-                errorMessage = ex.Message;
-            }
 
             foreach (PropertyInfo Prop in MyType.GetProperties())
             {
@@ -1763,9 +1763,10 @@ namespace TorlaVelDAL
             return dataList;
         }
 
-        private static string ddlCommandAll<T>(string statement, string tableName, SQLEngine engine, string connectionString)
+        private static string ddlCommandAll<T>(string statement, string tableName, SQLEngine engine, string connectionString, string identityStatement, out int identity)
         {
             string errorMessage = string.Empty;  
+            identity = 0;
             try
             {
                 switch (engine)
@@ -1780,6 +1781,8 @@ namespace TorlaVelDAL
 
                             oledbconn.Open();
                             oledbCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new OleDbCommand(identityStatement, oledbconn).ExecuteScalar());
                         }
                         oledbconn.Close();
                         oledbconn.Dispose();
@@ -1794,6 +1797,8 @@ namespace TorlaVelDAL
 
                             sqlconn.Open();
                             sqlCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new SqlCommand(identityStatement, sqlconn).ExecuteScalar());
                         }
                         sqlconn.Close();
                         sqlconn.Dispose();
@@ -1808,6 +1813,8 @@ namespace TorlaVelDAL
 
                             oracleconn.Open();
                             oracleCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new OracleCommand(identityStatement, oracleconn).ExecuteScalar());
                         }
                         oracleconn.Close();
                         oracleconn.Dispose();
@@ -1822,6 +1829,8 @@ namespace TorlaVelDAL
 
                             mysqlconn.Open();
                             mysqlCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new MySqlCommand(identityStatement, mysqlconn).ExecuteScalar());
                         }                        
                         mysqlconn.Close();
                         mysqlconn.Dispose();
@@ -1836,6 +1845,8 @@ namespace TorlaVelDAL
 
                             odbcconn.Open();
                             odbcCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new OdbcCommand(identityStatement, odbcconn).ExecuteScalar());
                         }
                         odbcconn.Close();
                         odbcconn.Dispose();
