@@ -50,10 +50,9 @@ namespace TorlaVelDAL
             }
 
             //validate engine
-            if ((string.IsNullOrEmpty(this.engine.ToString()) && !string.IsNullOrEmpty(engine.ToString())) ||
-                (!string.IsNullOrEmpty(this.engine.ToString()) && string.IsNullOrEmpty(engine.ToString())))
+            if (Enum.IsDefined(typeof(SQLEngine), engine))
             {
-                this.connectionString = connectionString;
+                this.engine = engine;
                 engineValue = 2;
             }
             else
@@ -228,11 +227,12 @@ namespace TorlaVelDAL
         {
             string errorMessage = string.Empty;
             string statement = string.Empty;
+            int id;
 
             statement = getStatement<T>(dbObject, DDLOperation.Insert, true, engine);
-            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString);
+            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString, getStatementIdentity(typeof(T).Name, engine), out id);
             if (string.IsNullOrEmpty(errorMessage))
-                errorMessage = getScopeIdentity<T>(ref dbObject);
+                errorMessage = getScopeIdentity<T>(ref dbObject, id);
 
             return errorMessage;
         }
@@ -243,7 +243,7 @@ namespace TorlaVelDAL
             string statement = string.Empty;
 
             statement = getStatement<T>(dbObject, DDLOperation.Update, true, engine);
-            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString);
+            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString, null, out _);
             return errorMessage;
         }
 
@@ -253,7 +253,7 @@ namespace TorlaVelDAL
             string statement = string.Empty;
 
             statement = getStatement<T>(dbObject, DDLOperation.Delete, true, engine);
-            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString);
+            errorMessage = ddlCommandAll<T>(statement, typeof(T).Name, engine, connectionString, null, out _);
             return errorMessage;
         }
 
@@ -426,7 +426,7 @@ namespace TorlaVelDAL
                     break;
                 case (SQLEngine.Oracle):
                     returnValue =
-                        string.Format("TO_DATE('{0}', 'yyyy-mm-ddHH24:mi')", value);
+                        string.Format("TO_DATE('{0}', 'yyyy-mm-dd HH24:mi:ss')", value);
                     break;
                 case (SQLEngine.MySQL):
                     returnValue =
@@ -443,8 +443,9 @@ namespace TorlaVelDAL
 
         private string setDBValue(object v, Type prop, SQLEngine engine, string fieldName)
         {
-            if (prop.Name.ToLower() == "int" || prop.Name.ToLower() == "int16" || prop.Name.ToLower() == "int32")
-                return setDBValue((int?)v,engine, fieldName);
+            prop = Nullable.GetUnderlyingType(prop) ?? prop;
+            if (prop.Name.ToLower() == "int" || prop.Name.ToLower() == "int16" || prop.Name.ToLower() == "int32" || prop.IsEnum)
+                return setDBValue(v == null ? null : (int?)Convert.ToInt32(v), engine, fieldName);
             else if (prop.Name.ToLower() == "int64")
                 return setDBValue((long?)v, engine, fieldName);
             else if (prop.Name.ToLower() == "string")
@@ -458,7 +459,19 @@ namespace TorlaVelDAL
             else if (prop.Name.ToLower().Contains("nullable"))
                 return "NULL";
             else
-                return "";
+                return setDBValue(v, engine, fieldName);
+        }
+
+        private static string setDBValue(object value, SQLEngine engine, string fieldName)
+        {
+            if (value != null)
+            {
+                string parameterName = "@" + fieldName;
+                addToParameterList(value, engine, parameterName);
+                return ifNull(parameterName, "NULL");
+            }
+            else
+                return "NULL";
         }
 
         private static string setDBValue(string value, SQLEngine engine, string fieldName)
@@ -714,6 +727,16 @@ namespace TorlaVelDAL
                 statement = statement + " FROM DUAL";
 
             return statement.ToString();
+        }
+
+        private static string getStatementIdentity(string tableName, SQLEngine engine)
+        {
+            // the id the insert made, read on the insert's own connection; for Oracle and other engines, the highest id
+            if (engine == SQLEngine.MySQL)
+                return "SELECT LAST_INSERT_ID()";
+            if (engine == SQLEngine.MSSQLServer || engine == SQLEngine.MSAccess)
+                return "SELECT @@IDENTITY";
+            return "SELECT MAX(" + tableName + "id) FROM [" + tableName + "]";
         }
 
         private string getStatementSelect<T>(T dbObject, bool isOneRecord, string filter)
@@ -1121,6 +1144,28 @@ namespace TorlaVelDAL
             }
         }
 
+        public static void addToParameterList(object value, SQLEngine engine, string parameterName)
+        {
+            switch (engine)
+            {
+                case (SQLEngine.MSAccess):
+                    oleDBParameterList.Add(new OleDbParameter(parameterName, value));
+                    break;
+                case (SQLEngine.MSSQLServer):
+                    sqlParameterList.Add(new SqlParameter(parameterName, value));
+                    break;
+                case (SQLEngine.MySQL):
+                    mySqlParameterList.Add(new MySqlParameter(parameterName, value));
+                    break;
+                case (SQLEngine.Oracle):
+                    oracleParameterList.Add(new OracleParameter(parameterName, value));
+                    break;
+                case (SQLEngine.Other):
+                    odbcParameterList.Add(new OdbcParameter(parameterName, value));
+                    break;
+            }
+        }
+
         public static void cleanParameterList(SQLEngine engine)
         {
             switch (engine)
@@ -1170,22 +1215,11 @@ namespace TorlaVelDAL
             return list;
         }
 
-        private string getScopeIdentity<T>(ref T dbObject)
+        private string getScopeIdentity<T>(ref T dbObject, int id)
         {
             Type MyType = typeof(T);
             string tableName = MyType.Name;
-            string sql = "SELECT MAX(" + tableName + "id) FROM [" + tableName + "]";
             string errorMessage = string.Empty;
-            int id = 0;
-
-            try
-            {
-                id = getScalarCommandAll(sql, engine, connectionString);
-            }
-            catch (Exception ex)
-            {
-                errorMessage = ex.Message;
-            }
 
             foreach (PropertyInfo Prop in MyType.GetProperties())
             {
@@ -1729,9 +1763,10 @@ namespace TorlaVelDAL
             return dataList;
         }
 
-        private static string ddlCommandAll<T>(string statement, string tableName, SQLEngine engine, string connectionString)
+        private static string ddlCommandAll<T>(string statement, string tableName, SQLEngine engine, string connectionString, string identityStatement, out int identity)
         {
             string errorMessage = string.Empty;  
+            identity = 0;
             try
             {
                 switch (engine)
@@ -1746,6 +1781,8 @@ namespace TorlaVelDAL
 
                             oledbconn.Open();
                             oledbCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new OleDbCommand(identityStatement, oledbconn).ExecuteScalar());
                         }
                         oledbconn.Close();
                         oledbconn.Dispose();
@@ -1760,6 +1797,8 @@ namespace TorlaVelDAL
 
                             sqlconn.Open();
                             sqlCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new SqlCommand(identityStatement, sqlconn).ExecuteScalar());
                         }
                         sqlconn.Close();
                         sqlconn.Dispose();
@@ -1774,6 +1813,8 @@ namespace TorlaVelDAL
 
                             oracleconn.Open();
                             oracleCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new OracleCommand(identityStatement, oracleconn).ExecuteScalar());
                         }
                         oracleconn.Close();
                         oracleconn.Dispose();
@@ -1788,6 +1829,8 @@ namespace TorlaVelDAL
 
                             mysqlconn.Open();
                             mysqlCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new MySqlCommand(identityStatement, mysqlconn).ExecuteScalar());
                         }                        
                         mysqlconn.Close();
                         mysqlconn.Dispose();
@@ -1802,6 +1845,8 @@ namespace TorlaVelDAL
 
                             odbcconn.Open();
                             odbcCmd.ExecuteNonQuery();
+                            if (identityStatement != null)
+                                identity = Convert.ToInt32(new OdbcCommand(identityStatement, odbcconn).ExecuteScalar());
                         }
                         odbcconn.Close();
                         odbcconn.Dispose();
