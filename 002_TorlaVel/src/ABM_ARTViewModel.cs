@@ -39,7 +39,7 @@ namespace TorlaVel
                 if (Equals(selectedART, value))
                     return;
                 selectedART = value;
-                ExtDescription = selectedART.ArtDescription;
+                ExtDescription = selectedART?.ArtDescription;
                 OnPropertyChanged("SelectedART");
             }
         }

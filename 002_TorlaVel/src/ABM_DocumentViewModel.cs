@@ -38,7 +38,7 @@ namespace TorlaVel
                 if (Equals(selectedDocType, value))
                     return;
                 selectedDocType = value;
-                ExtDescription = selectedDocType.DocDescription;
+                ExtDescription = selectedDocType?.DocDescription;
                 OnPropertyChanged("SelectedDocType");
             }
         }

@@ -179,7 +179,7 @@ namespace TorlaVel
             {
                 if (Equals(selectedUser, value)) return;
                 selectedUser = value;
-                selectedUser.IsChecked = !selectedUser.IsChecked;
+                if (selectedUser != null) selectedUser.IsChecked = !selectedUser.IsChecked;
                 // Accept needs at least one checked user and a chosen role.
                 IsButtonEnabled = (cb_ABMUser_UserDetail.Where(t => t.IsChecked == true).Any()) && (SelectedRole != null);
                 OnPropertyChanged("SelectedUser");

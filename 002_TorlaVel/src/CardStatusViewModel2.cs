@@ -66,7 +66,7 @@ namespace TorlaVel
             {
                 if (Equals(selectedCardDetail, value)) return;
                 selectedCardDetail = value;
-                selectedCardDetail.IsChecked = !selectedCardDetail.IsChecked;
+                if (selectedCardDetail != null) selectedCardDetail.IsChecked = !selectedCardDetail.IsChecked;
                 // Accept needs at least one checked card and a target status.
                 IsButtonEnabled = (cb_CardStatus.Where(t => t.IsChecked == true).Any()) && (SelectedCardStatus != null);
                 OnPropertyChanged("SelectedCardDetail");
@@ -165,8 +165,8 @@ namespace TorlaVel
         }
         public void updateCollection(List<CardCode> newCardList)
         {
-            // Relabels every checked row, not only the cards in the saved list.
-            var newCodes = cb_CardStatus.Where(t => t.IsChecked == true);
+            // Relabels only the rows of the cards in the saved list.
+            var newCodes = cb_CardStatus.Where(t => newCardList.Contains(t.cardCode));
             foreach (var item in newCodes)
             {
                 item.cardStatus = SelectedCardStatus;
