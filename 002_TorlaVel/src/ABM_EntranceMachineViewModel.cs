@@ -196,6 +196,7 @@ namespace TorlaVel
                 cb_EntranceDoorDetail.Where(t => t.IsChecked && (t.machineDoor == null || t.machineDoor.ToString() != SelectedMachineDoor.ToString()))
                     .ToList();
             EntranceMachineDoor emd = new EntranceMachineDoor();
+            List<Helper.EntranceDoorDetail> savedList = new List<Helper.EntranceDoorDetail>();
             // Entrance ids with an active attendance; these rows are left untouched so a running
             // visit keeps its door.
             List<int> atts = Helper.getActiveAttendanceList().Select(t => t.EntranceId).Distinct().ToList();
@@ -230,25 +231,23 @@ namespace TorlaVel
                     emd.IsDropBox = entranceDoorDetail.IsDropBox;
                     emd.IsEntrance = entranceDoorDetail.IsEntrance;
                 }
-                Helper.InsertOrUpdateEntranceMachine(ref emd);
+                if (Helper.InsertOrUpdateEntranceMachine(ref emd)) savedList.Add(entranceDoorDetail);
             }
-            // The count includes rows skipped for active visits or failed inserts, so success is
-            // reported whenever anything was checked.
-            if (lisEntDetail.Count > 0)
+            // Only the rows whose link was written count; rows skipped for active visits or failed
+            // inserts keep their door.
+            if (savedList.Count > 0)
             {
-                updateCollection();
+                updateCollection(savedList);
                 System.Windows.MessageBox.Show(Language.getString("successEntranceMachine"));
             }
             else System.Windows.MessageBox.Show(Language.getString("noChangesEntranceMachine"));
         }
         /// <summary>
-        /// Must run with the same filter as SaveRecord and before any row changes, otherwise rows
-        /// already moved would be excluded; skipped rows are still shown as linked here.
+        /// Shows the selected door on the rows whose link SaveRecord wrote.
         /// </summary>
-        public void updateCollection()
+        public void updateCollection(List<Helper.EntranceDoorDetail> savedList)
         {
-            foreach (Helper.EntranceDoorDetail enD in
-                cb_EntranceDoorDetail.Where(t => t.IsChecked && (t.machineDoor == null || t.machineDoor.ToString() != SelectedMachineDoor.ToString())).ToList())
+            foreach (Helper.EntranceDoorDetail enD in savedList)
             {
                 MachineDoor mdD = new MachineDoor();
                 mdD.MachineAlias = SelectedMachineDoor.MachineAlias;
@@ -270,10 +269,11 @@ namespace TorlaVel
 
         public void DeleteRecord()
         {
-            // Unlike save, every checked row counts, even those with no link or an active visit.
+            // Only the links deleted count; rows with no link or an active visit are passed over.
             var lisEntDetail = cb_EntranceDoorDetail.Where(t => t.IsChecked).ToList();
             List<int> atts = Helper.getActiveAttendanceList().Select(t => t.EntranceId).Distinct().ToList();
             EntranceMachineDoor emd = new EntranceMachineDoor();
+            int deleted = 0;
             foreach (Helper.EntranceDoorDetail entranceDoorDetail in lisEntDetail)
             {
                 // Rows not yet stored have no link, so they are passed over.
@@ -281,8 +281,9 @@ namespace TorlaVel
                 {
                     if (atts.Any(t => t == entranceDoorDetail.entrance.EntranceId)) continue;
                     EntranceMachineDoor enD = Helper.getEntranceMachineDoor(entranceDoorDetail.entrance);
-                    if (Helper.DeleteEntranceMachineDoor(enD))
+                    if (enD != null && Helper.DeleteEntranceMachineDoor(enD))
                     {
+                        deleted++;
                         Helper.EntranceDoorDetail changeEntDetaiDoor =
                     cb_EntranceDoorDetail.FirstOrDefault(t => t.entrance.EntranceId == entranceDoorDetail.entrance.EntranceId);
                         // The grid row is cleared only after the database delete succeeds, keeping
@@ -294,7 +295,7 @@ namespace TorlaVel
                     }
                 }
             }
-            if (lisEntDetail.Count > 0)
+            if (deleted > 0)
             {
                 System.Windows.MessageBox.Show(Language.getString("successEntranceMachine"));
             }

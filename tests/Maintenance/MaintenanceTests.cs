@@ -107,6 +107,28 @@ namespace TorlaVel.Tests.Maintenance
         }
 
         [Fact]
+        public void CardStatusRelabelsOnlyTheSavedCardsAndTakesAClearedSelection()
+        {
+            var available = Insert(new CardStatus { Status = "Available", Language = "en" });
+            Insert(new CardStatus { Status = "Lost", Language = "en" });
+            foreach (var value in new[] { "1001", "1002" })
+                Insert(new CardCode { CardCodeValue = value, extUserId = "", CardStatusId = available.CardStatusId });
+            var vm = new CardStatusViewModel2();
+            vm.SelectedCardStatus = vm.cb_CardStatus_ChangeCardStatus[1];
+            vm.SelectedCardDetail = vm.cb_CardStatus[0];
+            vm.SelectedCardDetail = vm.cb_CardStatus[1];
+            vm.SelectedCardDetail = null;
+            Assert.True(vm.cb_CardStatus.All(t => t.IsChecked) && vm.IsButtonEnabled);
+
+            // Accept: both rows checked, but only the first card's change is saved.
+            CardCode saved = vm.cb_CardStatus[0].cardCode;
+            saved.CardStatusId = vm.SelectedCardStatus.CardStatusId;
+            Assert.True(UpdateCardCode(new[] { saved }.ToList()));
+            vm.updateCollection(new[] { saved }.ToList());
+            Assert.Equal(new[] { "Lost", "Available" }, vm.cb_CardStatus.Select(t => t.Status));
+        }
+
+        [Fact]
         public void CardStatusIsLookedUpInTheCurrentLanguageAndCardSavesFailWithoutTheDatabase()
         {
             Insert(new CardStatus { Status = "Available", Language = "spa" });
@@ -183,13 +205,13 @@ namespace TorlaVel.Tests.Maintenance
                 Assert.True(vm.IsButtonEnabled);
                 foreach (var row in vm.cb_EntranceDoorDetail) row.IsChecked = true;
 
-                // SaveRecord: one link a checked row, then the rows show the door.
+                // SaveRecord: one link a checked row, then the rows written show the door.
                 foreach (var row in vm.cb_EntranceDoorDetail.Where(t => t.IsChecked))
                 {
                     var link = new EntranceMachineDoor { EntranceId = row.entrance.EntranceId, MachineAlias = vm.SelectedMachineDoor.MachineAlias, door_name = vm.SelectedMachineDoor.door_name, IsEntrance = true };
                     Assert.True(InsertOrUpdateEntranceMachine(ref link));
                 }
-                vm.updateCollection();
+                vm.updateCollection(vm.cb_EntranceDoorDetail.Where(t => t.IsChecked).ToList());
                 Assert.All(vm.cb_EntranceDoorDetail, t => Assert.Equal("Gate -- Door 1", t.AccessDoor));
 
                 vm = new ABM_EntranceMachineViewModel();
@@ -290,6 +312,9 @@ namespace TorlaVel.Tests.Maintenance
             // UpdateRecord: the selected type's name (the box shows it) and the edited description.
             vm.SelectedDocType = vm.cb_ABMDocument_DocTypeName[0];
             Assert.Equal("Identity card", vm.ExtDescription);
+            vm.SelectedDocType = null;
+            Assert.Null(vm.ExtDescription);
+            vm.SelectedDocType = vm.cb_ABMDocument_DocTypeName[0];
             vm.NewDocType.DocName = vm.SelectedDocType.DocName;
             vm.ExtDescription = "National identity card";
             vm.NewDocType.DocTypeId = vm.SelectedDocType.DocTypeId;

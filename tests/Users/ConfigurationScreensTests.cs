@@ -73,6 +73,9 @@ namespace TorlaVel.Tests.Users
             screen.ExtDescription = "Axa full";
             screen.NewART.ArtDescription = screen.ExtDescription;
             Assert.True(UpdateART(screen.NewART));
+            // A name typed in the box that no entry has clears the selection and the description.
+            screen.SelectedART = null;
+            Assert.Null(screen.ExtDescription);
             // DeleteRecord: the selected entry.
             Assert.True(DeleteART(screen.cb_AMBART_ARTCombobox[1]));
 
@@ -127,10 +130,15 @@ namespace TorlaVel.Tests.Users
         }
 
         [Fact]
-        public void CustomFieldsWriteNothingUnchangedStoreAnEmptyValueAsASpaceAndShowAMissingOneEmpty()
+        public void CustomFieldsWriteNothingUnchangedStoreAnEmptyValueAsASpaceAndShowAMissingOneEmptyTillSaved()
         {
             var empty = new CustomizableFieldsViewModel();
             Assert.Equal((null, false), (empty.CF_Visitor_1, empty.IsChecked_Visitor_1));
+            // Save hands the screen's parameter of the missing field over; a value makes its row.
+            var missing = (SystemParameter)typeof(CustomizableFieldsViewModel).GetField("sysParam_Visitor_1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(empty);
+            Assert.False(empty.SaveSystemParameter(ref missing, "Company", true, out string result));
+            Assert.Equal(("", "Company", true), (result, GetCustomField("Visitor", 1).ParameterValue, GetCustomField("Visitor", 1).IsDisplayed));
+            db.Execute("DELETE FROM SystemParameter WHERE ParameterGroup = 'CF'");
 
             SeedCustomFields();
             var vm = new CustomizableFieldsViewModel();
@@ -323,8 +331,9 @@ namespace TorlaVel.Tests.Users
             vm.SelectedRole = roles[0];
             Assert.False(vm.IsButtonEnabled);
 
-            // Picking a row checks it.
+            // Picking a row checks it; clearing the grid's selection leaves the checks.
             vm.SelectedUser = vm.cb_ABMUser_UserDetail[1];
+            vm.SelectedUser = null;
             Assert.Equal(new[] { false, true }, vm.cb_ABMUser_UserDetail.Select(t => t.IsChecked));
             Assert.True(vm.IsButtonEnabled);
             vm.updateCollection();
