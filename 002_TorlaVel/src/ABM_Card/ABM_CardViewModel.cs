@@ -190,8 +190,8 @@ namespace TorlaVel.ABM_Card
         }
 
         /// <summary>
-        /// Applies the edited card value and external user id to the selected card. First and last
-        /// name take part in the change check but are not copied back.
+        /// Applies the edited card value, external user id and first and last name to the selected
+        /// card.
         /// </summary>
         public void UpdateCard()
         {
@@ -207,6 +207,8 @@ namespace TorlaVel.ABM_Card
                         // the in-memory card still holds the new values.
                         SelectedCardCode.CardCodeValue = CardCodeValue;
                         SelectedCardCode.extUserId = ExtUserId;
+                        SelectedCardCode.FirstName = ExtFirstName;
+                        SelectedCardCode.LastName = ExtLastName;
 
                         if (!Helper.UpdateCardCode(SelectedCardCode))
                             MessageBox.Show(Language.getString("modifiedError"));
@@ -254,9 +256,10 @@ namespace TorlaVel.ABM_Card
                 OnPropertyChanged("SelectedCardCode");
                 if (SelectedCardCode != null)
                 {
-                    // Matching is by badge number against the stored external id, so a card with
-                    // no link clears the name and id fields through SelectedUserInfo.
+                    // Matching is by badge number against the stored external id; a card whose
+                    // user is not in the list shows its own stored id and names.
                     SelectedUserInfo = cb_UserInfo.FirstOrDefault(t => t.BadgeNumber == SelectedCardCode.extUserId);
+                    if (SelectedUserInfo == null) { ExtUserId = SelectedCardCode.extUserId; ExtFirstName = SelectedCardCode.FirstName; ExtLastName = SelectedCardCode.LastName; }
                     SelectedCardStatus = cb_ABMCards_CardStatusContent.FirstOrDefault(t => t.CardStatusId == selectedCardCode.CardStatusId) 
                         ?? Helper.getCardStatus(Language.getString("cardStatusUnavailable"));
                     IsEnabledUpdate = true;

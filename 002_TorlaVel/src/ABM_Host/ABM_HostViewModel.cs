@@ -184,12 +184,10 @@ namespace TorlaVel.ABM_Host {
                     NewCompany = string.Empty;
                     Floor = string.Empty;
                     Image = setDefaultImage();
+                    ByteImage = null;
                     updateCustomFields(true);
                     CanExecuteAdd = true;
                     CanExecuteUpdate = !CanExecuteAdd;
-                    // This shows on every change to null, including a failed search, which has
-                    // already shown the same message in SearchHost.
-                    MessageBox.Show(Language.getString("searchfailABMHost"));
                 }
 
             }
@@ -349,6 +347,7 @@ namespace TorlaVel.ABM_Host {
                 else {
                     MessageBox.Show(Language.getString("modifiedSuccesful"));
                     CleanHost();
+                    SelectedHost = null;
                 }
             }
         }
