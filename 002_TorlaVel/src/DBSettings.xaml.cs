@@ -201,6 +201,7 @@ namespace TorlaVel
                 if (Equals(isCheckedVisibleThirdParty, value)) return;
 
                 isCheckedVisibleThirdParty = value;
+                EnableOkButton();
 
                 OnPropertyChanged("IsCheckedVisibleThirdParty");
             }
@@ -354,7 +355,7 @@ namespace TorlaVel
                 // save error after the switch was already stored.
                 try
                 {
-                    Helper.SetThirdPartySW("ZKAccess", IsCheckedVisibleThirdParty);
+                    if (!Helper.SetThirdPartySW("ZKAccess", IsCheckedVisibleThirdParty)) { MessageBox.Show(Language.getString("settingSavedError")); return; }
                     ((ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel)).IsEnableThirdParty = IsCheckedVisibleThirdParty;
                     if (!IsCheckedVisibleThirdParty) StopAutoSync(); else StartAutoSync();
 

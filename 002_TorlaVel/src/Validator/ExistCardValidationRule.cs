@@ -35,12 +35,12 @@ namespace TorlaVel.Validator
             {
                 if (int.TryParse(strCardNumber, out int cardnumber))
                 {
-                    validate = false;
+                    // A number passes only while no stored card has it.
+                    validate = Helper.getCardCode(strCardNumber) == null;
                 }
                 else validate = false;
 
-                // Any non-empty text fails, whether it parses as an int or not, because both
-                // branches leave validate false.
+                // Text that is not a whole number fails.
                 if (!validate) result = new ValidationResult(false, ErrorMessage);
             }
             return result;
