@@ -518,11 +518,11 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update SystemParameter with SystemParameterId = " + systemParameter.SystemParameterId + ". Error: ", ex);
+                action = ex.Message;
             }
 
             // The helper returns an empty string on success, so an empty action means true. If the
-            // call throws, action keeps its starting empty value, so this also returns true after
-            // a logged failure.
+            // call throws, action holds the exception's message, so this returns false.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -539,9 +539,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert SystemParameter with SystemParameterId = " + systemParameter.SystemParameterId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // As with updates, empty means success, and an exception leaves action empty as well.
+            // As with updates, empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -573,9 +574,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update VisitReason with VisitReasonId = " + visitReason.VisitReasonId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -592,11 +594,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete VisitReason with VisitReasonId = " + visitReason.VisitReasonId + ". Error: ", ex);
+                action = ex.Message;
             }
             
 
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -613,11 +616,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update Visitor with VisitorId = " + visitor.VisitorId + ". Error: ", ex);
+                action = ex.Message;
             }
             
 
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -678,9 +682,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert Role with RoleId = " + role.RoleId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -700,9 +705,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update Role with RoleId = " + role.RoleId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -719,9 +725,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete Role with RoleId = " + role.RoleId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -738,11 +745,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert PreRegistration with PreRegistrationId = " + preregistration.PreRegistrationId + ". Error: ", ex);
+                action = ex.Message;
             }
 
             
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -759,11 +767,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update PreRegistration with PreRegistrationId = " + preregistration.PreRegistrationId + ". Error: ", ex);
+                action = ex.Message;
             }
 
             
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 

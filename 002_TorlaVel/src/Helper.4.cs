@@ -164,6 +164,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete Visitor with VisitorId = " + visitor.VisitorId.ToString() + ". Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;
@@ -186,6 +187,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert AttendanceData with AttendanceDataId = " + attendanceData.AttendanceDataId.ToString() + ". Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;
@@ -208,14 +210,15 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert Attendance with AttendanceId = " + attendance.AttendanceId.ToString() + ". Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;
         }
 
         /// <summary>
-        /// Branch precedence: a visitor closes all of that visitor's attendances; with no visitor,
-        /// a card and no attendanceId closes every attendance that is read back; otherwise a
+        /// Branch precedence: a visitor closes that visitor's open attendances; with no visitor,
+        /// a card and no attendanceId closes the card's open attendances; otherwise a
         /// positive attendanceId closes just that one. Each closed attendance gets the same
         /// check-out time, key and leaving entrance.
         /// </summary>
@@ -300,9 +303,11 @@ namespace TorlaVel
                     attendance.LeavingEntranceId = SelectedEntrance.EntranceId;
                     attendance.CheckOutDateTime = checkOutTime;
                     attendance.CheckOutDateKey = checkOutDateKey;
-                    // Only the last update's message survives in ErrorMessage, and it does not
-                    // change Result.
+                    // A failed update turns Result false; the other visits are still closed.
                     ErrorMessage = dbHelper.updateRecord(attendance);
+
+                    if (!String.IsNullOrEmpty(ErrorMessage))
+                        Result = false;
                 }
 
                 log.Info("Close Visit Success");
@@ -523,6 +528,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert Insurance Coverage Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;
@@ -566,6 +572,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert ART Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;
@@ -588,6 +595,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert ART Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;
@@ -607,6 +615,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete ART Error: ", ex);
+                ErrorMessage = ex.Message;
             }
 
             return String.IsNullOrEmpty(ErrorMessage) ? true : false;

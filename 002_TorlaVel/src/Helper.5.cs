@@ -35,10 +35,11 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Login ZKUser Error: ",e);
+                inserID = e.Message;
             }
 
-            // The result is true exactly when no id string came back from the insert, and that
-            // includes the path where the insert threw and inserID kept its empty initial value.
+            // The result is true exactly when no message came back from the insert; an exception
+            // leaves its message in inserID.
             return string.IsNullOrEmpty(inserID);
         }
 
@@ -55,6 +56,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Update ZKUser Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -73,6 +75,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert Card Code Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -92,6 +95,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Update Card Code Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -157,6 +161,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert Entrance Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -176,6 +181,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Delete Card Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -197,6 +203,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert Entrance Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -215,6 +222,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert ZKUser Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -233,6 +241,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Update ZKUser Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -266,6 +275,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Delete ZKUser Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);

@@ -67,6 +67,7 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete entrance Machine Door Error: ", ex);
+                status = ex.Message;
             }
 
 
@@ -348,11 +349,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert ZKUser Error", ex);
+                status = ex.Message;
             }
 
-            // Success means the data layer returned an empty status. If an exception is thrown
-            // before a status is set, status stays empty and this also returns true. The same
-            // holds in DeleteEntranceMachineDoor.
+            // Success means the data layer returned an empty status. An exception, such as a
+            // failed read of the stored mappings, leaves its message in status, so this returns
+            // false. The same holds in DeleteEntranceMachineDoor.
             return string.IsNullOrEmpty(status);
 
 

@@ -184,6 +184,14 @@ namespace TorlaVel.Tests.Core
         }
 
         [Fact]
+        public void EntranceMachineIsNotSavedWhenItsStoredMappingsCannotBeRead()
+        {
+            UseMissingDatabase();
+            var link = new EntranceMachineDoor { EntranceId = 1, MachineAlias = "M1", door_name = "Door 1" };
+            Assert.False(InsertOrUpdateEntranceMachine(ref link));
+        }
+
+        [Fact]
         public void CheckLicenseRefusesAFolderWithoutAValidLicence()
         {
             string folder = Path.Combine(Path.GetTempPath(), "tv_" + Guid.NewGuid().ToString("N"));
