@@ -43,13 +43,14 @@ namespace TorlaVel
 					DateTime oldestDateTime = attendances.Min(t => t.CheckInDateTime);
 					List<CheckinOutDoor> alldata = getCheckinOutDoorList(oldestDateTime);
 					// Exit-door pass: a read must match machine alias, door name and the card's
-					// external user id, so only the visitor's own badge closes the visit.
+					// external user id and come after the visit's check-in, so only the visitor's own
+					// badge closes the visit.
 					openVisits = (from aa in attendances
 								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
 								  join dle in entrances on aa.EntranceId equals dle.EntranceId
 								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
 								  join cd in alldata on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
-								  where dlemd.IsDropBox == false && dlemd.IsEntrance == false
+								  where dlemd.IsDropBox == false && dlemd.IsEntrance == false && cd.CHECKTIME > aa.CheckInDateTime
 								  select new Attendance
 								  {
 									  AttendanceId = aa.AttendanceId,
@@ -82,14 +83,14 @@ namespace TorlaVel
 					}
 					openVisits.Clear();
 
-					// Drop-box pass: the join leaves out the badge number, so any read at the drop
-					// box of the visit's entrance closes every open visit with a card there.
+					// Drop-box pass: as at the exit doors, only the visitor's own badge read at the
+					// drop box of the visit's entrance closes the visit.
 					openVisits = (from aa in attendances
 								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
 								  join dle in entrances on aa.EntranceId equals dle.EntranceId
 								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
-								  join cd in alldata on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name }
-								  where dlemd.IsDropBox == true && dlemd.IsEntrance == false
+								  join cd in alldata on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
+								  where dlemd.IsDropBox == true && dlemd.IsEntrance == false && cd.CHECKTIME > aa.CheckInDateTime
 								  select new Attendance
 								  {
 									  AttendanceId = aa.AttendanceId,
@@ -124,8 +125,8 @@ namespace TorlaVel
 					alldata = getCheckinOutDoorInOutList(oldestDateTime, machines.Where(t => t.IsEntrance == true).ToList());
 
 					// Reads are grouped per machine, door and badge. An even count is taken as
-					// matched in/out pairs, so the visitor has left. An odd count means the
-					// visitor is still inside and is skipped.
+					// matched in/out pairs, so the visitor has left, if the last read comes after the
+					// visit's check-in. An odd count means the visitor is still inside and is skipped.
 					var dbl_id = (from t in alldata
 									   group t by new { t.MachineAlias, t.event_point_name, t.BadgeNumber } into grp
 									   where (grp.Count() % 2) == 0
@@ -141,7 +142,7 @@ namespace TorlaVel
 								  join dle in entrances on aa.EntranceId equals dle.EntranceId
 								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
 								  join cd in dbl_id on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
-								  where dlemd.IsDropBox == false && dlemd.IsEntrance == true
+								  where dlemd.IsDropBox == false && dlemd.IsEntrance == true && cd.CHECKTIME > aa.CheckInDateTime
 								  select new Attendance
 								  {
 									  AttendanceId = aa.AttendanceId,

@@ -110,10 +110,10 @@ namespace TorlaVel
         }
 
         /// <summary>
-        /// Reads check-in events from the third-party database for one user at one door from
-        /// startDateTime on. Each event carries the machine alias and the event point name as
-        /// DoorName. If the query throws, the error is logged and the list stays empty, so callers
-        /// never get null from this method.
+        /// Reads check-in events from the third-party database from startDateTime on, of one user
+        /// and at one door when they are given. Each event carries its user's badge number, the
+        /// machine alias and the event point name. If the query throws, the error is logged and the
+        /// list stays empty, so callers never get null from this method.
         /// </summary>
         public static List<CheckinOutDoor> getCheckinOutDoorList(DateTime startDateTime, int userId = 0, string doorName = "")
         {
@@ -134,6 +134,7 @@ namespace TorlaVel
                 parameter.parameterType = typeof(int);
                 parameter.parameterValue = userId;
                 parameterList.Add(parameter);
+                sqlStatementFilter += " AND c.USERID = @USERID";
             }
 
             if (!string.IsNullOrEmpty(doorName))
@@ -143,6 +144,7 @@ namespace TorlaVel
                 parameter.parameterType = typeof(string);
                 parameter.parameterValue = doorName;
                 parameterList.Add(parameter);
+                doorNameFilter = " AND aml.[event_point_name] = @DoorName";
             }
 
             if (startDateTime != DateTime.MinValue)
@@ -152,18 +154,18 @@ namespace TorlaVel
                 parameter.parameterType = typeof(DateTime);
                 parameter.parameterValue = startDateTime;
                 parameterList.Add(parameter);
+                sqlStatementFilter += " AND c.CHECKTIME >= @StartDateTime";
             }
 
-            string sqlStatement1 = "SELECT	c.USERID, c.CHECKTYPE, c.CHECKTIME, m.MachineAlias, aml.[event_point_name] as DoorName";
+            string sqlStatement1 = "SELECT	c.USERID, u.BadgeNumber, c.CHECKTYPE, c.CHECKTIME, m.MachineAlias, u.CardNo, aml.device_id, aml.[event_point_name]";
             // Machines and acc_monitor_log are joined on the device name with both sides forced to
             // the case-insensitive Latin1_General_CI_AS collation. This lets the comparison run
             // even when the two columns were created with different collations.
-            string sqlStatement2 = "FROM CHECKINOUT c INNER JOIN acc_monitor_log aml ON c.LOGID = aml.id INNER JOIN Machines m ON m.MachineAlias COLLATE Latin1_General_CI_AS = aml.device_name COLLATE Latin1_General_CI_AS";
-            // Every filter row in this WHERE clause names a parameter, and each parameter is added
-            // above only when its argument is set: a userId above zero, a non-empty doorName, or a
-            // startDateTime other than DateTime.MinValue. Keep this clause and those three
-            // conditions in step when adding or removing a filter.
-            string sqlStatement3 = string.Format("WHERE c.USERID = @USERID AND c.CHECKTIME >= @StartDateTime AND aml.[event_point_name] = @DoorName");
+            string sqlStatement2 = "FROM CHECKINOUT c INNER JOIN USERINFO u ON u.USERID = c.USERID INNER JOIN acc_monitor_log aml ON c.LOGID = aml.id INNER JOIN Machines m ON m.MachineAlias COLLATE Latin1_General_CI_AS = aml.device_name COLLATE Latin1_General_CI_AS";
+            // Each filter of this WHERE clause is added above with its parameter, only when its
+            // argument is set: a userId above zero, a non-empty doorName, or a startDateTime other
+            // than DateTime.MinValue.
+            string sqlStatement3 = string.Format("WHERE 1 = 1{0}{1}", sqlStatementFilter, doorNameFilter);
             string sqlStatement4 = string.Empty;
 
             string sqlStatement = string.Format("{0}\r\n {1}\r\n {2}\r\n {3}", sqlStatement1, sqlStatement2, sqlStatement3, sqlStatement4);

@@ -192,6 +192,29 @@ namespace TorlaVel.Tests.Core
         }
 
         [Fact]
+        public void SyncedAttendanceLeavesAVisitWhoseBadgeWasReadOnlyBeforeItsCheckIn()
+        {
+            // Vic's visit, open since 08:00, reaches the reads back to then; Ivo checked in at 09:00
+            // with a badge that an earlier holder took in and out before that.
+            db.Execute(@"INSERT INTO Entrance (EntranceName, IsRemoved) VALUES ('Main', 0);
+                INSERT INTO EntranceMachineDoor (EntranceId, MachineAlias, door_name, IsEntrance, IsDropBox) VALUES (1, 'M1', 'Door 1', 1, 0);
+                INSERT INTO CardCode (CardCodeValue, extUserId) VALUES ('V001', '104'), ('V002', '107');
+                INSERT INTO Attendance (VisitorId, CardCodeId, EntranceId, CheckInDateKey, CheckInDateTime) VALUES
+                (1, 1, 1, 202405020800, '2024-05-02 08:00'), (2, 2, 1, 202405020900, '2024-05-02 09:00');");
+            using (var attendance = new TestDatabase(attendance: true))
+            {
+                Helper.ConnectionStringThirdParty = attendance.ConnectionString;
+                Helper.sqlEngineThirdParty = DBHelper.SQLEngine.MySQL;
+                attendance.Execute(@"INSERT INTO USERINFO (USERID, BadgeNumber) VALUES (7, '107');
+                    INSERT INTO Machines (ID, MachineNumber, MachineAlias) VALUES (1, 1, 'M1');
+                    INSERT INTO acc_monitor_log (id, device_id, device_name, event_point_name) VALUES (1, 1, 'M1', 'Door 1'), (2, 1, 'M1', 'Door 1');
+                    INSERT INTO CHECKINOUT (LOGID, USERID, CHECKTIME, CHECKTYPE) VALUES (1, 7, '2024-05-02 08:05', 'I'), (2, 7, '2024-05-02 08:30', 'O');");
+
+                Assert.Empty(SyncedAttendance());
+            }
+        }
+
+        [Fact]
         public void CheckLicenseRefusesAFolderWithoutAValidLicence()
         {
             string folder = Path.Combine(Path.GetTempPath(), "tv_" + Guid.NewGuid().ToString("N"));
