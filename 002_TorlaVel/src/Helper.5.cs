@@ -308,7 +308,8 @@ namespace TorlaVel
 
         /// <summary>
         /// Looks up one person in the linked time-attendance USERINFO table by its numeric USERID
-        /// and maps the name fields onto a new, unsaved CardCode.
+        /// and maps the name fields onto a new, unsaved CardCode; null when the read fails or no
+        /// person has that USERID.
         /// </summary>
         public static CardCode getThirdPartyUser(int externalId)
         {
@@ -338,6 +339,9 @@ namespace TorlaVel
                 log.Fatal("Get External Card User  Error", e);
                 table = null;
             }
+
+            if (table == null || table.Rows.Count == 0)
+                return null;
 
             // Only the first returned row is used; USERID is expected to identify a single person.
             cardCode.extUserId = externalId.ToString();

@@ -89,11 +89,10 @@ namespace TorlaVel
                      select new AttendanceDay
                      {
                          // Each name lookup runs twice over the full list per record. A missing
-                         // host or visitor gives a null from FirstOrDefault and throws, failing
-                         // the whole list.
+                         // host or visitor leaves its name parts empty.
                          attendance = t,
-                         HostName = hostlist.FirstOrDefault(x => x.HostId == t.HostId).FirstName + " " + hostlist.FirstOrDefault(x => x.HostId == t.HostId).LastName,
-                         VisitorName = visitorlist.FirstOrDefault(y => y.VisitorId == t.VisitorId).FirstName + " " + visitorlist.FirstOrDefault(y => y.VisitorId == t.VisitorId).LastName,
+                         HostName = hostlist.FirstOrDefault(x => x.HostId == t.HostId)?.FirstName + " " + hostlist.FirstOrDefault(x => x.HostId == t.HostId)?.LastName,
+                         VisitorName = visitorlist.FirstOrDefault(y => y.VisitorId == t.VisitorId)?.FirstName + " " + visitorlist.FirstOrDefault(y => y.VisitorId == t.VisitorId)?.LastName,
                          CheckInDateTime = t.CheckInDateTime.ToString("HH:mm") + "hs",
                          CheckOutDateTime = t.CheckOutDateTime == null ? string.Empty : t.CheckOutDateTime.Value.ToString("HH:mm") + "hs",
                          Status = t.CheckOutDateTime == null ? false : true

@@ -196,10 +196,8 @@ namespace TorlaVel
                     case "abm_card":
                     case "importusers":
 
-                        // from is never empty here because of the substitution above, so for these
-                        // pages this comparison succeeds only if the localized "unavailable" name
-                        // is itself empty.
-                        if (from == "" && to == Language.getString("cardStatusAvailable").ToLower())
+                        // A new card, with no status yet, may only be made available.
+                        if (String.IsNullOrEmpty(fromStateStr) && to == Language.getString("cardStatusAvailable").ToLower())
                         {
                             result = true;
                         }

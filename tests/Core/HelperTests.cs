@@ -184,6 +184,30 @@ namespace TorlaVel.Tests.Core
         }
 
         [Fact]
+        public void DayListKeepsTodaysVisitWhoseHostIsGone()
+        {
+            var luz = new Visitor { FirstName = "Luz", LastName = "Gil" };
+            Assert.True(InsertVisitor(ref luz));
+            var visit = new Attendance { VisitorId = luz.VisitorId, HostId = 99, CheckInDateTime = DateTime.Now };
+            Assert.True(InsertAttendance(ref visit));
+
+            Assert.Equal("Luz Gil", Assert.Single(getAttendanceDayList()).VisitorName);
+        }
+
+        [Fact]
+        public void ThirdPartyUserIsNullWhenNoneHasTheIdOrTheReadFails()
+        {
+            using (var attendance = new TestDatabase(attendance: true))
+            {
+                Helper.ConnectionStringThirdParty = attendance.ConnectionString;
+                Helper.sqlEngineThirdParty = DBHelper.SQLEngine.MySQL;
+                Assert.Null(getThirdPartyUser(7));
+            }
+            Helper.ConnectionStringThirdParty = TestDatabase.Server + "Database=tv_missing_database;";
+            Assert.Null(getThirdPartyUser(7));
+        }
+
+        [Fact]
         public void EntranceMachineIsNotSavedWhenItsStoredMappingsCannotBeRead()
         {
             UseMissingDatabase();
