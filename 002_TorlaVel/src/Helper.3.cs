@@ -75,8 +75,7 @@ namespace TorlaVel
             // "Visitor" and 2 give "Visitor_2" in group "CF".
             var parameterName = personType + "_" + number;
 
-            // This call is not wrapped in a try block. If the settings list fails to load, the
-            // exception propagates to the caller.
+            // If the settings list fails to load, no custom field is found.
             var customField = GetSystemParameter("CF", parameterName);
             if (customField == null)
             {
@@ -465,9 +464,8 @@ namespace TorlaVel
                 params_ = null;
             }
             // The newest row wins: with rows for CF/Host_1 at ids 4 and 9, id 9 is returned. No
-            // match gives null. If the list lookup threw, params_ is null here and this line
-            // throws, so callers see that exception rather than a null result.
-            TorlaVelDAL.Entities.SystemParameter result = params_.OrderByDescending(i => i.SystemParameterId).FirstOrDefault();
+            // match, or a failed list lookup, gives null.
+            TorlaVelDAL.Entities.SystemParameter result = params_?.OrderByDescending(i => i.SystemParameterId).FirstOrDefault();
 
             return result;
 

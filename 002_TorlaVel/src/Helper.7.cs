@@ -23,8 +23,8 @@ namespace TorlaVel
     public static partial class Helper
     {
         /// <summary>
-        /// Returns null, not an empty list, when the query fails. getEntranceMachineDoor calls
-        /// FirstOrDefault on this result directly.
+        /// Returns null, not an empty list, when the query fails; getEntranceMachineDoor then
+        /// returns null.
         /// </summary>
         public static List<EntranceMachineDoor> getEntranceMachineList()
         {
@@ -49,7 +49,7 @@ namespace TorlaVel
 
         public static EntranceMachineDoor getEntranceMachineDoor(Entrance entrance)
         {
-            return (getEntranceMachineList().FirstOrDefault(t => t.EntranceId == entrance.EntranceId));
+            return (getEntranceMachineList()?.FirstOrDefault(t => t.EntranceId == entrance.EntranceId));
         }
 
         public static bool DeleteEntranceMachineDoor(EntranceMachineDoor entranceMachineDoor)

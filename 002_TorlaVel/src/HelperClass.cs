@@ -97,14 +97,14 @@ namespace TorlaVel
 
             private String cardCodeValue;
             /// <summary>
-            /// The getter reads _cardCode directly rather than through cardCode, so it throws when
-            /// no code is set; the value written by the setter is never returned.
+            /// The getter reads through cardCode, so a row with no code, or a code with no value,
+            /// gives null; the value written by the setter is never returned.
             /// </summary>
             public String CardCodeValue
             {
                 get
                 {
-                    return _cardCode.CardCodeValue.ToString();
+                    return cardCode.CardCodeValue?.ToString();
                 }
                 set
                 {
