@@ -75,8 +75,7 @@ namespace TorlaVel
             // "Visitor" and 2 give "Visitor_2" in group "CF".
             var parameterName = personType + "_" + number;
 
-            // This call is not wrapped in a try block. If the settings list fails to load, the
-            // exception propagates to the caller.
+            // If the settings list fails to load, no custom field is found.
             var customField = GetSystemParameter("CF", parameterName);
             if (customField == null)
             {
@@ -465,9 +464,8 @@ namespace TorlaVel
                 params_ = null;
             }
             // The newest row wins: with rows for CF/Host_1 at ids 4 and 9, id 9 is returned. No
-            // match gives null. If the list lookup threw, params_ is null here and this line
-            // throws, so callers see that exception rather than a null result.
-            TorlaVelDAL.Entities.SystemParameter result = params_.OrderByDescending(i => i.SystemParameterId).FirstOrDefault();
+            // match, or a failed list lookup, gives null.
+            TorlaVelDAL.Entities.SystemParameter result = params_?.OrderByDescending(i => i.SystemParameterId).FirstOrDefault();
 
             return result;
 
@@ -518,11 +516,11 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update SystemParameter with SystemParameterId = " + systemParameter.SystemParameterId + ". Error: ", ex);
+                action = ex.Message;
             }
 
             // The helper returns an empty string on success, so an empty action means true. If the
-            // call throws, action keeps its starting empty value, so this also returns true after
-            // a logged failure.
+            // call throws, action holds the exception's message, so this returns false.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -539,9 +537,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert SystemParameter with SystemParameterId = " + systemParameter.SystemParameterId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // As with updates, empty means success, and an exception leaves action empty as well.
+            // As with updates, empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -573,9 +572,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update VisitReason with VisitReasonId = " + visitReason.VisitReasonId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -592,11 +592,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete VisitReason with VisitReasonId = " + visitReason.VisitReasonId + ". Error: ", ex);
+                action = ex.Message;
             }
             
 
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -613,11 +614,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update Visitor with VisitorId = " + visitor.VisitorId + ". Error: ", ex);
+                action = ex.Message;
             }
             
 
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -678,9 +680,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert Role with RoleId = " + role.RoleId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -700,9 +703,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update Role with RoleId = " + role.RoleId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -719,9 +723,10 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Delete Role with RoleId = " + role.RoleId + ". Error: ", ex);
+                action = ex.Message;
             }
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -738,11 +743,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Insert PreRegistration with PreRegistrationId = " + preregistration.PreRegistrationId + ". Error: ", ex);
+                action = ex.Message;
             }
 
             
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 
@@ -759,11 +765,12 @@ namespace TorlaVel
             catch (Exception ex)
             {
                 log.Fatal("Update PreRegistration with PreRegistrationId = " + preregistration.PreRegistrationId + ". Error: ", ex);
+                action = ex.Message;
             }
 
             
 
-            // Empty means success, and an exception leaves action empty as well.
+            // Empty means success, and an exception's message means failure.
             return string.IsNullOrEmpty(action) == true ? true : false;
         }
 

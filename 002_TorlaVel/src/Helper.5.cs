@@ -35,10 +35,11 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Login ZKUser Error: ",e);
+                inserID = e.Message;
             }
 
-            // The result is true exactly when no id string came back from the insert, and that
-            // includes the path where the insert threw and inserID kept its empty initial value.
+            // The result is true exactly when no message came back from the insert; an exception
+            // leaves its message in inserID.
             return string.IsNullOrEmpty(inserID);
         }
 
@@ -55,6 +56,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Update ZKUser Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -73,6 +75,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert Card Code Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -92,6 +95,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Update Card Code Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -157,6 +161,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert Entrance Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -176,6 +181,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Delete Card Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -197,6 +203,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert Entrance Error: ", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -215,6 +222,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Insert ZKUser Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -233,6 +241,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Update ZKUser Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -266,6 +275,7 @@ namespace TorlaVel
             catch (Exception e)
             {
                 log.Fatal("Delete ZKUser Error", e);
+                inserID = e.Message;
             }
 
             return string.IsNullOrEmpty(inserID);
@@ -298,7 +308,8 @@ namespace TorlaVel
 
         /// <summary>
         /// Looks up one person in the linked time-attendance USERINFO table by its numeric USERID
-        /// and maps the name fields onto a new, unsaved CardCode.
+        /// and maps the name fields onto a new, unsaved CardCode; null when the read fails or no
+        /// person has that USERID.
         /// </summary>
         public static CardCode getThirdPartyUser(int externalId)
         {
@@ -328,6 +339,9 @@ namespace TorlaVel
                 log.Fatal("Get External Card User  Error", e);
                 table = null;
             }
+
+            if (table == null || table.Rows.Count == 0)
+                return null;
 
             // Only the first returned row is used; USERID is expected to identify a single person.
             cardCode.extUserId = externalId.ToString();
