@@ -36,24 +36,26 @@ namespace TorlaVel
         public CustomizableFieldsViewModel()
         {
             ShowCommand = new DelegateCommand(ShowMethod);
-            sysParam_Visitor_1 = Helper.GetCustomField("Visitor", 1) ?? new SystemParameter { ParameterGroup = "CF", ParameterName = "Visitor_1" };
-            sysParam_Visitor_2 = Helper.GetCustomField("Visitor", 2) ?? new SystemParameter { ParameterGroup = "CF", ParameterName = "Visitor_2" };
-            sysParam_Visitor_3 = Helper.GetCustomField("Visitor", 3) ?? new SystemParameter { ParameterGroup = "CF", ParameterName = "Visitor_3" };
+            SystemParameter CustomField(string personType, int number) =>
+                Helper.GetCustomField(personType, number) ?? new SystemParameter { ParameterGroup = "CF", ParameterName = personType + "_" + number };
+            sysParam_Visitor_1 = CustomField("Visitor", 1);
+            sysParam_Visitor_2 = CustomField("Visitor", 2);
+            sysParam_Visitor_3 = CustomField("Visitor", 3);
             // A missing parameter shows as an empty value with the default display flag, and a
             // value saved for it makes its row.
-            CF_Visitor_1 = (sysParam_Visitor_1 ?? new SystemParameter()).ParameterValue;
-            IsChecked_Visitor_1 = (sysParam_Visitor_1 ?? new SystemParameter()).IsDisplayed;
-            CF_Visitor_2 = (sysParam_Visitor_2 ?? new SystemParameter()).ParameterValue;
-            IsChecked_Visitor_2 = (sysParam_Visitor_2 ?? new SystemParameter()).IsDisplayed;
-            CF_Visitor_3 = (sysParam_Visitor_3 ?? new SystemParameter()).ParameterValue;
-            IsChecked_Visitor_3 = (sysParam_Visitor_3 ?? new SystemParameter()).IsDisplayed;
+            CF_Visitor_1 = sysParam_Visitor_1.ParameterValue;
+            IsChecked_Visitor_1 = sysParam_Visitor_1.IsDisplayed;
+            CF_Visitor_2 = sysParam_Visitor_2.ParameterValue;
+            IsChecked_Visitor_2 = sysParam_Visitor_2.IsDisplayed;
+            CF_Visitor_3 = sysParam_Visitor_3.ParameterValue;
+            IsChecked_Visitor_3 = sysParam_Visitor_3.IsDisplayed;
 
-            sysParam_Host_1 = Helper.GetCustomField("Host", 1) ?? new SystemParameter { ParameterGroup = "CF", ParameterName = "Host_1" };
-            sysParam_Host_2 = Helper.GetCustomField("Host", 2) ?? new SystemParameter { ParameterGroup = "CF", ParameterName = "Host_2" };
-            CF_Host_1 = (sysParam_Host_1 ?? new SystemParameter()).ParameterValue;
-            IsChecked_Host_1 = (sysParam_Host_1 ?? new SystemParameter()).IsDisplayed;
-            CF_Host_2 = (sysParam_Host_2 ?? new SystemParameter()).ParameterValue;
-            IsChecked_Host_2 = (sysParam_Host_2 ?? new SystemParameter()).IsDisplayed;
+            sysParam_Host_1 = CustomField("Host", 1);
+            sysParam_Host_2 = CustomField("Host", 2);
+            CF_Host_1 = sysParam_Host_1.ParameterValue;
+            IsChecked_Host_1 = sysParam_Host_1.IsDisplayed;
+            CF_Host_2 = sysParam_Host_2.ParameterValue;
+            IsChecked_Host_2 = sysParam_Host_2.IsDisplayed;
         }
         private void ShowMethod()
         {

@@ -389,7 +389,7 @@ namespace TorlaVel
         public void Accept(object obj)
         {
             Visitor preVisitor = SelectedVisitor;
-            if (preVisitor != null && IsBlackListedChecked != (SelectedVisitor ?? new Visitor()).IsBlackListed)
+            if (preVisitor != null && IsBlackListedChecked != preVisitor.IsBlackListed)
             {
                 preVisitor.Comments = Comment;
                 preVisitor.IsBlackListed = IsBlackListedChecked;

@@ -456,8 +456,6 @@ namespace TorlaVelDAL
                 return setDBValue((DateTime?)v, engine, fieldName);
             else if (prop.Name.ToLower().Contains("boolean"))
                 return setDBValue((bool?)v, engine, fieldName);
-            else if (prop.Name.ToLower().Contains("nullable"))
-                return "NULL";
             else
                 return setDBValue(v, engine, fieldName);
         }
@@ -1228,68 +1226,6 @@ namespace TorlaVelDAL
             }
 
             return errorMessage;                
-        }
-
-        private static int getScalarCommandAll(string statement, SQLEngine engine, string connectionString)
-        {
-            IDbConnection conn;
-            IDbCommand cmd;
-            int returnValue = 0;
-            switch (engine)
-            {
-                case (SQLEngine.MSAccess):
-                    conn = new OleDbConnection(connectionString);
-                    cmd = new OleDbCommand(statement); ;
-                    cmd.Connection = conn;
-                    conn.Open();
-                    object oo = cmd.ExecuteScalar();
-                    returnValue = Convert.ToInt32(oo);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.MSSQLServer):
-                    conn = new SqlConnection(connectionString);
-                    cmd = new SqlCommand(statement); ;
-                    cmd.Connection = conn;
-                    conn.Open();
-                    object so = cmd.ExecuteScalar();
-                    returnValue = Convert.ToInt32(so);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.Oracle):
-                    conn = new OracleConnection(connectionString);
-                    cmd = new OracleCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    object oro = cmd.ExecuteScalar();
-                    returnValue = Convert.ToInt32(oro);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.MySQL):
-                    conn = new MySqlConnection(connectionString);
-                    cmd = new MySqlCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    object my = cmd.ExecuteScalar();
-                    returnValue = Convert.ToInt32(my);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-                case (SQLEngine.Other):
-                    conn = new OdbcConnection(connectionString);
-                    cmd = new OdbcCommand(statement);
-                    cmd.Connection = conn;
-                    conn.Open();
-                    object odo = cmd.ExecuteScalar();
-                    returnValue = Convert.ToInt32(odo);
-                    conn.Close();
-                    conn.Dispose();
-                    break;
-            }
-
-            return returnValue;
         }
 
         public string testConnection()

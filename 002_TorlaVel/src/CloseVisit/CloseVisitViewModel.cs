@@ -185,9 +185,8 @@ namespace TorlaVel.CloseVisit {
                 }
                 else {
                     res = Helper.CloseVisit(SelectedVisitor, SelectedCardCode, SelectedDateTime, SelectedEntrance, IsBlackListed, 0, false);
-                    if (res) UpdateComboBoxPostVisitClosure();
                     // The chosen time served this close; the next one is at the current time again.
-                    if (res) { SelectedDateTime = DateTime.Now; isDateTimeNow = true; }
+                    if (res) { UpdateComboBoxPostVisitClosure(); SelectedDateTime = DateTime.Now; isDateTimeNow = true; }
                 }
                 if (res)
                     MessageBox.Show(Language.getString("closedVisitCloseVisit"));
