@@ -7,7 +7,7 @@ using System.Globalization;
 namespace ZKLicense
 {
     /// <summary>
-    /// This class extends Licensing.LicenseEntity to incorporate custom license validation
+    /// This class extends LicenseEntity to incorporate custom license validation
     /// </summary>
     public class ZKFileConverterLicense : LicenseEntity
     {
