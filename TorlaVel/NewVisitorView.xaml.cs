@@ -18,7 +18,7 @@ using Image = System.Windows.Controls.Image;
 namespace TorlaVel
 {
 	/// <summary>
-	/// Interaction logic for NewVisitor.xaml
+	/// Interaction logic for NewVisitorView.xaml
 	/// </summary>
 	public partial class NewVisitorView : UserControl
 	{

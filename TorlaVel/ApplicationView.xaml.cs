@@ -12,7 +12,7 @@ using System.Windows.Media.Effects;
 namespace TorlaVel
 {
 	/// <summary>
-	/// Interaction logic for MainMenu.xaml
+	/// Interaction logic for ApplicationView.xaml
 	/// </summary>
 	public partial class ApplicationView : Window
 	{

@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 namespace TorlaVel
 {
     /// <summary>
-    /// Lógica de interacción para ABM_Host.xaml
+    /// Lógica de interacción para ABM_HostView.xaml
     /// </summary>
     public partial class ABM_HostView : UserControl
     {

@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace TorlaVel
 {
     /// <summary>
-    /// Lógica de interacción para ART_Window.xaml
+    /// Lógica de interacción para ARTWindow.xaml
     /// </summary>
     public partial class ARTWindow : Window
     {
