@@ -1256,7 +1256,7 @@ namespace TorlaVelDAL
             {
                 case (SQLEngine.MSAccess):
                     conn = new OleDbConnection(connectionString);
-                    cmd = new OleDbCommand(statement); ;
+                    cmd = new OleDbCommand(statement);
                     cmd.Connection = conn;
                     try
                     {
@@ -1296,7 +1296,7 @@ namespace TorlaVelDAL
                     break;
                 case (SQLEngine.Oracle):
                     conn = new OracleConnection(connectionString);
-                    cmd = new OracleCommand(statement); ;
+                    cmd = new OracleCommand(statement);
                     cmd.Connection = conn;
                     try
                     {
@@ -1316,7 +1316,7 @@ namespace TorlaVelDAL
                     break;
                 case (SQLEngine.MySQL):
                     conn = new MySqlConnection(connectionString);
-                    cmd = new MySqlCommand(statement); ;
+                    cmd = new MySqlCommand(statement);
                     cmd.Connection = conn;
                     try
                     {
@@ -1336,7 +1336,7 @@ namespace TorlaVelDAL
                     break;
                 case (SQLEngine.Other):
                     conn = new OdbcConnection(connectionString);
-                    cmd = new OdbcCommand(statement); ;
+                    cmd = new OdbcCommand(statement);
                     cmd.Connection = conn;
                     try
                     {
@@ -1385,8 +1385,8 @@ namespace TorlaVelDAL
                 switch (engine)
                 {
                     case (SQLEngine.MSAccess):
-                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                        OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString);
+                        OleDbCommand oledbCmd = new OleDbCommand(statement);
                         oledbCmd.Connection = oledbconn;
                         if (oleDBParameterList.Count > 0)
                             oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
@@ -1466,8 +1466,8 @@ namespace TorlaVelDAL
             switch (engine)
             {
                 case (SQLEngine.MSAccess):
-                    OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                    OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                    OleDbConnection oledbconn = new OleDbConnection(connectionString);
+                    OleDbCommand oledbCmd = new OleDbCommand(statement);
                     oledbCmd.Connection = oledbconn;
                     if (oleDBParameterList.Count > 0)
                         oledbCmd.Parameters.AddRange(oleDBParameterList.ToArray());
@@ -1551,8 +1551,8 @@ namespace TorlaVelDAL
                 switch (engine)
                 {
                     case (SQLEngine.MSAccess):
-                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
-                        OleDbCommand oledbCmd = new OleDbCommand(statement); ;
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString);
+                        OleDbCommand oledbCmd = new OleDbCommand(statement);
                         oledbCmd.Connection = oledbconn;
                         if (isSP)
                             oledbCmd.CommandType = CommandType.StoredProcedure;
@@ -1646,7 +1646,7 @@ namespace TorlaVelDAL
             {
                 case (SQLEngine.MSAccess):
                     conn = new OleDbConnection(connectionString);
-                    cmd = new OleDbCommand(statement); ;
+                    cmd = new OleDbCommand(statement);
                     cmd.Connection = conn;
                     conn.Open();
                     reader = cmd.ExecuteReader();
@@ -1708,7 +1708,7 @@ namespace TorlaVelDAL
                 switch (engine)
                 {
                     case (SQLEngine.MSAccess):
-                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString);
                         using (OleDbCommand oledbCmd = new OleDbCommand(statement))
                         {
                             oledbCmd.Connection = oledbconn;
@@ -1808,7 +1808,7 @@ namespace TorlaVelDAL
                 switch (engine)
                 {
                     case (SQLEngine.MSAccess):
-                        OleDbConnection oledbconn = new OleDbConnection(connectionString); ;
+                        OleDbConnection oledbconn = new OleDbConnection(connectionString);
                         using (OleDbCommand oledbCmd = new OleDbCommand(statement))
                         {
                             oledbCmd.Connection = oledbconn;

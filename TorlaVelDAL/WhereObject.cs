@@ -17,7 +17,7 @@ namespace TorlaVelDAL
         {
             this.fieldName = fieldName;
             this.fieldValue = fieldValue;
-            this.fieldType = fieldType; ;
+            this.fieldType = fieldType;
             this.whereOperator = whereOperator;
             this.whereConjunction = whereConjunction;
         }
