@@ -713,7 +713,7 @@ namespace TorlaVelDAL
             statement =
                     "SELECT 1 FROM [ZKUSER]";               
 
-            return statement.ToString();
+            return statement;
         }
 
         private string getStatementTest(SQLEngine engine)
@@ -724,7 +724,7 @@ namespace TorlaVelDAL
             if (engine == SQLEngine.Oracle)
                 statement = statement + " FROM DUAL";
 
-            return statement.ToString();
+            return statement;
         }
 
         private static string getStatementIdentity(string tableName, SQLEngine engine)
@@ -1261,8 +1261,7 @@ namespace TorlaVelDAL
                     try
                     {
                         conn.Open();
-                        object oo = cmd.ExecuteScalar();
-                        i = Convert.ToInt32(oo);
+                        i = Convert.ToInt32(cmd.ExecuteScalar());
                     }
                     catch (Exception e)
                     {
@@ -1281,8 +1280,7 @@ namespace TorlaVelDAL
                     try
                     {
                         conn.Open();
-                        object so = cmd.ExecuteScalar();
-                        i = Convert.ToInt32(so);
+                        i = Convert.ToInt32(cmd.ExecuteScalar());
                     }
                     catch (Exception e)
                     {
@@ -1301,8 +1299,7 @@ namespace TorlaVelDAL
                     try
                     {
                         conn.Open();
-                        object oro = cmd.ExecuteScalar();
-                        i = Convert.ToInt32(oro);
+                        i = Convert.ToInt32(cmd.ExecuteScalar());
                     }
                     catch (Exception e)
                     {
@@ -1321,8 +1318,7 @@ namespace TorlaVelDAL
                     try
                     {
                         conn.Open();
-                        object my = cmd.ExecuteScalar();
-                        i = Convert.ToInt32(my);
+                        i = Convert.ToInt32(cmd.ExecuteScalar());
                     }
                     catch (Exception e)
                     {
@@ -1341,8 +1337,7 @@ namespace TorlaVelDAL
                     try
                     {
                         conn.Open();
-                        object odo = cmd.ExecuteScalar();
-                        i = Convert.ToInt32(odo);
+                        i = Convert.ToInt32(cmd.ExecuteScalar());
                     }
                     catch (Exception e)
                     {
