@@ -197,7 +197,7 @@ namespace TorlaVel
             // The result is taken only when the search produced a visitor. The photo is replaced
             // only if that visitor has one; otherwise a new snapshot is kept, and the photo of the
             // visitor before, which SelectedVisitor has dropped, gives way to the default image.
-            if (((searchVisitorWindow.DataContext as SearchVisitorViewModel)).visitor != null)
+            if ((searchVisitorWindow.DataContext as SearchVisitorViewModel).visitor != null)
 			{
 				(this.DataContext as NewVisitorViewModel).SelectedVisitor = (searchVisitorWindow.DataContext as SearchVisitorViewModel).SelectedVisitor;
 				if ((searchVisitorWindow.DataContext as SearchVisitorViewModel).SelectedVisitor != null && (searchVisitorWindow.DataContext as SearchVisitorViewModel).SelectedVisitor.PhotoImage != null)

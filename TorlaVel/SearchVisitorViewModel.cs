@@ -420,7 +420,7 @@ namespace TorlaVel
         {
             if(SelectedVisitor == null)
             {
-                SelectedVisitorComboBox = new VisitorComboBox { visitor = Helper.getVisitor(FullName, SelectedDoctype, DocNumber, PhoneNumber, SelectedCompany, Comment, IsMale, IsFemale) }; ;
+                SelectedVisitorComboBox = new VisitorComboBox { visitor = Helper.getVisitor(FullName, SelectedDoctype, DocNumber, PhoneNumber, SelectedCompany, Comment, IsMale, IsFemale) };
             }
             
         }
