@@ -41,18 +41,18 @@ namespace TorlaVel {
 
             using (BinaryWriter bw = new BinaryWriter(stream)) {
                 bw.Write((char)0x1B);
-                bw.Write((char)'@');
+                bw.Write('@');
 
                 bw.Write((char)0x1B);
                 // Line spacing of 24 dots matches the band height, so consecutive bands print
                 // without gaps.
-                bw.Write((char)'3');
+                bw.Write('3');
                 bw.Write((byte)24);
 
 
                 while (offset < bitmapData.Height) {
                     bw.Write((char)0x1B);
-                    bw.Write((char)'*');         // bit-image mode
+                    bw.Write('*');         // bit-image mode
                     // In mode 33 every column carries 3 bytes, or 24 vertical dots. The width is
                     // sent as its two lowest bytes, so it must stay below 65536.
                     bw.Write((byte)33);          // 24-dot double-density
@@ -90,7 +90,7 @@ namespace TorlaVel {
 
                 // Restore the line spacing to the default of 30 dots.
                 bw.Write((char)27);
-                bw.Write((char)'3');
+                bw.Write('3');
                 bw.Write((byte)30);
                 bw.Flush();
             }
@@ -112,14 +112,14 @@ namespace TorlaVel {
                 double multiple = 570;
                 // For a 285-pixel-wide image, scale is 2.0 and output is 570 dots wide; each dot
                 // samples the source pixel at (x / scale, y / scale).
-                double scale = (double)(multiple / (double)bitmap.Width);
+                double scale = multiple / bitmap.Width;
                 int Average(Color c) => (int)(c.R * 0.30 + c.G * 0.59 + c.B * 0.11);
                 Color GetPixel(int x, int y) => bitmap.GetPixel((int)(x / scale), (int)(y / scale));
                 int yy = (int)(bitmap.Height * scale);
                 int xx = (int)(bitmap.Width * scale);
                 // Dots are stored row by row, so index equals y * xx + x, the layout GetLogo
                 // reads.
-                int dimensions = xx * (int)(yy);
+                int dimensions = xx * yy;
 
                 var dots = new BitArray(dimensions);
                 for (int y = 0; y < yy; ++y)
