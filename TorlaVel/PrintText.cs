@@ -115,15 +115,15 @@ namespace TorlaVel {
                 double scale = multiple / bitmap.Width;
                 int Average(Color c) => (int)(c.R * 0.30 + c.G * 0.59 + c.B * 0.11);
                 Color GetPixel(int x, int y) => bitmap.GetPixel((int)(x / scale), (int)(y / scale));
-                int yy = (int)(bitmap.Height * scale);
-                int xx = (int)(bitmap.Width * scale);
-                // Dots are stored row by row, so index equals y * xx + x, the layout GetLogo
+                int height = (int)(bitmap.Height * scale);
+                int width = (int)(bitmap.Width * scale);
+                // Dots are stored row by row, so index equals y * width + x, the layout GetLogo
                 // reads.
-                int dimensions = xx * yy;
+                int dimensions = width * height;
 
                 var dots = new BitArray(dimensions);
-                for (int y = 0; y < yy; ++y)
-                    for (int x = 0; x < xx; ++x) {
+                for (int y = 0; y < height; ++y)
+                    for (int x = 0; x < width; ++x) {
                         var color = GetPixel(x, y);
                         int luminance = Average(color);
                         // Pixels darker than 127 on the 0 to 255 weighted scale become printed
