@@ -64,7 +64,7 @@ namespace TorlaVel
                 {
                     selectedART = value;
 
-                    ART a = Helper.getCurrentART(selectedART);
+                    ART currentART = Helper.getCurrentART(selectedART);
                     ExtDescription = selectedART.ArtDescription;
                     OnPropertyChanged("SelectedART");
                     updateInsuranceCoverageList();
@@ -109,9 +109,9 @@ namespace TorlaVel
                         SelectedDateFrom = SelectedInsuranceCoverage.FromDate;
                         SelectedDateTo = SelectedInsuranceCoverage.ToDate;
                         IsEnabledDate = false;
-                        DateTime a = selectedInsuranceCoverage.ToDate;
-                        a = a.Date;
-                        IsExpired = a.CompareTo(DateTime.Now.Date)<0 ? Visibility.Visible : Visibility.Hidden;
+                        DateTime toDate = selectedInsuranceCoverage.ToDate;
+                        toDate = toDate.Date;
+                        IsExpired = toDate.CompareTo(DateTime.Now.Date)<0 ? Visibility.Visible : Visibility.Hidden;
                     }
                     else
                     {
@@ -303,9 +303,9 @@ namespace TorlaVel
                 DateToString = selectedDateTo.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                 // With no certificate selected, the default ToDate is DateTime.MinValue, which is
                 // never after today, so the banner hides.
-                DateTime a = (selectedInsuranceCoverage ?? new InsuranceCoverage()).ToDate;
-                a = a.Date;
-                IsExpired = a.CompareTo(DateTime.Now.Date)>0 ? Visibility.Visible : Visibility.Hidden;
+                DateTime toDate = (selectedInsuranceCoverage ?? new InsuranceCoverage()).ToDate;
+                toDate = toDate.Date;
+                IsExpired = toDate.CompareTo(DateTime.Now.Date)>0 ? Visibility.Visible : Visibility.Hidden;
             }
         }
 
