@@ -456,17 +456,17 @@ namespace TorlaVel.NewVisitor
         /// <summary>
         /// True while no visitor is loaded. It is set false once SelectedVisitor holds a visitor.
         /// </summary>
-        bool isVisitorSelected = true;
-        public bool IsVisitorSelected {
+        bool isVisitorEditable = true;
+        public bool IsVisitorEditable {
             get {
-                return isVisitorSelected;
+                return isVisitorEditable;
             }
             set
             {
-                if (object.Equals(isVisitorSelected, value))
+                if (object.Equals(isVisitorEditable, value))
                     return;
-                isVisitorSelected = value;
-                OnPropertyChanged("IsVisitorSelected");
+                isVisitorEditable = value;
+                OnPropertyChanged("IsVisitorEditable");
             }
         }
         #region if
@@ -774,7 +774,7 @@ namespace TorlaVel.NewVisitor
                     SourceImage = Helper.LoadImage (selectedVisitor.PhotoImage);
 
                     IsCheckedVisitor = true;
-                    IsVisitorSelected = false;
+                    IsVisitorEditable = false;
                 }
                 else
                 {
@@ -787,7 +787,7 @@ namespace TorlaVel.NewVisitor
                     SetDefaultPhoto();
 
                     IsCheckedVisitor = false;
-                    IsVisitorSelected = true;
+                    IsVisitorEditable = true;
                 }
             }
         }
@@ -832,7 +832,7 @@ namespace TorlaVel.NewVisitor
             IsMale = true;
             SelectedCardCode = null;
             SelectedVisitReason = null;
-            // Clearing the visitor also calls SetDefaultPhoto and sets IsVisitorSelected back to
+            // Clearing the visitor also calls SetDefaultPhoto and sets IsVisitorEditable back to
             // true.
             SelectedVisitor = null;
             SelectedART = null;
