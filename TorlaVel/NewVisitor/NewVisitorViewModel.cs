@@ -469,7 +469,7 @@ namespace TorlaVel.NewVisitor
                 OnPropertyChanged("IsVisitorEditable");
             }
         }
-        #region if
+        #region TakePhoto
         public Action TakeSnapshot {
             get;
             set;
