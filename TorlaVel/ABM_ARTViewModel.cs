@@ -26,8 +26,8 @@ namespace TorlaVel
 
         private void ShowMethod()
         {
-            ABM_ART documento = new ABM_ART();
-            documento.Show();
+            ABM_ART artWindow = new ABM_ART();
+            artWindow.Show();
         }
 
         private ART selectedART;

@@ -306,8 +306,8 @@ namespace TorlaVel
         public ICommand ShowCommand { get; private set; }
         void ShowMethod()
         {
-            ABM_Entrance Wnd_ABM_EntranceMachine = new ABM_Entrance();
-            Wnd_ABM_EntranceMachine.Show();
+            ABM_Entrance Wnd_ABM_Entrance = new ABM_Entrance();
+            Wnd_ABM_Entrance.Show();
         }
 
         public ICommand CancelCommand

@@ -98,8 +98,8 @@ namespace TorlaVel
 
         private void ShowMethod()
         {
-            ABM_Entrance documento = new ABM_Entrance();
-            documento.Show();
+            ABM_Entrance entranceWindow = new ABM_Entrance();
+            entranceWindow.Show();
         }
 
         private RelayCommand cancelCommand;

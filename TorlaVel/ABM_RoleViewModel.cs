@@ -38,8 +38,8 @@ namespace TorlaVel
         }
         private void ShowMethod()
         {
-            ABM_Role b = new ABM_Role();
-            b.Show();
+            ABM_Role roleWindow = new ABM_Role();
+            roleWindow.Show();
         }
 
         public ObservableCollection<Role> Dg_ABMRole_Role

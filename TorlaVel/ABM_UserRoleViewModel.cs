@@ -42,8 +42,8 @@ namespace TorlaVel
        
         private void ShowMethod()
         {
-            ABM_UserRole b = new ABM_UserRole();
-            b.Show();
+            ABM_UserRole userRoleWindow = new ABM_UserRole();
+            userRoleWindow.Show();
         }
       
         public ICommand AcceptCommand

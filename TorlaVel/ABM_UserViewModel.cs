@@ -41,8 +41,8 @@ namespace TorlaVel
 
         private void ShowMethod()
         {
-            ABM_User documento = new ABM_User();
-            documento.Show();
+            ABM_User userWindow = new ABM_User();
+            userWindow.Show();
         }
 
         public ICommand AddCommand { get { return _addCommand ?? (_addCommand = new RelayCommand(SaveRecord)); } }

@@ -59,8 +59,8 @@ namespace TorlaVel
         }
         private void ShowMethod()
         {
-            CustomizableFields b = new CustomizableFields();
-            b.Show();
+            CustomizableFields customFieldsWindow = new CustomizableFields();
+            customFieldsWindow.Show();
         }
         public string CF_Visitor_1
         {
