@@ -178,11 +178,11 @@ namespace TorlaVel
         public void Save(object obj)
         {
             #region Valores a insertar
-            string updatedCF_Host_1 = string.Empty;
-            string updatedCF_Host_2 = string.Empty;
-            string updatedCF_Visitor_1 = string.Empty;
-            string updatedCF_Visitor_2 = string.Empty;
-            string updatedCF_Visitor_3 = string.Empty;
+            string errorCF_Host_1 = string.Empty;
+            string errorCF_Host_2 = string.Empty;
+            string errorCF_Visitor_1 = string.Empty;
+            string errorCF_Visitor_2 = string.Empty;
+            string errorCF_Visitor_3 = string.Empty;
             #endregion
             #region Guardar datos
             bool noChange_Host1 = false;
@@ -190,11 +190,11 @@ namespace TorlaVel
             bool noChange_Visitor1 = false;
             bool noChange_Visitor2 = false;
             bool noChange_Visitor3 = false;
-            noChange_Host1 = SaveSystemParameter(ref sysParam_Host_1, CF_Host_1, IsChecked_Host_1, out updatedCF_Host_1);
-            noChange_Host2 = SaveSystemParameter(ref sysParam_Host_2, CF_Host_2, IsChecked_Host_2, out updatedCF_Host_2);
-            noChange_Visitor1 = SaveSystemParameter(ref sysParam_Visitor_1, CF_Visitor_1, IsChecked_Visitor_1, out updatedCF_Visitor_1);
-            noChange_Visitor2 = SaveSystemParameter(ref sysParam_Visitor_2, CF_Visitor_2, IsChecked_Visitor_2, out updatedCF_Visitor_2);
-            noChange_Visitor3 = SaveSystemParameter(ref sysParam_Visitor_3, CF_Visitor_3, IsChecked_Visitor_3, out updatedCF_Visitor_3);
+            noChange_Host1 = SaveSystemParameter(ref sysParam_Host_1, CF_Host_1, IsChecked_Host_1, out errorCF_Host_1);
+            noChange_Host2 = SaveSystemParameter(ref sysParam_Host_2, CF_Host_2, IsChecked_Host_2, out errorCF_Host_2);
+            noChange_Visitor1 = SaveSystemParameter(ref sysParam_Visitor_1, CF_Visitor_1, IsChecked_Visitor_1, out errorCF_Visitor_1);
+            noChange_Visitor2 = SaveSystemParameter(ref sysParam_Visitor_2, CF_Visitor_2, IsChecked_Visitor_2, out errorCF_Visitor_2);
+            noChange_Visitor3 = SaveSystemParameter(ref sysParam_Visitor_3, CF_Visitor_3, IsChecked_Visitor_3, out errorCF_Visitor_3);
             #endregion
             #region Mensajes
             // Every field reported no change.
@@ -202,27 +202,27 @@ namespace TorlaVel
             {
                 MessageBox.Show(Language.getString("noChanges"));
             }
-            else if (string.IsNullOrEmpty(updatedCF_Host_1) &&
-                string.IsNullOrEmpty(updatedCF_Host_2) &&
-                string.IsNullOrEmpty(updatedCF_Visitor_1) &&
-                string.IsNullOrEmpty(updatedCF_Visitor_2) &&
-                string.IsNullOrEmpty(updatedCF_Visitor_3))
+            else if (string.IsNullOrEmpty(errorCF_Host_1) &&
+                string.IsNullOrEmpty(errorCF_Host_2) &&
+                string.IsNullOrEmpty(errorCF_Visitor_1) &&
+                string.IsNullOrEmpty(errorCF_Visitor_2) &&
+                string.IsNullOrEmpty(errorCF_Visitor_3))
             {
                 MessageBox.Show(Language.getString("modifiedSuccesful"));
             }
             else
             {
                 // Only the error texts are listed, one line for each field that failed.
-                string modCF = string.Empty;
-                if (!string.IsNullOrEmpty(updatedCF_Visitor_1)) modCF += "Visitante: Campo 1: " + updatedCF_Visitor_1 + "\r\n";
-                if (!string.IsNullOrEmpty(updatedCF_Visitor_2)) modCF += "Visitante: Campo 2: " + updatedCF_Visitor_2 + "\r\n";
-                if (!string.IsNullOrEmpty(updatedCF_Visitor_3)) modCF += "Visitante: Campo 3: " + updatedCF_Visitor_3 + "\r\n";
-                if (!string.IsNullOrEmpty(updatedCF_Host_1)) modCF += "Anfitrión: Campo 1: " + updatedCF_Host_1 + "\r\n";
-                if (!string.IsNullOrEmpty(updatedCF_Host_2)) modCF += "Anfitrión: Campo 2: " + updatedCF_Host_2 + "\r\n";
+                string errorMessage = string.Empty;
+                if (!string.IsNullOrEmpty(errorCF_Visitor_1)) errorMessage += "Visitante: Campo 1: " + errorCF_Visitor_1 + "\r\n";
+                if (!string.IsNullOrEmpty(errorCF_Visitor_2)) errorMessage += "Visitante: Campo 2: " + errorCF_Visitor_2 + "\r\n";
+                if (!string.IsNullOrEmpty(errorCF_Visitor_3)) errorMessage += "Visitante: Campo 3: " + errorCF_Visitor_3 + "\r\n";
+                if (!string.IsNullOrEmpty(errorCF_Host_1)) errorMessage += "Anfitrión: Campo 1: " + errorCF_Host_1 + "\r\n";
+                if (!string.IsNullOrEmpty(errorCF_Host_2)) errorMessage += "Anfitrión: Campo 2: " + errorCF_Host_2 + "\r\n";
                 // Drops the trailing "\r\n". This branch runs only when at least one line was
                 // added, so the string is never shorter than 2 characters.
-                modCF = modCF.Remove(modCF.Length - 2);
-                MessageBox.Show(modCF);
+                errorMessage = errorMessage.Remove(errorMessage.Length - 2);
+                MessageBox.Show(errorMessage);
             }
             CancelAction.Invoke();
             #endregion
