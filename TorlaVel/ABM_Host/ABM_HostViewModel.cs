@@ -39,20 +39,20 @@ namespace TorlaVel.ABM_Host {
         public void refreshCardStatus() { }
 
         public ObservableCollection<Host> cb_Host { get; private set; }
-        public ObservableCollection<string> cb_NewVistitor_Company { get; set; }
+        public ObservableCollection<string> cb_HostCompany { get; set; }
 
         public Document photoImage = new Document();
 
         public ABM_HostViewModel() {
             cb_Host = new ObservableCollection<Host>();
-            cb_NewVistitor_Company = new ObservableCollection<string>();
+            cb_HostCompany = new ObservableCollection<string>();
 
             Helper.getHostList().ForEach(cb_Host.Add);
             // The empty entry lets the company filter be left unset.
-            cb_NewVistitor_Company.Add("");
+            cb_HostCompany.Add("");
             // The company list is built once from the hosts loaded at construction. AddHost
             // appends new companies, so duplicates can appear.
-            cb_Host.Select(t => t.Company).Distinct().ToList().ForEach(cb_NewVistitor_Company.Add);
+            cb_Host.Select(t => t.Company).Distinct().ToList().ForEach(cb_HostCompany.Add);
 
             updateCustomFields(true);
         }
@@ -306,7 +306,7 @@ namespace TorlaVel.ABM_Host {
                 MessageBox.Show(Language.getString("addSuccesful"));
                 // Only when the insert succeeds. CleanHost leaves SelectedHost and SelectedCompany
                 // as they were.
-                cb_NewVistitor_Company.Add(h.Company);
+                cb_HostCompany.Add(h.Company);
                 CleanHost();
             }
         }
