@@ -6,10 +6,10 @@ public partial class ToolsView : System.Windows.Window {
         this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
         this.DataContext = new TorlaVel.ToolsViewModel();
         
-        if((this.DataContext as TorlaVel.ToolsViewModel).CancelAction == null) (this.DataContext as TorlaVel.ToolsViewModel).CancelAction = ( new System.Action(() => this.Cancel()));
-        this.Loaded += new System.Windows.RoutedEventHandler(((System.Windows.RoutedEventHandler)(delegate(object sender, System.Windows.RoutedEventArgs e) {
+        if((this.DataContext as TorlaVel.ToolsViewModel).CancelAction == null) (this.DataContext as TorlaVel.ToolsViewModel).CancelAction = new System.Action(() => this.Cancel());
+        this.Loaded += delegate(object sender, System.Windows.RoutedEventArgs e) {
             this.MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
-        })));
+        };
     }
     
     public void Cancel() {
