@@ -15,7 +15,7 @@ public class ZKUserModel {
     
     public void getUserRole() {
         // Leaves role null when no role in the list matches the user's RoleId.
-        this.role = System.Linq.Enumerable.FirstOrDefault<TorlaVelDAL.Entities.Role>(System.Linq.Enumerable.Where<TorlaVelDAL.Entities.Role>(TorlaVel.Helper.getRoleList(), ((System.Func<TorlaVelDAL.Entities.Role, bool>)(t => (t.RoleId == this.zkUser.RoleId)))));
+        this.role = System.Linq.Enumerable.FirstOrDefault<TorlaVelDAL.Entities.Role>(System.Linq.Enumerable.Where<TorlaVelDAL.Entities.Role>(TorlaVel.Helper.getRoleList(), t => (t.RoleId == this.zkUser.RoleId)));
     }
     
     public bool SaveLoggedUser() {
