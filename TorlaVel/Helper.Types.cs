@@ -104,7 +104,7 @@ namespace TorlaVel
             {
                 get
                 {
-                    return cardCode.CardCodeValue?.ToString();
+                    return cardCode.CardCodeValue;
                 }
                 set
                 {
