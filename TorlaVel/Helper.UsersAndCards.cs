@@ -294,7 +294,7 @@ namespace TorlaVel
             try
             {
                 cardCode = dbHelperCardCode.getMultipleRecord<CardCode>(cardCodeEntity).Where(t =>t.CardCodeValue== cardCodeValue).FirstOrDefault();
-                log.Info("Get Card Code Success"); ;
+                log.Info("Get Card Code Success");
             }
             catch (Exception e)
             {
