@@ -127,7 +127,7 @@ namespace TorlaVel
 					// Reads are grouped per machine, door and badge. An even count is taken as
 					// matched in/out pairs, so the visitor has left, if the last read comes after the
 					// visit's check-in. An odd count means the visitor is still inside and is skipped.
-					var dbl_id = (from t in alldata
+					var pairedReads = (from t in alldata
 									   group t by new { t.MachineAlias, t.event_point_name, t.BadgeNumber } into grp
 									   where (grp.Count() % 2) == 0
 									   select new
@@ -135,13 +135,13 @@ namespace TorlaVel
 										   MachineAlias = grp.Key.MachineAlias,
 										   event_point_name = grp.Key.event_point_name,
 										   BadgeNumber = grp.Key.BadgeNumber,
-										   CHECKTIME = grp.Max(prod => prod.CHECKTIME)
+										   CHECKTIME = grp.Max(read => read.CHECKTIME)
 									   }).ToList();
 					openVisits = (from aa in attendances
 								  join dlc in cardCodes on aa.CardCodeId equals dlc.CardCodeId
 								  join dle in entrances on aa.EntranceId equals dle.EntranceId
 								  join dlemd in machines on dle.EntranceId equals dlemd.EntranceId
-								  join cd in dbl_id on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
+								  join cd in pairedReads on new { MachineAlias = dlemd.MachineAlias, DoorName = dlemd.door_name, ext_user_id = dlc.extUserId } equals new { MachineAlias = cd.MachineAlias, DoorName = cd.event_point_name, ext_user_id = cd.BadgeNumber }
 								  where dlemd.IsDropBox == false && dlemd.IsEntrance == true && cd.CHECKTIME > aa.CheckInDateTime
 								  select new Attendance
 								  {
