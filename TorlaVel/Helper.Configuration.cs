@@ -189,19 +189,19 @@ namespace TorlaVel
             var parameterGroup = "THIRDPARTY";
             var parameterName = "SOFTWARE";
 
-            var compName = new SystemParameter();
+            var thirdPartySW = new SystemParameter();
             try
             {
-                compName = GetSystemParameter(parameterGroup, parameterName);
+                thirdPartySW = GetSystemParameter(parameterGroup, parameterName);
                 log.Info("Get Third Party SW Success");
             }
             catch (Exception ex)
             {
                 log.Fatal("Get Third Party SW Error: ", ex);
-                compName = null;
+                thirdPartySW = null;
             }
 
-            return compName;
+            return thirdPartySW;
         }
 
         public static bool SetThirdPartySW(string ThirdPartySWName, bool isVisible)
@@ -452,20 +452,20 @@ namespace TorlaVel
 
         public static TorlaVelDAL.Entities.SystemParameter GetSystemParameter(string parameterGroup, string parameterName)
         {
-            List<TorlaVelDAL.Entities.SystemParameter> params_ = new List<TorlaVelDAL.Entities.SystemParameter>();
+            List<TorlaVelDAL.Entities.SystemParameter> parameters = new List<TorlaVelDAL.Entities.SystemParameter>();
             try
             {
-                params_ = GetSystemParameterList(parameterGroup, parameterName);
+                parameters = GetSystemParameterList(parameterGroup, parameterName);
                 log.Info("Get Current Custom Field Attendance Success");
             }
             catch (Exception ex)
             {
                 log.Fatal("Get Current Custom Field Attendance Error: ", ex);
-                params_ = null;
+                parameters = null;
             }
             // The newest row wins: with rows for CF/Host_1 at ids 4 and 9, id 9 is returned. No
             // match, or a failed list lookup, gives null.
-            TorlaVelDAL.Entities.SystemParameter result = params_?.OrderByDescending(i => i.SystemParameterId).FirstOrDefault();
+            TorlaVelDAL.Entities.SystemParameter result = parameters?.OrderByDescending(i => i.SystemParameterId).FirstOrDefault();
 
             return result;
 
