@@ -264,7 +264,7 @@ namespace TorlaVel
             DBHelper dbHelper = new DBHelper(ConnectionString, SqlEngine);
             CardCode cardCode = new CardCode();
 
-            CardCode cardCodes = new CardCode();
+            CardCode storedCardCode = new CardCode();
 
             // The id is copied from the attendance first, so the lambda below reads a local value.
             // Null is returned on a failure or when no card code matches.
@@ -272,17 +272,17 @@ namespace TorlaVel
 
             try
             {
-                cardCodes = dbHelper.getMultipleRecord<CardCode>(cardCode).Where(t => t.CardCodeId == cardCodeId).FirstOrDefault();
+                storedCardCode = dbHelper.getMultipleRecord<CardCode>(cardCode).Where(t => t.CardCodeId == cardCodeId).FirstOrDefault();
 
                 log.Info("Get Card Code Success");
             }
             catch (Exception ex)
             {
                 log.Fatal("Get Card Code  Error", ex);
-                cardCodes = null;
+                storedCardCode = null;
             }
 
-            return cardCodes;
+            return storedCardCode;
         }
 
         /// <summary>
