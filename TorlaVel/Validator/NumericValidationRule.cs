@@ -28,7 +28,7 @@ namespace TorlaVel.Validator
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
             ValidationResult result = new ValidationResult(true, null);
-            string doubleString = (value ?? string.Empty).ToString();
+            string numberString = (value ?? string.Empty).ToString();
             bool validate = true;
             // Type names match case-insensitively. An empty or unrecognised NumericType leaves
             // validate true, so any value passes.
@@ -36,15 +36,15 @@ namespace TorlaVel.Validator
             {
                 // TryParse also fails on empty text and on out-of-range values. For example,
                 // "40000" passes as int but fails as int16, whose maximum is 32767.
-                validate = int.TryParse(doubleString, out int intNumber);
+                validate = int.TryParse(numberString, out int intNumber);
             }
             if (NumericType.ToLower() == "int16"||NumericType.ToLower()=="short")
             {
-                validate = short.TryParse(doubleString, out short shortNumber);
+                validate = short.TryParse(numberString, out short shortNumber);
             }
             if (NumericType.ToLower() == "int64"||NumericType.ToLower()=="long")
             {
-                validate = long.TryParse(doubleString, out long longNumber);
+                validate = long.TryParse(numberString, out long longNumber);
             }
             if (!validate) result = new ValidationResult(false, ErrorMessage);
             return result;
