@@ -16,7 +16,7 @@ namespace TorlaVel
         /// </summary>
         public static bool logUser(ZKUser zkUser, Entrance entrance)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperZkUser = new DBHelper(ConnectionString, SqlEngine);
 
             var zkUserLogin = new ZKUserLogin()
@@ -29,76 +29,76 @@ namespace TorlaVel
 
             try
             {
-                inserID = dbHelperZkUser.insertRecord<ZKUserLogin>(ref zkUserLogin);
+                errorMessage = dbHelperZkUser.insertRecord<ZKUserLogin>(ref zkUserLogin);
                 log.Info("Login ZKUser Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Login ZKUser Error: ",e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
             // The result is true exactly when no message came back from the insert; an exception
-            // leaves its message in inserID.
-            return string.IsNullOrEmpty(inserID);
+            // leaves its message in errorMessage.
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         public static bool UpdateUser(ZKUser zkuser)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperZkUser = new DBHelper(ConnectionString, SqlEngine);
             
             try
             {
-                inserID = dbHelperZkUser.updateRecord<ZKUser>(zkuser);
+                errorMessage = dbHelperZkUser.updateRecord<ZKUser>(zkuser);
                 log.Info("Update ZKUser Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Update ZKUser Error: ", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         public static bool InsertCardCode(ref CardCode cardCode)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperCardCode = new DBHelper(ConnectionString, SqlEngine);
          
             try
             {
-                inserID = dbHelperCardCode.insertRecord<CardCode>(ref cardCode);
+                errorMessage = dbHelperCardCode.insertRecord<CardCode>(ref cardCode);
                 log.Info("Insert Card Code Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Insert Card Code Error: ", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
 
         public static bool UpdateCardCode(CardCode cardCode)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperCardCode = new DBHelper(ConnectionString, SqlEngine);
 
             try
             {
-                inserID = dbHelperCardCode.updateRecord<CardCode>(cardCode);
+                errorMessage = dbHelperCardCode.updateRecord<CardCode>(cardCode);
                 log.Info("Update Card Code Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Update Card Code Error: ", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
 
@@ -147,7 +147,7 @@ namespace TorlaVel
 
         public static bool InsertEntrance(ref Entrance entrance)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperEntrance = new DBHelper(ConnectionString, SqlEngine);
 
             try
@@ -155,41 +155,41 @@ namespace TorlaVel
                 // The language is stamped just before the write so the stored row always carries
                 // the UI language active at save time, overriding whatever the caller set.
                 entrance.Language = Language.GetLanguage();
-                inserID = dbHelperEntrance.insertRecord<Entrance>(ref entrance);
+                errorMessage = dbHelperEntrance.insertRecord<Entrance>(ref entrance);
                 log.Info("Insert Entrance Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Insert Entrance Error", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
 
         public static bool DeleteEntrance(Entrance entrance)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperEntrance = new DBHelper(ConnectionString, SqlEngine);
           
             try
             {
-                inserID = dbHelperEntrance.deleteRecord<Entrance>(entrance);
+                errorMessage = dbHelperEntrance.deleteRecord<Entrance>(entrance);
                 log.Info("Delete Card Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Delete Card Error", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         public static bool UpdateEntrance(Entrance entrance)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperEntrance = new DBHelper(ConnectionString, SqlEngine);
             
             try
@@ -197,54 +197,54 @@ namespace TorlaVel
                 // Same language stamping as on insert, so an update also moves the entrance to the
                 // current UI language.
                 entrance.Language = Language.GetLanguage();
-                inserID = dbHelperEntrance.updateRecord<Entrance>(entrance);
+                errorMessage = dbHelperEntrance.updateRecord<Entrance>(entrance);
                 log.Info("Insert Entrance Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Insert Entrance Error: ", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         public static bool InsertZkUser(ref ZKUser zkUser)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperZkUser = new DBHelper(ConnectionString, SqlEngine);
 
             try
             {
-                inserID = dbHelperZkUser.insertRecord<ZKUser>(ref zkUser);
+                errorMessage = dbHelperZkUser.insertRecord<ZKUser>(ref zkUser);
                 log.Info("Insert ZKUser Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Insert ZKUser Error", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         public static bool UpdateZkUser(ZKUser zkUser)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperZkUser = new DBHelper(ConnectionString, SqlEngine);
 
             try
             {
-                inserID = dbHelperZkUser.updateRecord<ZKUser>(zkUser);
+                errorMessage = dbHelperZkUser.updateRecord<ZKUser>(zkUser);
                 log.Info("Update ZKUser Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Update ZKUser Error", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         /// <summary>
@@ -264,21 +264,21 @@ namespace TorlaVel
 
         public static bool DeleteZkUser(ZKUser zkUser)
         {
-            string inserID = string.Empty;
+            string errorMessage = string.Empty;
             var dbHelperZkUser = new DBHelper(ConnectionString, SqlEngine);
 
             try
             {
-                inserID = dbHelperZkUser.deleteRecord<ZKUser>(zkUser);
+                errorMessage = dbHelperZkUser.deleteRecord<ZKUser>(zkUser);
                 log.Info("Delete ZKUser Success");
             }
             catch (Exception e)
             {
                 log.Fatal("Delete ZKUser Error", e);
-                inserID = e.Message;
+                errorMessage = e.Message;
             }
 
-            return string.IsNullOrEmpty(inserID);
+            return string.IsNullOrEmpty(errorMessage);
         }
 
         /// <summary>
