@@ -470,20 +470,20 @@ namespace TorlaVel
         public static List<InsuranceCoverage> getInsuranceCoverageList()
         {
             var dbHelper = new DBHelper(ConnectionString, SqlEngine);
-            var SearchHelper = new InsuranceCoverage();
-            var List = new List<InsuranceCoverage>();
+            var SearchCoverage = new InsuranceCoverage();
+            var Coverages = new List<InsuranceCoverage>();
             try
             {
-                List = dbHelper.getMultipleRecord(SearchHelper);
+                Coverages = dbHelper.getMultipleRecord(SearchCoverage);
                 log.Info("Get Insurance Coverage List Success");
             }
             catch (Exception ex)
             {
                 log.Fatal("Get Insurance Coverage List Error: ", ex);
-                List = null;
+                Coverages = null;
             }
 
-            return List;
+            return Coverages;
         }
 
         /// <summary>
@@ -492,20 +492,20 @@ namespace TorlaVel
         public static List<InsuranceCoverage> getInsuranceCoverageList(ART ARTObj)
         {
             var dbHelper = new DBHelper(ConnectionString, SqlEngine);
-            var SearchHelper = new InsuranceCoverage();
-            var List = new List<InsuranceCoverage>();
+            var SearchCoverage = new InsuranceCoverage();
+            var Coverages = new List<InsuranceCoverage>();
             try
             {
-                List = dbHelper.getMultipleRecord(SearchHelper);
+                Coverages = dbHelper.getMultipleRecord(SearchCoverage);
                 log.Info("Get Insurance Coverage List (ArtId = " + ARTObj.ARTId + ") Success");
             }
             catch (Exception ex)
             {
                 log.Fatal("Get Insurance Coverage List (ArtId = " + ARTObj.ARTId + ") Error: ", ex);
-                List = null;
+                Coverages = null;
             }
             // This filter runs outside the try block, so it sees the null list set by the catch.
-            List<InsuranceCoverage> InsuranceCoverages = List.Where(t => t.ArtId == ARTObj.ARTId).ToList();
+            List<InsuranceCoverage> InsuranceCoverages = Coverages.Where(t => t.ArtId == ARTObj.ARTId).ToList();
 
             return InsuranceCoverages;
         }
