@@ -319,7 +319,7 @@ namespace TorlaVel
 
   
             var tableExt = "USERINFO";
-            var collFilds = new List<string> { "USERID", "badgeNumber", "Name", "lastname", "CardNo" };
+            var columns = new List<string> { "USERID", "badgeNumber", "Name", "lastname", "CardNo" };
             var wh = new List<WhereObject>();
             var table = new System.Data.DataTable(tableExt);
 
@@ -332,7 +332,7 @@ namespace TorlaVel
 
             try
             {
-                table = dbHelperThirdParty.customQuery(tableExt, collFilds, wh);
+                table = dbHelperThirdParty.customQuery(tableExt, columns, wh);
             }
             catch (Exception e)
             {
