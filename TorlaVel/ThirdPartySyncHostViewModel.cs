@@ -48,8 +48,8 @@ namespace TorlaVel
             cb_departments = new ObservableCollection<Departments>();
             Helper.getDepartmentList().ForEach(cb_departments.Add);
 
-            visitorDeptId = (cb_departments.FirstOrDefault(t => t.code == (100).ToString()) ?? new Departments()).DEPTID;
-            buildingDeptId = (cb_departments.FirstOrDefault(t => t.code == 1.ToString()) ?? new Departments()).DEPTID;
+            visitorDeptId = (cb_departments.FirstOrDefault(t => t.code == ((int)Helper.deparmentTypeId.Visitors).ToString()) ?? new Departments()).DEPTID;
+            buildingDeptId = (cb_departments.FirstOrDefault(t => t.code == ((int)Helper.deparmentTypeId.BuildingName).ToString()) ?? new Departments()).DEPTID;
 
             SelectedDepartments = cb_departments.FirstOrDefault();
 
