@@ -315,12 +315,12 @@ namespace TorlaVel
                     //testing the string
                     string resString = Helper.testConnection(connectionString, SelectedEngine, isThirdParty);
 
-                    if (resString.ToString() == "")
+                    if (resString == "")
                     {
                         //if the connection is working then we can save the string.
                         resString = Helper.SaveConnectionstring(connectionString, SelectedEngine, isThirdParty);
 
-                        if (string.IsNullOrEmpty(resString.ToString()))
+                        if (string.IsNullOrEmpty(resString))
                         {
                             MessageBox.Show(Language.getString("settingSavedSuccesful"));
                             CancelAction();
@@ -426,7 +426,7 @@ namespace TorlaVel
 
                 //testing the string
                 string resString = Helper.testConnection(connectionString, SelectedEngine, isThirdParty);
-                if (string.IsNullOrEmpty(resString.ToString()))
+                if (string.IsNullOrEmpty(resString))
                 {
                     // A successful third-party test also turns the stored switch on without
                     // pressing Accept.

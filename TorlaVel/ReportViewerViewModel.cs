@@ -256,12 +256,12 @@ namespace TorlaVel
 
                 // Helper.testConnection returns an empty string on success and the error text
                 // otherwise.
-                if (resString.ToString() == "")
+                if (resString == "")
                 {
                     //if the connection is working then we can save the string.
                     resString = Helper.SaveConnectionstring(connectionString, SelectedEngine, false);
 
-                    if (string.IsNullOrEmpty(resString.ToString()))
+                    if (string.IsNullOrEmpty(resString))
                     {
                         MessageBox.Show(Language.getString("settingSavedSuccesful"));
                         CancelAction();
@@ -309,7 +309,7 @@ namespace TorlaVel
                 //testing the string
                 string resString = Helper.testConnection(connectionString, SelectedEngine, false);
 
-                if (string.IsNullOrEmpty(resString.ToString()))
+                if (string.IsNullOrEmpty(resString))
                 {
                     MessageBox.Show(Language.getString("connectionSuccesful"));
                 }

@@ -229,7 +229,7 @@ namespace TorlaVel
                 cb_TorlaVelCardCode.Clear();
                 foreach (var item in itemsToSync)
                 {
-                    cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, num, SelectedNumTo.ToString().Length));
+                    cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, num, SelectedNumTo.Length));
                     num++;
                 }
                 loadZKVisitiorCount();
