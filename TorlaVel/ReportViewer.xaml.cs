@@ -8,11 +8,11 @@ public partial class ReportViewer : System.Windows.Window {
         this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
         this.DataContext = new TorlaVel.ReportViewerViewModel();
         
-        if((this.DataContext as TorlaVel.ReportViewerViewModel).CancelAction == null) (this.DataContext as TorlaVel.ReportViewerViewModel).CancelAction = ( new System.Action(() => this.Cancel()));
+        if((this.DataContext as TorlaVel.ReportViewerViewModel).CancelAction == null) (this.DataContext as TorlaVel.ReportViewerViewModel).CancelAction = () => this.Cancel();
         // Moves keyboard focus into the first focusable control once the window is shown.
-        this.Loaded += new System.Windows.RoutedEventHandler(((System.Windows.RoutedEventHandler)(delegate(object sender, System.Windows.RoutedEventArgs e) {
+        this.Loaded += new System.Windows.RoutedEventHandler(delegate(object sender, System.Windows.RoutedEventArgs e) {
             this.MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
-        })));
+        });
         this._reportViewer.Load += new System.EventHandler(this.ReportViewer_Load);
     }
     
@@ -23,7 +23,7 @@ public partial class ReportViewer : System.Windows.Window {
             Microsoft.Reporting.WinForms.ReportDataSource reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource();
             // This window always shows every visit: empty text filters and a MinValue to MaxValue
             // date range select all rows. The empty reportDataSource above is never added.
-            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource1 = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport("", "", "", null, "", null, new System.Nullable<System.DateTime>(System.DateTime.MinValue), new System.Nullable<System.DateTime>(System.DateTime.MaxValue)));
+            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource1 = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport("", "", "", null, "", null, System.DateTime.MinValue, System.DateTime.MaxValue));
             this._reportViewer.LocalReport.DataSources.Add(reportDataSource1);
             
             

@@ -15,12 +15,12 @@ public partial class ReportsView : System.Windows.Controls.UserControl {
         this.InitializeComponent();
         // Keeps a DataContext set from XAML or by a parent, and only supplies a view model when
         // none exists.
-        if((this.DataContext == null)) this.DataContext = new TorlaVel.Reports.ReportsViewModel();
+        if(this.DataContext == null) this.DataContext = new TorlaVel.Reports.ReportsViewModel();
         // The view model calls back into the view through these actions; an action it already
         // supplies is left in place.
-        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).RefreshReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).RefreshReport = ( new System.Action(() => this.refreshReport()));
-        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).PrintReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).PrintReport = ( new System.Action(() => this.printReport()));
-        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).ExportReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).ExportReport = ( new System.Action(() => this.exportReport()));
+        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).RefreshReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).RefreshReport = () => this.refreshReport();
+        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).PrintReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).PrintReport = () => this.printReport();
+        if((this.DataContext as TorlaVel.Reports.ReportsViewModel).ExportReport == null) (this.DataContext as TorlaVel.Reports.ReportsViewModel).ExportReport = () => this.exportReport();
         
         // Zero shows the viewer's wait indicator immediately while a report processes.
         this._reportViewer.WaitControlDisplayAfter = 0;
@@ -112,17 +112,16 @@ public partial class ReportsView : System.Windows.Controls.UserControl {
             // "DataSet1" name, so the report layout renders with no rows instead of running a
             // search.
             if (this._isReportViewerLoaded) {
-                reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport((this.DataContext as TorlaVel.Reports.ReportsViewModel).VisitorFirstName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).VisitorLastName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).HostFullName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCardCode, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCompany, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedVisitReason, new System.Nullable<System.DateTime>((this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCheckIndateTime), new System.Nullable<System.DateTime>((this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCheckOutdateTime)));
+                reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport((this.DataContext as TorlaVel.Reports.ReportsViewModel).VisitorFirstName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).VisitorLastName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).HostFullName, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCardCode, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCompany, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedVisitReason, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCheckIndateTime, (this.DataContext as TorlaVel.Reports.ReportsViewModel).SelectedCheckOutdateTime));
             }
             else {
                 reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", new System.Collections.Generic.List<TorlaVel.Helper.ReportList>());
             }
-            Microsoft.Reporting.WinForms.ReportDataSource dataSource = reportDataSource;
             
             // The old source is cleared first; adding without clearing would leave two "DataSet1"
             // entries and the report would keep reading the first one.
             this._reportViewer.LocalReport.DataSources.Clear();
-            this._reportViewer.LocalReport.DataSources.Add(dataSource);
+            this._reportViewer.LocalReport.DataSources.Add(reportDataSource);
             
             // The report name must be set before SetParameters, since parameters are validated
             // against the loaded report definition.
