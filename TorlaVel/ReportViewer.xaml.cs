@@ -20,11 +20,10 @@ public partial class ReportViewer : System.Windows.Window {
         // The viewer can raise Load more than once when re-hosted, so the data source is added
         // only the first time; adding again would duplicate "DataSet1".
         if (!this._isReportViewerLoaded) {
-            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource();
             // This window always shows every visit: empty text filters and a MinValue to MaxValue
-            // date range select all rows. The empty reportDataSource above is never added.
-            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource1 = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport("", "", "", null, "", null, System.DateTime.MinValue, System.DateTime.MaxValue));
-            this._reportViewer.LocalReport.DataSources.Add(reportDataSource1);
+            // date range select all rows.
+            Microsoft.Reporting.WinForms.ReportDataSource reportDataSource = new Microsoft.Reporting.WinForms.ReportDataSource("DataSet1", TorlaVel.Helper.SearchReport("", "", "", null, "", null, System.DateTime.MinValue, System.DateTime.MaxValue));
+            this._reportViewer.LocalReport.DataSources.Add(reportDataSource);
             
             
             this._reportViewer.LocalReport.ReportEmbeddedResource = "TorlaVel.Report1.rdlc";
