@@ -14,13 +14,13 @@ namespace TorlaVel
     /// </summary>
     public partial class App : Application
     {
-        private System.Threading.Mutex m;
+        private System.Threading.Mutex mutex;
 
         void Application_Startup(object sender, StartupEventArgs e)
         {
             // A named mutex held for the app's life allows one instance per machine session; a
             // second launch exits at once.
-            m = new System.Threading.Mutex(true, "TorlaVel-Argentina", out bool createdNew);
+            mutex = new System.Threading.Mutex(true, "TorlaVel-Argentina", out bool createdNew);
             if (!createdNew)
             {
                 Environment.Exit(0);

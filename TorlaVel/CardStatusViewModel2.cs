@@ -41,8 +41,8 @@ namespace TorlaVel
         public ICommand ShowCommand { get; private set; }
         private void ShowMethod()
         {
-            CardStatusView2 b = new CardStatusView2();
-            b.Show();
+            CardStatusView2 window = new CardStatusView2();
+            window.Show();
         }
        
         public ICommand CancelCommand
@@ -142,9 +142,9 @@ namespace TorlaVel
             // validator allows moving from its current status to the target. For example, two
             // checked cards where only one may move give a list of one.
             List<CardCode> updatedCardList = cb_CardStatus.Where(t => t.IsChecked == true && t.cardStatus.CardStatusId != SelectedCardStatus.CardStatusId && Helper.CardStateValidator.isValidTransition("cardstatus",t.cardStatus.Status,SelectedCardStatus.Status )).ToList().Select(x => x.cardCode).ToList();
-            foreach (CardCode i in updatedCardList)
+            foreach (CardCode cardCode in updatedCardList)
             {
-                i.CardStatusId = SelectedCardStatus.CardStatusId;
+                cardCode.CardStatusId = SelectedCardStatus.CardStatusId;
             }
             // If nothing qualifies, no save is attempted and the user is told there is nothing to
             // change.

@@ -58,8 +58,8 @@ namespace TorlaVel
 
         private void ShowMethod()
         {
-            ABM_ART messageBox = new ABM_ART();
-            messageBox.Show();
+            ABM_ART window = new ABM_ART();
+            window.Show();
         }
 
         public List<string> getNumbers()

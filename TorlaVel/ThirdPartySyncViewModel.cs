@@ -74,8 +74,8 @@ namespace TorlaVel
 
         private void ShowMethod()
         {
-            ABM_ART messageBox = new ABM_ART();
-            messageBox.Show();
+            ABM_ART window = new ABM_ART();
+            window.Show();
         }
 
         public List<string> getNumbers()
@@ -222,25 +222,25 @@ namespace TorlaVel
             else
             {
                 string code = string.IsNullOrEmpty(CodeTorlaVel) ? CodeSource : CodeTorlaVel;
-                int num = int.Parse(SelectedNumFrom);
+                int cardNumber = int.Parse(SelectedNumFrom);
 
                 var itemsToSync = cb_ThirdPartyUserInfo.Where(t => t.IsChecked).Select(t => t.userInfo).ToList();
 
                 cb_TorlaVelCardCode.Clear();
                 foreach (var item in itemsToSync)
                 {
-                    cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, num, SelectedNumTo.Length));
-                    num++;
+                    cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, cardNumber, SelectedNumTo.Length));
+                    cardNumber++;
                 }
                 loadZKVisitiorCount();
             }
         }
 
-        private CardCode convertUserInfoToCardCode(UserInfo userInfo, string code, int num, int digits)
+        private CardCode convertUserInfoToCardCode(UserInfo userInfo, string code, int cardNumber, int digits)
         {
             var cardCode = new CardCode();
 
-            cardCode.CardCodeValue = code + num.ToString().PadLeft(digits, '0');
+            cardCode.CardCodeValue = code + cardNumber.ToString().PadLeft(digits, '0');
             cardCode.extUserId = userInfo.BadgeNumber;
             cardCode.FirstName = userInfo.Name;
             cardCode.LastName = userInfo.LastName;
