@@ -123,7 +123,7 @@ namespace TorlaVel
 			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
 		}
 
-		private void MenuItem_Click(object sender, RoutedEventArgs e)
+		private void Tools_Click(object sender, RoutedEventArgs e)
 		{
 			ToolsView window = new ToolsView();
 			window.Owner = System.Windows.Application.Current.MainWindow;
@@ -132,7 +132,7 @@ namespace TorlaVel
 			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
 		}
 
-		private void MenuItem2_Click(object sender, RoutedEventArgs e)
+		private void AccessDatabase_Click(object sender, RoutedEventArgs e)
 		{
 			DBSettings window = new DBSettings(true, false);
 			window.Owner = System.Windows.Application.Current.MainWindow;
@@ -141,7 +141,7 @@ namespace TorlaVel
 			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
 		}
 
-		private void MenuItem3_Click(object sender, RoutedEventArgs e)
+		private void EntranceMachines_Click(object sender, RoutedEventArgs e)
 		{
 			// The logged-in user is passed in before ShowDialog so the dialog has it on first
 			// display.
@@ -163,7 +163,7 @@ namespace TorlaVel
 			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
 		}
 
-		private void MenuItem4_Click(object sender, RoutedEventArgs e)
+		private void ImportVisits_Click(object sender, RoutedEventArgs e)
 		{
 			ThirdPartySync window = new ThirdPartySync();
 			window.Owner = System.Windows.Application.Current.MainWindow;
@@ -173,7 +173,7 @@ namespace TorlaVel
 			ApplicationViewModel.Instance.ClearEffect(System.Windows.Application.Current.MainWindow);
 		}
 
-		private void MenuItem5_Click(object sender, RoutedEventArgs e)
+		private void ImportHosts_Click(object sender, RoutedEventArgs e)
 		{
 			ThirdPartySyncHost window = new ThirdPartySyncHost();
 			window.Owner = System.Windows.Application.Current.MainWindow;
