@@ -181,7 +181,7 @@ namespace TorlaVel
             {
                 cb_TorlaVelHost.Add(convertUserInfoToHost(item));
             }
-            loadZKVisitiorCount();
+            loadTorlaVelCount();
         }
 
         private Host convertUserInfoToHost(UserInfo userInfo)
@@ -308,7 +308,7 @@ namespace TorlaVel
                 OnPropertyChanged("TotalTorlaVel");
             }
         }
-        private void loadZKVisitiorCount()
+        private void loadTorlaVelCount()
         {
             TotalTorlaVel = cb_TorlaVelHost.Count();
         }

@@ -232,7 +232,7 @@ namespace TorlaVel
                     cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, cardNumber, SelectedNumTo.Length));
                     cardNumber++;
                 }
-                loadZKVisitiorCount();
+                loadTorlaVelCount();
             }
         }
 
@@ -361,7 +361,7 @@ namespace TorlaVel
                 OnPropertyChanged("TotalTorlaVel");
             }
         }
-        private void loadZKVisitiorCount()
+        private void loadTorlaVelCount()
         {
             TotalTorlaVel = cb_TorlaVelCardCode.Count();
         }
