@@ -342,7 +342,7 @@ namespace TorlaVel
                     {
                         if (!IsCheckedVisibleThirdParty) StopAutoSync(); else StartAutoSync();
 
-                        ((ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel)).IsEnableThirdParty = IsCheckedVisibleThirdParty;
+                        (ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel).IsEnableThirdParty = IsCheckedVisibleThirdParty;
 
                         MessageBox.Show(Language.getString("settingSavedSuccesful"));
                         CancelAction();
@@ -356,7 +356,7 @@ namespace TorlaVel
                 try
                 {
                     if (!Helper.SetThirdPartySW("ZKAccess", IsCheckedVisibleThirdParty)) { MessageBox.Show(Language.getString("settingSavedError")); return; }
-                    ((ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel)).IsEnableThirdParty = IsCheckedVisibleThirdParty;
+                    (ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel).IsEnableThirdParty = IsCheckedVisibleThirdParty;
                     if (!IsCheckedVisibleThirdParty) StopAutoSync(); else StartAutoSync();
 
                     MessageBox.Show(Language.getString("settingSavedSuccesful"));
