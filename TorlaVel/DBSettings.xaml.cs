@@ -315,12 +315,12 @@ namespace TorlaVel
                     //testing the string
                     string resString = Helper.testConnection(connectionString, SelectedEngine, isThirdParty);
 
-                    if (resString.ToString() == "")
+                    if (resString == "")
                     {
                         //if the connection is working then we can save the string.
                         resString = Helper.SaveConnectionstring(connectionString, SelectedEngine, isThirdParty);
 
-                        if (string.IsNullOrEmpty(resString.ToString()))
+                        if (string.IsNullOrEmpty(resString))
                         {
                             MessageBox.Show(Language.getString("settingSavedSuccesful"));
                             CancelAction();
@@ -342,7 +342,7 @@ namespace TorlaVel
                     {
                         if (!IsCheckedVisibleThirdParty) StopAutoSync(); else StartAutoSync();
 
-                        ((ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel)).IsEnableThirdParty = IsCheckedVisibleThirdParty;
+                        (ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel).IsEnableThirdParty = IsCheckedVisibleThirdParty;
 
                         MessageBox.Show(Language.getString("settingSavedSuccesful"));
                         CancelAction();
@@ -356,7 +356,7 @@ namespace TorlaVel
                 try
                 {
                     if (!Helper.SetThirdPartySW("ZKAccess", IsCheckedVisibleThirdParty)) { MessageBox.Show(Language.getString("settingSavedError")); return; }
-                    ((ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel)).IsEnableThirdParty = IsCheckedVisibleThirdParty;
+                    (ApplicationViewModel.Instance.PageViewModels[0] as TorlaVel.Home.HomeViewModel).IsEnableThirdParty = IsCheckedVisibleThirdParty;
                     if (!IsCheckedVisibleThirdParty) StopAutoSync(); else StartAutoSync();
 
                     MessageBox.Show(Language.getString("settingSavedSuccesful"));
@@ -426,7 +426,7 @@ namespace TorlaVel
 
                 //testing the string
                 string resString = Helper.testConnection(connectionString, SelectedEngine, isThirdParty);
-                if (string.IsNullOrEmpty(resString.ToString()))
+                if (string.IsNullOrEmpty(resString))
                 {
                     // A successful third-party test also turns the stored switch on without
                     // pressing Accept.

@@ -48,8 +48,8 @@ namespace TorlaVel
             cb_departments = new ObservableCollection<Departments>();
             Helper.getDepartmentList().ForEach(cb_departments.Add);
 
-            visitorDeptId = (cb_departments.FirstOrDefault(t => t.code == (100).ToString()) ?? new Departments()).DEPTID;
-            buildingDeptId = (cb_departments.FirstOrDefault(t => t.code == 1.ToString()) ?? new Departments()).DEPTID;
+            visitorDeptId = (cb_departments.FirstOrDefault(t => t.code == ((int)Helper.deparmentTypeId.Visitors).ToString()) ?? new Departments()).DEPTID;
+            buildingDeptId = (cb_departments.FirstOrDefault(t => t.code == ((int)Helper.deparmentTypeId.BuildingName).ToString()) ?? new Departments()).DEPTID;
 
             SelectedDepartments = cb_departments.FirstOrDefault();
 
@@ -58,8 +58,8 @@ namespace TorlaVel
 
         private void ShowMethod()
         {
-            ABM_ART messageBox = new ABM_ART();
-            messageBox.Show();
+            ABM_ART window = new ABM_ART();
+            window.Show();
         }
 
         public List<string> getNumbers()
@@ -181,7 +181,7 @@ namespace TorlaVel
             {
                 cb_TorlaVelHost.Add(convertUserInfoToHost(item));
             }
-            loadZKVisitiorCount();
+            loadTorlaVelCount();
         }
 
         private Host convertUserInfoToHost(UserInfo userInfo)
@@ -308,7 +308,7 @@ namespace TorlaVel
                 OnPropertyChanged("TotalTorlaVel");
             }
         }
-        private void loadZKVisitiorCount()
+        private void loadTorlaVelCount()
         {
             TotalTorlaVel = cb_TorlaVelHost.Count();
         }
