@@ -181,7 +181,7 @@ namespace TorlaVel
             {
                 cb_TorlaVelHost.Add(convertUserInfoToHost(item));
             }
-            loadTorlaVelCount();
+            loadZKVisitiorCount();
         }
 
         private Host convertUserInfoToHost(UserInfo userInfo)
@@ -308,7 +308,7 @@ namespace TorlaVel
                 OnPropertyChanged("TotalTorlaVel");
             }
         }
-        private void loadTorlaVelCount()
+        private void loadZKVisitiorCount()
         {
             TotalTorlaVel = cb_TorlaVelHost.Count();
         }

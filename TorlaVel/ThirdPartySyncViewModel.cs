@@ -232,7 +232,7 @@ namespace TorlaVel
                     cb_TorlaVelCardCode.Add(convertUserInfoToCardCode(item, code, cardNumber, SelectedNumTo.Length));
                     cardNumber++;
                 }
-                loadTorlaVelCount();
+                loadZKVisitiorCount();
             }
         }
 
@@ -361,7 +361,7 @@ namespace TorlaVel
                 OnPropertyChanged("TotalTorlaVel");
             }
         }
-        private void loadTorlaVelCount()
+        private void loadZKVisitiorCount()
         {
             TotalTorlaVel = cb_TorlaVelCardCode.Count();
         }
