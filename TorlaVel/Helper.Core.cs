@@ -20,7 +20,8 @@ namespace TorlaVel
 {
     /// <summary>
     /// The shared state of Helper (the main and third-party connection, read from the config file
-    /// beside the executable) and the members the screens call that the other parts don't hold.
+    /// beside the executable) and its connection, licence and version, data (visits, hosts, visit
+    /// reasons, document types, door events) and printer and image members.
     /// </summary>
     public static partial class Helper
     {
